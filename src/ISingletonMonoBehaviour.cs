@@ -1,0 +1,5 @@
+interface ISingletonMonoBehaviour
+{
+    bool isSingletonObject { get; }
+
+}

@@ -1,0 +1,17 @@
+using UnityEngine;
+
+public class S_StarEditor : S_Mono {
+
+    public Vector2 arrayIndex;
+
+    void OnMouseDown()
+    {
+        if (S_LevelEditor.instance().GetCurrentEditorStatus() == S_LevelEditor.EditorStatus.DESTROY_MODE)
+            S_Brick_ManagerEditor.instance().RemoveStar(this);
+    }
+
+    void SetArrayIndex(Vector2 index)
+    {
+        arrayIndex = index;
+    }
+}
