@@ -1,0 +1,17 @@
+// Stand-in for UnityEngine.TextAsset (Unity is not available on .NET): a text or .bytes file of the resources.
+using System.Text;
+
+namespace UnityEngine
+{
+	public class TextAsset : Object
+	{
+		byte[] m_bytes = new byte[0];
+
+		public TextAsset() { }
+		public TextAsset(string name, byte[] bytes) { this.name = name; m_bytes = bytes; }
+
+		public string text { get { return Encoding.UTF8.GetString(m_bytes).TrimStart('\uFEFF'); } }
+		public byte[] bytes { get { return m_bytes; } }
+		public override string ToString() { return text; }
+	}
+}
