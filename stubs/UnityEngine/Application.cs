@@ -4,7 +4,7 @@ namespace UnityEngine
 {
 	public enum RuntimePlatform { OSXPlayer = 1, WindowsPlayer = 2, LinuxPlayer = 13 }
 
-	public static class Application
+	public static partial class Application
 	{
 		internal static string m_loadedLevelName = "";
 

@@ -68,6 +68,7 @@ namespace UnityEngine
 			c.m_gameObject = this;
 			Cloner.InitSerializedDefaults(c);
 			m_components.Add(c);
+			if (c is BoxCollider box) box.Fit();
 			if (!m_isPrefab) Engine.ComponentAdded(c);
 			return c;
 		}
