@@ -9,7 +9,7 @@ using System.Collections.Generic;
 
 		public enum BrickStatus
 		{
-			AIR, FALLING, ACTIVE, JUST_CREATED
+			AIR, FALLING, ACTIVE, JUST_CREATED, GHOST
 		};
 
 		public enum BrickType

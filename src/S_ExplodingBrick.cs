@@ -265,7 +265,7 @@ public class S_ExplodingBrick : S_Brick
             foreach (Vector2 surroundingIndex in p_explodingAreaScript.GetSurroundingIndexes())
             {
                 elementToAdd = brickManagerScript.GetArrayIndex(surroundingIndex + tile.GetArrayIndex());
-                if (elementToAdd != null && elementToAdd.elementType == S_ArrayElement.ElementType.BRICK 
+                if (elementToAdd != null && elementToAdd.elementType == S_ArrayElement.Type.BRICK_TILE 
                     && !tilesToDestroy.Contains(elementToAdd as S_BrickTile) 
                     && (elementToAdd as S_BrickTile).GetBrick() != this)
                 {

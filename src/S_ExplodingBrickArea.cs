@@ -103,7 +103,7 @@ public class S_ExplodingBrickArea : S_Mono
                     if (!CheckIfIndexAlreadyInList(thisSurroundingIndex))
                     {
                         S_ArrayElement elementToCheck = brickManagerScript.GetArrayIndex(thisSurroundingIndex);
-                        if (elementToCheck != null && elementToCheck.elementType == S_ArrayElement.ElementType.BRICK
+                        if (elementToCheck != null && elementToCheck.elementType == S_ArrayElement.Type.BRICK_TILE
                             && (elementToCheck as S_BrickTile).GetBrick() == tile.GetBrick())
                         {
                             continue;

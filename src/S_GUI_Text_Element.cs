@@ -29,7 +29,7 @@ public class S_GUI_Text_Element : S_GUI_Element {
 	}
 
 	public void ResetFontSize() {
-		if (scaleType==GUIScaleType.HORIZONTAL) {
+		if (scaleType==GUIScaleType.SCALE_BY_WIDTH) {
 			textLabel.SetCharacterSize(basicFontSize * S_GUIManager.instance().widthRatio);
 		}else {
 			textLabel.SetCharacterSize(basicFontSize * S_GUIManager.instance().heightRatio);

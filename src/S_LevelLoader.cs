@@ -135,7 +135,7 @@ public class S_LevelState
 		{
 			cheeseOut 			= 	cheeseScript.p_cheeseOut;
 			cheeseMousePosition = 	cheeseScript.GetMousePositionIndex ();
-			cheeseState 		= 	cheeseScript.GetCheeseState ();
+			cheeseState 		= 	(int)cheeseScript.GetCheeseState ();
 		}
 	}
 

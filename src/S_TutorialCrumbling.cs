@@ -31,7 +31,7 @@ public class S_TutorialCrumbling : S_Tutorial
 
 			foreach( S_Brick brick in brickManagerScript.GetActiveBrickArray( ))
 			{
-				if (brick.p_type == S_Brick.Type.NORMAL)
+				if (brick.p_type == S_Brick.BrickType.NORMAL)
 				{
 					containsNormalBrick = true;
 					break;

@@ -17,7 +17,7 @@ public class S_VoltageBrickTile : S_BrickTile
   	Vector3 pos = Vector3.zero;
   	switch(touchType)
   	{
-    		case S_ArrayElement.MouseTouch.TOUCH_FRONT:
+    		case S_ArrayElement.MouseTouch.TOUCH_SIDE:
   			//INICIALIZAR PARTICULAS MUERTE
   			pos = p_thisTransform.position - new Vector3(mouseScript.GetDirection().x * 0.5f, 0f, 0f);
   			Instantiate(p_voltageBrickScript.GetTouchParticle(), pos, Quaternion.identity);
