@@ -41,13 +41,36 @@ namespace MouseCraftPlayer
 			return false;
 		}
 
-		/// <summary>The visible clickable objects: a collider under the pointer at its own screen point, with a script that answers the pointer.</summary>
+		/// <summary>The visible clickable objects: a collider under the pointer at its own screen point, with a script that answers the pointer
+		/// (or an enabled, shown EZ GUI control that the UIManager finds there, itself or a part of it).</summary>
 		public static IEnumerable<KeyValuePair<Collider, Vector3>> Clickables()
 		{
 			foreach (Collider c in Object.FindObjectsOfType<Collider>())
 			{
-				if (!c.enabled || !IsClickable(c) || !OnScreen(c.bounds.center, c.gameObject.layer, out Vector3 p)) continue;
+				if (!c.enabled) continue;
+				IUIObject control = UIManager.ControlOf(c);
+				if (control != null)
+				{
+					if (!control.controlIsEnabled || control.IsHidden() || !OnScreen(c.bounds.center, c.gameObject.layer, out Vector3 q)) continue;
+					IUIObject hit = UIManager.ControlAt(q);
+					if (hit != null && hit.transform.IsChildOf(control.transform)) yield return new KeyValuePair<Collider, Vector3>(c, q);
+					continue;
+				}
+				if (!IsClickable(c) || !OnScreen(c.bounds.center, c.gameObject.layer, out Vector3 p)) continue;
 				if (MouseEvents.Pick(p, out Camera cam) == c) yield return new KeyValuePair<Collider, Vector3>(c, p);
+			}
+		}
+
+		// A control's state after its name: a toggle's state, a slider's value, a radio button's value, a text field's text.
+		static string ControlState(Collider c)
+		{
+			switch (UIManager.ControlOf(c))
+			{
+				case UIStateToggleBtn t: return " [" + t.StateName + "]";
+				case UISlider s: return " [" + s.Value.ToString("0.00", CultureInfo.InvariantCulture) + "]";
+				case UIRadioBtn r: return r.Value ? " [on]" : " [off]";
+				case UITextField f: return " \"" + f.text.Replace("\n", "\\n") + "\"";
+				default: return "";
 			}
 		}
 
@@ -71,8 +94,14 @@ namespace MouseCraftPlayer
 				if (r == null || !r.enabled || string.IsNullOrEmpty(tm.text) || !OnScreen(tm.transform.position, tm.gameObject.layer, out Vector3 p)) continue;
 				lines.Add((p, "text \"" + tm.text.Replace("\n", "\\n") + "\"" + At(p)));
 			}
+			foreach (SpriteText st in Object.FindObjectsOfType<SpriteText>())
+			{
+				Renderer r = st.renderer;
+				if (st.IsHidden() || r != null && !r.enabled || string.IsNullOrEmpty(st.Text) || !OnScreen(st.transform.position, st.gameObject.layer, out Vector3 p)) continue;
+				lines.Add((p, "text \"" + st.Text.Replace("\n", "\\n") + "\"" + At(p)));
+			}
 			foreach (var pair in Clickables())
-				lines.Add((pair.Value, "button " + pair.Key.name + At(pair.Value)));
+				lines.Add((pair.Value, "button " + pair.Key.name + ControlState(pair.Key) + At(pair.Value)));
 			foreach (var line in lines.OrderByDescending(l => Mathf.Round(l.Item1.y)).ThenBy(l => l.Item1.x))
 				sb.AppendLine(line.Item2);
 		}
