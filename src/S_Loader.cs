@@ -438,7 +438,6 @@ public class S_Loader : MonoBehaviour {
             qualityLeftButton.SetActive(true);
             qualityRightButton.SetActive(false);
 
-            S_Settings.Instance.SetGraphicEffects(true);
         }
         else
         {
@@ -734,7 +733,7 @@ public class S_Loader : MonoBehaviour {
         }
 
         S_Settings.Instance.SetGraphicEffects(false);
-        effectsTextMesh.text = S_Locals.instance.GetCurrentLanguageString("loaderEffectsOff");
+        effectsTextMesh.text = S_Locals.instance.GetCurrentLanguageString(effectsModeKey = "loaderEffectsOff");
 
         effectsLeftButton.SetActive(false);
         effectsRightButton.SetActive(true);
@@ -750,7 +749,7 @@ public class S_Loader : MonoBehaviour {
         }
 
         S_Settings.Instance.SetGraphicEffects(true);
-        effectsTextMesh.text = S_Locals.instance.GetCurrentLanguageString("loaderEffectsOn");
+        effectsTextMesh.text = S_Locals.instance.GetCurrentLanguageString(effectsModeKey = "loaderEffectsOn");
 
         effectsLeftButton.SetActive(true);
         effectsRightButton.SetActive(false);

@@ -1,4 +1,5 @@
-// Starts the program's host in-process, with HOME and the data folders pointed at a fresh temporary folder.
+// Starts the program's host in-process, with HOME (and its Documents folder, where the game keeps its files) and the
+// data folders pointed at a fresh temporary folder.
 using System;
 using System.IO;
 using MouseCraftPlayer;
@@ -10,17 +11,30 @@ namespace MouseCraftTests
 {
 	public static class TestHost
 	{
-		public static Host Start(params string[] script)
+		public static string NewHome()
 		{
-			string root = Path.Combine(Path.GetTempPath(), "mousecraft-tests", Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(root);
-			Environment.SetEnvironmentVariable("HOME", root);
-			Engine.DataPath = Directory.CreateDirectory(Path.Combine(root, "Data")).FullName;
-			Engine.PersistentDataPath = Directory.CreateDirectory(Path.Combine(root, "Persistent")).FullName;
+			string home = Path.Combine(Path.GetTempPath(), "mousecraft-tests", Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(Path.Combine(home, "Documents"));
+			return home;
+		}
+
+		public static Host Start(params string[] script) { return StartIn(NewHome(), script); }
+
+		/// <summary>Starts the program again in the same home, as a player starting the game a second time.</summary>
+		public static Host StartIn(string home, params string[] script)
+		{
+			Environment.SetEnvironmentVariable("HOME", home);
+			Engine.DataPath = Directory.CreateDirectory(Path.Combine(home, "Data")).FullName;
+			Engine.PersistentDataPath = Directory.CreateDirectory(Path.Combine(home, "Persistent")).FullName;
 			Host host = new Host(TextWriter.Null);
 			host.Start();
-			foreach (string line in script) host.Execute(line);
+			Run(host, script);
 			return host;
+		}
+
+		public static void Run(Host host, params string[] script)
+		{
+			foreach (string line in script) host.Execute(line);
 		}
 	}
 }

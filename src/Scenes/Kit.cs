@@ -27,6 +27,17 @@ namespace Scenes
 
 		public static T Add<T>(GameObject go) where T : Component { return go.AddComponent<T>(); }
 
+		/// <summary>Wires a serialized field, private ones ([SerializeField]) too, as the scene asset did.</summary>
+		public static void Set(object target, string field, object value)
+		{
+			for (Type t = target.GetType(); t != null; t = t.BaseType)
+			{
+				System.Reflection.FieldInfo f = t.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
+				if (f != null) { f.SetValue(target, value); return; }
+			}
+			throw new ArgumentException(target.GetType().Name + " has no field " + field);
+		}
+
 		public static GameObject Layer(GameObject go, string layer)
 		{
 			S_Helper.MoveToLayerRecursively(go.transform, LayerMask.NameToLayer(layer));

@@ -1,5 +1,6 @@
 // The start (Unity's build settings and project settings): the table of scenes the game loads, each built in code
-// with the game's real classes, and the project settings handed to the engine stand-in.
+// with the game's real classes, the prefabs the game loads from Resources, and the project settings handed to the
+// engine stand-in.
 using UnityEngine;
 
 namespace Scenes
@@ -11,7 +12,11 @@ namespace Scenes
 
 		public static void Register()
 		{
+			ProjectSettings.Apply();
+			GlobalsPrefab.Register();
 			Engine.RegisterScene(FirstScene, LoaderScene.Build);
+			Engine.RegisterScene("logo", LogoScene.Build);
+			Engine.RegisterScene("menu", () => { });
 		}
 	}
 }
