@@ -24,7 +24,7 @@ namespace Scenes
 		{
 			LayerMask.SetLayerNames(Layers);
 			Input.SetAxes(new InputAxis[] {
-				new InputAxis("Select", "space", "", "joystick button 0"),
+				new InputAxis("Select", "return", "", "joystick button 0"),
 				new InputAxis("SelectMouse", "mouse 0"),
 				new InputAxis("Rotate", "mouse 1", "", "joystick button 1"),
 				new InputAxis("Horizontal", "right", "left", "d", "a"),

@@ -17,6 +17,11 @@ namespace Scenes
 			Engine.RegisterScene(FirstScene, LoaderScene.Build);
 			Engine.RegisterScene("logo", LogoScene.Build);
 			Engine.RegisterScene("menu", () => { });
+			Engine.RegisterScene("mapa", () => { });
+			Engine.RegisterScene("levelEditor", () => { });
+			for (int lab = 1; lab <= 4; lab++) Engine.RegisterScene("universalLevel" + lab, () => { });
+			Engine.RegisterScene("videoPlayer_ffmpeg", () => { });
+			Engine.RegisterScene("videoPlayer", () => { });
 		}
 	}
 }
