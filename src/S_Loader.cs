@@ -137,6 +137,7 @@ public class S_Loader : MonoBehaviour {
 
         QualitySettings.SetQualityLevel(qualitySetting, true);
         Screen.SetResolution(selectedResolution.width, selectedResolution.height, fullscreen);
+        S_GUIManager.instance().Init();
         S_Settings.Instance.SetResolution(new Vector2(selectedResolution.width, selectedResolution.height));
         S_Settings.Instance.SetFullScreen(fullscreen);
 

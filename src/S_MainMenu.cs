@@ -104,13 +104,21 @@ public class S_MainMenu : MonoBehaviour
 		}
 	}
 
-	/** the menu is up: the loading panel goes away and the keys walk the current panel */
+	/** the menu is up: the loading panel goes away, the menu music plays and the keys walk the current panel */
 	private void MenuShown()
 	{
 		S_LevelLoader levelLoader = S_LevelLoader.instance();
 		if (levelLoader != null)
 		{
 			levelLoader.HideLoadingPanel();
+		}
+
+		// the first time (from the logo) nobody else starts it; the volumes are the ones of the options
+		if (!AudioController.IsPlaying("MainTheme"))
+		{
+			AudioController.SetCategoryVolume("SFX", S_Settings.Instance.GetSfxVolume());
+			AudioController.SetCategoryVolume("Music", S_Settings.Instance.GetMusicVolume());
+			AudioController.PlayMusic("MainTheme");
 		}
 
 		StartCoroutine(SetMappingAfterFrame());

@@ -423,16 +423,15 @@ public class S_SaveManager : S_Mono
         XmlElement puzzleSave = xmlSave["puzzle"];
         foreach ( XmlNode xmlWorldInfo in puzzleSave.ChildNodes)
         {
-            if (int.Parse(xmlWorldInfo.Attributes[0].Value) == worldNumber)
-                continue;
-            XmlElement worldInfo = xmlDoc.CreateElement("world");
-            XmlAttribute attributeNumber = xmlDoc.CreateAttribute("number");
-            attributeNumber.Value = worldNumber.ToString();
-            worldInfo.SetAttributeNode(attributeNumber);
-            puzzleSave.AppendChild(worldInfo);
-            SaveFile();
-            return;
+            if (xmlWorldInfo.Name == "world" && int.Parse(xmlWorldInfo.Attributes[0].Value) == worldNumber)
+                return;
         }
+        XmlElement worldInfo = xmlDoc.CreateElement("world");
+        XmlAttribute attributeNumber = xmlDoc.CreateAttribute("number");
+        attributeNumber.Value = worldNumber.ToString();
+        worldInfo.SetAttributeNode(attributeNumber);
+        puzzleSave.AppendChild(worldInfo);
+        SaveFile();
     }
 
     public void DeleteSavedLevelData()

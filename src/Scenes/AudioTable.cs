@@ -8,9 +8,9 @@ namespace Scenes
 	{
 		static readonly (string id, float length, bool loop)[] Sfx = {
 			("MiriZa", 3f, false), ("ToggleOn", 0.2f, false), ("ToggleOff", 0.2f, false), ("ReelSpin", 0.6f, false),
-			("ButtonClick", 0.2f, false), ("PistonLoop", 1f, true), ("LabComplete", 2f, false), ("BrickPutted", 0.3f, false),
+			("ButtonClick", 0.2f, false), ("PistonLoop", 1f, true), ("BrickPutted", 0.3f, false),
 			("BluePrint", 0.5f, false), ("MouseTouchesVoltageBrick", 0.5f, false), ("DestructionModeLoop", 1f, true),
-			("DestroyPointsIncrease", 0.2f, false), ("CheezyLovePuzzle", 2f, false), ("BrickBounce", 0.3f, false),
+			("DestroyPointsIncrease", 0.2f, false), ("BrickBounce", 0.3f, false),
 			("AnimaStoneCollect", 0.5f, false), ("Undo", 0.3f, false), ("RatFight", 1f, false), ("RailMovement", 0.5f, false),
 			("NewFeature", 1f, false), ("MouseTouchesWater", 0.5f, false), ("MouseTouchesAcid", 0.5f, false),
 			("MouseEat", 0.5f, false), ("DestructionModeEnter", 0.3f, false), ("BrickTake", 0.2f, false),
@@ -21,7 +21,7 @@ namespace Scenes
 			("MouseDeath", 0.6f, false),
 		};
 		static readonly (string id, float length, bool loop)[] Music = {
-			("MainTheme", 120f, true), ("LevelPuzzle", 90f, true), ("LevelPuzzleCheeseOut", 90f, true),
+			("MainTheme", 120f, true), ("CheezyLovePuzzle", 90f, true), ("LabComplete", 8f, false), ("LevelPuzzle", 90f, true), ("LevelPuzzleCheeseOut", 90f, true),
 			("LevelArcade", 90f, true), ("LevelArcadeEnd", 4f, false), ("LevelWon", 4f, false), ("LevelLost", 4f, false),
 		};
 

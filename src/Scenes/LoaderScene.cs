@@ -25,6 +25,7 @@ namespace Scenes
 			// First, so that the window is 700x600 before the GUI camera takes its size.
 			S_Settings settings = Kit.Make("Settings").AddComponent<S_Settings>();
 			Object.Instantiate(Resources.Load(GlobalsPrefab.ResourceName, typeof(GameObject)));
+			settings.menuGUIPrefab = MenuPrefab.Build();
 			#endregion
 
 			#region LOCALS

@@ -16,10 +16,10 @@ namespace Scenes
 			GlobalsPrefab.Register();
 			Engine.RegisterScene(FirstScene, LoaderScene.Build);
 			Engine.RegisterScene("logo", LogoScene.Build);
-			Engine.RegisterScene("menu", () => { });
-			Engine.RegisterScene("mapa", () => { });
+			Engine.RegisterScene("menu", MenuScene.Build);
+			Engine.RegisterScene("mapa", MapScene.Build);
 			Engine.RegisterScene("levelEditor", () => { });
-			for (int lab = 1; lab <= 4; lab++) Engine.RegisterScene("universalLevel" + lab, () => { });
+			for (int lab = 1; lab <= 4; lab++) LevelScene.Register(lab);
 			Engine.RegisterScene("videoPlayer_ffmpeg", () => { });
 			Engine.RegisterScene("videoPlayer", () => { });
 		}

@@ -113,6 +113,7 @@ namespace UnityEngine
 			Vector3 d = toLocal.MultiplyVector(ray.direction);
 			normal = Vector3.zero;
 			distance = 0f;
+			if (d == Vector3.zero) return false;	// a box scaled to nothing can't be hit
 			if (!new Bounds(center, size).IntersectRay(new Ray(o, d), out float localDistance)) return false;
 			Vector3 localHit = o + d.normalized * localDistance;
 			Vector3 hit = transform.TransformPoint(localHit);
