@@ -74,7 +74,8 @@ namespace Scenes
 			#endregion
 
 			#region RAIL
-			GameObject holderObject = Kit.Layer(Kit.Make("BrickHolder", null, 0f, 5.6f, 14.5f), "Layer_0");
+			// The rail hangs at the top of the view and moves with the camera
+			GameObject holderObject = Kit.Layer(Kit.Make("BrickHolder", rig.transform, 0f, 5.6f, 14.5f), "Layer_0");
 			S_BrickHolder holder = holderObject.AddComponent<S_BrickHolder>();
 			Kit.Set(holder, "p_thisTransform", holderObject.transform);
 			holder.p_brickPrefabs = BrickPrefabs.Buttons;
@@ -238,7 +239,7 @@ namespace Scenes
 			UIPanel optionsButtons = Panel<UIPanel>("OptionsButtons", hud.transform, -10f, false);
 			Kit.Set(manager, "p_optionsButtons", optionsButtons);
 			Label("OptionsTitle", optionsButtons.transform, 0f, Py(0.3f), "menuOptions", 50f);
-			UIButton back = MenuButton("OptionsBack", optionsButtons.transform, 0f, -0.3f, manager, "HideOptionsFromButton", "menuBack");
+			UIButton back = MenuButton("OptionsBack", optionsButtons.transform, 0f, -0.5f, manager, "HideOptionsFromButton", "menuBack");
 			#endregion
 
 			#region END PANELS

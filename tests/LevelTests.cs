@@ -1,0 +1,246 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using MouseCraftPlayer;
+using UnityEngine;
+using Xunit;
+
+namespace MouseCraftTests
+{
+	public class LevelTests
+	{
+		static readonly string[] ToMenu = { "wait 1", "click Launch", "wait 2", "key Space", "wait 3.5" };
+
+		// Lab 1, level 2 (src/Resources/Levels/lab1_02.xml), as the grid holds it: walls (#), the pre-placed brick (B).
+		static readonly string[] Level2 = {
+			"...............",
+			"...............",
+			"...............",
+			"###........BB##",
+			"...........BB##",
+			"...############",
+			"...############",
+			"...############",
+			"...############",
+			"###############",
+		};
+
+		// From the map, the cog of a lab 1 level (1-based); the levels before it were won in an earlier game (the save
+		// written through S_SaveManager, read when the game starts again). Waits until the level is loaded and its
+		// bricks are on the rail.
+		static Host OpenLevel(int level)
+		{
+			string home = TestHost.NewHome();
+			if (level > 1)
+			{
+				TestHost.StartIn(home, ToMenu);
+				for (int won = 0; won < level - 1; won++)
+					S_SaveManager.instance.AddLevelInfoToList(new LevelInfo { worldNumber = 0, levelNumber = won, miceSurvived = 3 });
+				S_SaveManager.instance.SaveGameToXml();
+			}
+			Host host = TestHost.StartIn(home, ToMenu.Concat(new[] { "click Campaign", "wait 3" }).ToArray());
+			Click(host, UnityEngine.Object.FindObjectsOfType<S_Cog>().Single(c => c.GetLevelNumber() == level - 1));
+			Until(host, () => S_Brick_Manager.instance() != null && S_Brick_Manager.instance().GetLevelLoaded()
+				&& !S_BrickHolder.instance().AreBricksMoving() && (level == 1 || !S_BrickHolder.instance().moving));
+			return host;
+		}
+
+		static void Click(Host host, Component c)
+		{
+			Vector3 p = ScreenView.Clickables().Single(pair => pair.Key.transform == c.transform).Value;
+			host.Execute(string.Format(CultureInfo.InvariantCulture, "click {0} {1}", p.x, p.y));
+		}
+
+		// The pointer over a cell of the grid.
+		static void PointAt(Host host, int x, int y)
+		{
+			S_Brick_Manager manager = S_Brick_Manager.instance();
+			Vector3 p = manager.GetBrickCamera().WorldToScreenPoint(manager.CalculateBrickPosition(new Vector2(x, y)));
+			host.Execute(string.Format(CultureInfo.InvariantCulture, "mouse {0} {1}", p.x, p.y));
+		}
+
+		// Takes a brick from its hook on the rail: press on it and hold a moment.
+		static void TakeBrick(Host host, string button)
+		{
+			Vector3 p = ScreenView.PointOf(button).Value;
+			TestHost.Run(host, string.Format(CultureInfo.InvariantCulture, "mouse {0} {1}", p.x, p.y), "press 0", "frames 2", "release 0");
+		}
+
+		static void Drop(Host host, int x, int y)
+		{
+			PointAt(host, x, y);
+			TestHost.Run(host, "press 0", "release 0");
+		}
+
+		static void Until(Host host, Func<bool> done, int maxFrames = 3600)
+		{
+			for (int i = 0; i < maxFrames && !done(); i++) host.Frames(1);
+			Assert.True(done());
+		}
+
+		static string Grid(IEnumerable<string> rows)
+		{
+			return string.Concat(rows.Select(r => string.Concat(r.Select(c => c == '#' ? "S  " : c == 'B' ? "B  " : "O")) + "\n"));
+		}
+
+		[Fact]
+		public void TheLevelLoadsFromItsXmlWithItsWallsReelCheeseMiceBricksAndRail()
+		{
+			Host host = OpenLevel(2);
+			Assert.Equal("universalLevel1", Application.loadedLevelName);
+			S_Brick_Manager manager = S_Brick_Manager.instance();
+			Assert.Equal(Grid(Level2), manager.GetArrayString());
+			Assert.Equal(new Vector2(9, 5), S_Reel.instance().GetArrayIndex());
+			Assert.Equal(new Vector2(0, 7), S_Cheese.instance().GetArrayIndex());
+			Assert.False(S_Cheese.instance().p_cheeseOut);
+			Assert.Equal(3, manager.GetMouseCount());
+			Assert.All(manager.GetMouseList(), m => Assert.Equal(S_Mouse.MouseState.ON_REEL, m.GetCurrentState()));
+			Assert.Equal(S_Brick.BrickStatus.ACTIVE, manager.GetActiveBrickArray().Single().GetStatus());
+
+			string screen = host.Screen();
+			Assert.Contains("text \"Level 2\"", screen);
+			Assert.Contains("text \"0/3\"", screen);
+			Assert.Contains("button BrickButtonI_NORMAL(Clone)", screen);
+			Assert.Contains("text \"02\"", screen);
+			Assert.Contains("button PlayButton", screen);
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		[Fact]
+		public void ABrickTakenFromTheRailFollowsThePointerTurnsFallsAndLandsOrGoesBackToTheRail()
+		{
+			Host host = OpenLevel(2);
+			S_Brick_Manager manager = S_Brick_Manager.instance();
+			TakeBrick(host, "BrickButtonI_NORMAL(Clone)");
+			Assert.True(manager.IsBrickInHand());
+			PointAt(host, 1, 8);
+			Assert.Equal(new Vector2(1, 8), manager.BrickInHandScript.GetMainTileIndex());
+			TestHost.Run(host, "press 1", "release 1");
+			Assert.Equal(1, manager.BrickInHandScript.p_rotationIndex);
+
+			// Dropped beside the grid, it goes back to its hook
+			TestHost.Run(host, "mouse 30 540", "press 0", "release 0");
+			Assert.False(manager.IsBrickInHand());
+			Assert.Single(manager.GetActiveBrickArray());
+			Assert.Contains("text \"02\"", host.Screen());
+
+			// Dropped standing over the platform, it falls onto it; the rail has one left
+			TakeBrick(host, "BrickButtonI_NORMAL(Clone)");
+			TestHost.Run(host, "press 1", "release 1");
+			Drop(host, 7, 8);
+			Assert.False(manager.IsBrickInHand());
+			S_Brick brick = manager.GetActiveBrickArray().Last();
+			Assert.Equal(S_Brick.BrickStatus.FALLING, brick.GetStatus());
+			TestHost.Run(host, "wait 1");
+			Assert.Equal(new Vector2(7, 7), brick.GetMainTileIndex());
+			Assert.Equal(S_Brick.BrickStatus.ACTIVE, brick.GetStatus());
+			for (int y = 5; y <= 8; y++) Assert.Equal(S_ArrayElement.Type.BRICK_TILE, manager.GetArrayIndex(7, y).elementType);
+			Assert.Null(manager.GetArrayIndex(7, 9));
+			Assert.Contains("text \"01\"", host.Screen());
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		[Fact]
+		public void PlayLetsTheMiceGoOneByOneToWalkClimbTurnFallDieAndEat()
+		{
+			Host host = OpenLevel(2);
+			S_Brick_Manager manager = S_Brick_Manager.instance();
+			List<S_Mouse> mice = manager.GetMouseList().ToList();
+			HashSet<S_Mouse.MouseState> first = new HashSet<S_Mouse.MouseState>(), others = new HashSet<S_Mouse.MouseState>();
+			Func<bool> watch = () =>
+			{
+				first.UnionWith(mice.Take(1).Where(m => m).Select(m => m.GetCurrentState()));
+				others.UnionWith(mice.Skip(1).Where(m => m).Select(m => m.GetCurrentState()));
+				return false;
+			};
+
+			host.Execute("click PlayButton");
+			Assert.True(S_Cheese.instance().p_cheeseOut);
+			Until(host, () => watch() || mice[0].GetCurrentState() == S_Mouse.MouseState.WALK);
+			Assert.Equal(S_Mouse.MouseState.ON_REEL, mice[1].GetCurrentState());
+			float firstOff = Time.time;
+			Until(host, () => watch() || mice[1].GetCurrentState() == S_Mouse.MouseState.WALK);
+			Assert.InRange(Time.time - firstOff, 2.9f, 3.1f);
+
+			// The first mouse turns at the wall and jumps into the pit: too high
+			Until(host, () => watch() || !mice[0]);
+			Assert.Superset(new HashSet<S_Mouse.MouseState> { S_Mouse.MouseState.WALK, S_Mouse.MouseState.TURN, S_Mouse.MouseState.JUMP_DOWN, S_Mouse.MouseState.FALLING }, first);
+			Assert.Equal(1, S_StatsManager.instance().GetStat(S_StatsManager.StatTypes.MICE_KILLED_HEIGHT));
+			Assert.Equal(2, manager.GetMouseCount());
+
+			// A step for the others: they climb it and the shelf, and eat
+			TakeBrick(host, "BrickButtonI_NORMAL(Clone)");
+			Drop(host, 4, 5);
+			Until(host, () => watch() || mice.Skip(1).All(m => m.GetCurrentState() == S_Mouse.MouseState.EAT));
+			Assert.Superset(new HashSet<S_Mouse.MouseState> { S_Mouse.MouseState.WALK, S_Mouse.MouseState.TURN, S_Mouse.MouseState.JUMP_UP, S_Mouse.MouseState.MOVE_TO_CHEESE, S_Mouse.MouseState.EAT }, others);
+			Assert.DoesNotContain(S_Mouse.MouseState.FALLING, others);
+			Assert.Contains("text \"2/3\"", host.Screen());
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		[Fact]
+		public void AWinShowsTheSummaryAndIsSavedForTheMapAndALossShowsTheGameOverPanel()
+		{
+			Host host = OpenLevel(1);
+			S_Brick_Manager manager = S_Brick_Manager.instance();
+			TestHost.Run(host, "click PlayButton", "wait 0.5", "click SpeedToggle");
+			Assert.Equal(3f, Time.timeScale);
+			Until(host, manager.GetLevelEnded);
+			Assert.Equal(1f, Time.timeScale);
+			host.Frames(1);
+			string screen = host.Screen();
+			Assert.Contains("text \"Level complete!\"", screen);
+			Assert.Contains("button WinNext", screen);
+			Assert.Contains("button WinQuit", screen);
+			S_SummaryScreen summary = UnityEngine.Object.FindObjectOfType<S_SummaryScreen>();
+			Until(host, () => summary.p_levelMarkLabel.text != "");
+			Assert.Equal("3/3", summary.p_statsLabel.text);
+			Assert.Equal("Perfect!", summary.p_levelMarkLabel.text);
+			LevelInfo saved = S_SaveManager.instance.GetLevelInfo(0, 0);
+			Assert.Equal(3, saved.miceSurvived);
+			Assert.True(File.Exists(S_SaveManager.instance.filePath));
+
+			TestHost.Run(host, "click WinQuit", "wait 3");
+			Assert.Equal("mapa", Application.loadedLevelName);
+			S_Cog[] cogs = UnityEngine.Object.FindObjectsOfType<S_Cog>();
+			Assert.Equal(S_Cog.CogType.GOLD, cogs.Single(c => c.GetLevelNumber() == 0).cogType);
+			S_Cog next = cogs.Single(c => c.GetLevelNumber() == 1);
+			Assert.Equal(S_Cog.CogType.NEW, next.cogType);
+
+			// Level 2 without a brick: every mouse falls into the pit
+			Click(host, next);
+			Until(host, () => S_Brick_Manager.instance() != null && S_Brick_Manager.instance().GetLevelLoaded());
+			manager = S_Brick_Manager.instance();
+			TestHost.Run(host, "click PlayButton", "wait 0.5", "click SpeedToggle");
+			Until(host, manager.GetLevelEnded);
+			Assert.Equal(0, manager.GetMouseCount());
+			host.Frames(1);
+			screen = host.Screen();
+			Assert.Contains("text \"No mouse made it\"", screen);
+			Assert.Contains("button GameOverRestart", screen);
+			Assert.Contains("button GameOverQuit", screen);
+			Assert.DoesNotContain("Level complete!", screen);
+			Assert.Null(S_SaveManager.instance.GetLevelInfo(0, 1));
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		[Fact]
+		public void QuitInThePauseMenuGoesBackToTheMap()
+		{
+			Host host = OpenLevel(1);
+			TestHost.Run(host, "click PlayButton", "wait 1", "click PauseToggle");
+			Assert.Equal(0f, Time.timeScale);
+			string screen = host.Screen();
+			Assert.Contains("button Resume", screen);
+			Assert.Contains("text \"Quit to map\"", screen);
+			Assert.DoesNotContain("button SpeedToggle", screen);
+			TestHost.Run(host, "click QuitToMenu", "wait 3");
+			Assert.Equal("mapa", Application.loadedLevelName);
+			Assert.Equal(1f, Time.timeScale);
+			Assert.Contains("button CogNew(Clone)", host.Screen());
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+}
