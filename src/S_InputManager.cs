@@ -8,6 +8,7 @@ using System.Collections;
  * "Select" does to the element under the cursor what a click does (press, then tap on release).
  * While a slider overrides the input (InputOverridingSlider) the horizontal axis moves its knob instead.
  * The pointer takes the cursor back as soon as it moves or clicks.
+ * While a video plays (VIDEO_PLAYBACK mapping) any key, button or click skips it (S_VideoManager.SkipVideo).
  */
 public class S_InputManager : MonoBehaviour
 {
@@ -182,6 +183,16 @@ public class S_InputManager : MonoBehaviour
 			ReleasePressedElement(false);
 			ReleaseDraggedKnob();
 			p_directionHeld = false;
+			return;
+		}
+
+		// a video plays (its scene's mapping): any key, button or click skips it, even while the GUI is blocked
+		if (p_currentMapping.thisMapping == S_ButtonMapping.MappingType.VIDEO_PLAYBACK)
+		{
+			if (Input.anyKeyDown && S_VideoManager.instance() != null && S_VideoManager.instance().GetIsPlayingMovie())
+			{
+				S_VideoManager.instance().SkipVideo();
+			}
 			return;
 		}
 

@@ -20,8 +20,8 @@ namespace Scenes
 			Engine.RegisterScene("mapa", MapScene.Build);
 			Engine.RegisterScene("levelEditor", () => { });
 			for (int lab = 1; lab <= 4; lab++) LevelScene.Register(lab);
-			Engine.RegisterScene("videoPlayer_ffmpeg", () => { });
-			Engine.RegisterScene("videoPlayer", () => { });
+			Engine.RegisterScene("videoPlayer_ffmpeg", VideoScene.BuildFFmpeg);
+			Engine.RegisterScene("videoPlayer", VideoScene.BuildMovieTexture);
 		}
 	}
 }
