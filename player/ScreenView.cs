@@ -35,9 +35,10 @@ namespace MouseCraftPlayer
 		static bool IsClickable(Collider c)
 		{
 			foreach (MonoBehaviour mb in c.GetComponents<MonoBehaviour>())
-				foreach (string m in MouseMessages)
-					if (mb.GetType().GetMethod(m, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic) != null)
-						return true;
+				for (System.Type t = mb.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+					foreach (string m in MouseMessages)
+						if (t.GetMethod(m, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly) != null)
+							return true;
 			return false;
 		}
 

@@ -598,6 +598,7 @@ public class S_Brick_Manager : S_Mono
         }
 
         RevealInfoPanel();
+        RevealMiniMapPanel();
     }
 
     protected void InitAllCameras()
@@ -705,7 +706,7 @@ public class S_Brick_Manager : S_Mono
         i = p_mouseArray.Count - 1;
         for (; i > -1; i--)
         {
-            p_mouseArray[i].DestroyObject();
+            p_mouseArray[i].Clear();
         }
         p_mouseArray.Clear();
         p_ratArray.Clear();

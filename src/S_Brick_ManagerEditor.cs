@@ -1291,6 +1291,7 @@ public class S_Brick_ManagerEditor : S_Brick_Manager
 		actualBrick = Instantiate(p_brickPrefabs[brickNum+brickTypeInt*7]) as GameObject;
 		
 		S_Brick actualBrickScript = (S_Brick) actualBrick.GetComponent(typeof(S_Brick));
+		SetBrickInHand(actualBrickScript, actualBrick);
 		
 		actualBrickScript.SetPrefabIndex(brickNum+brickTypeInt*7);
 		

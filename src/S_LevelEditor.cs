@@ -230,6 +230,7 @@ public class S_LevelEditor : S_Mono {
 		fadePanel.BringIn();
 		
 		saveWindow.AddTempTransitionDelegate(ShowSaveWindowTransitionDelegate);
+		saveWindow.transform.localScale = Vector3.one;
 		saveWindow.BringIn();
 
 		quitWindow.Dismiss();
@@ -286,6 +287,7 @@ public class S_LevelEditor : S_Mono {
 		infoWindow.Dismiss();
 		warningClearAllWindow.Dismiss();
 		quitAndSaveWindow.Dismiss();
+		warningOverWriteSave.transform.localScale = Vector3.one;
 		warningOverWriteSave.BringIn();
 
 		currentDisplayedPanel = warningOverWriteSave;
@@ -1432,7 +1434,6 @@ public class S_LevelEditor : S_Mono {
 		SetCurrentEditorStatus(EditorStatus.INTERACT);
 		
 		
-		tileGhostTransform = (Instantiate(tileGhostPrefab) as GameObject).transform;
 		arrayWidthHolder = S_Brick_ManagerEditor.instance().GetArrayWidth();
 		
 		
@@ -1447,7 +1448,6 @@ public class S_LevelEditor : S_Mono {
 		
 		lastLevelSavedName = levelName;
 		
-		levelNameTextField.AddCommitDelegate(TextFieldCommitDelegate);
 
 		if (arrayWidthHolder == 15) {
 			decreaseLevelSizeButton.SetActive(false);

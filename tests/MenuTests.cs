@@ -62,7 +62,7 @@ namespace MouseCraftTests
 			host = Menu();
 			TestHost.Run(host, "click NewLevel", "wait 1.5");
 			Assert.Equal("levelEditor", Application.loadedLevelName);
-			Assert.True(S_LevelLoader.instance().creatingNewLevel);
+			Assert.Equal(15, S_Brick_Manager.instance().GetArrayWidth());
 
 			host = Menu();
 			TestHost.Run(host, "click CustomLevels", "wait 0.5");
@@ -116,7 +116,7 @@ namespace MouseCraftTests
 			Assert.DoesNotContain("button level_", host.Screen());
 			Assert.Empty(S_LevelLoader.instance().currentCustomLevelsNames);
 
-			S_MclFileCreator.SaveLevelData("<level mode=\"puzzle\" labnumber=\"2\"><cheese /><reel /></level>", new Texture2D(8, 5), "alpha");
+			S_MclFileCreator.SaveLevelData("<level mode=\"puzzle\" labnumber=\"2\"><levelElements><width value=\"15\" /><reel x=\"10\" y=\"1\" /><cheese x=\"2\" y=\"1\" /><mice number=\"3\" /></levelElements><puzzle><destroyTimes value=\"0\" /></puzzle></level>", new Texture2D(8, 5), "alpha");
 			TestHost.Run(host, "click CustomLevelsBack", "wait 0.5", "click CustomLevels", "wait 0.5");
 			string screen = host.Screen();
 			Assert.Contains("text \"alpha\"", screen);
@@ -127,7 +127,7 @@ namespace MouseCraftTests
 			TestHost.Run(host, "click level_alpha", "wait 1.5");
 			Assert.Equal("universalLevel2", Application.loadedLevelName);
 			Assert.Equal("alpha", S_LevelLoader.instance().currentLevelName);
-			Assert.Contains("<cheese />", S_LevelLoader.instance().currentLevelToLoadXmlString);
+			Assert.Contains("<cheese x=\"2\"", S_LevelLoader.instance().currentLevelToLoadXmlString);
 
 			host = Menu(home);
 			TestHost.Run(host, "click CustomLevels", "wait 0.5", "click EditLevel", "wait 1.5");

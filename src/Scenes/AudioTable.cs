@@ -18,7 +18,7 @@ namespace Scenes
 			("BrickIntoActiveArray", 0.2f, false), ("BrickExplodingTick", 0.3f, false), ("BrickExplodingArm", 0.3f, false),
 			("BrickCrumble", 0.4f, false), ("ActivePauseOn", 0.3f, false), ("ActivePauseOff", 0.3f, false),
 			("BrickDestroy", 0.4f, false), ("BrickDestroyAcid", 0.4f, false), ("BrickExplode", 0.8f, false),
-			("MouseDeath", 0.6f, false),
+			("MouseDeath", 0.6f, false), ("RatDestroy", 0.6f, false),
 		};
 		static readonly (string id, float length, bool loop)[] Music = {
 			("MainTheme", 120f, true), ("CheezyLovePuzzle", 90f, true), ("LabComplete", 8f, false), ("LevelPuzzle", 90f, true), ("LevelPuzzleCheeseOut", 90f, true),

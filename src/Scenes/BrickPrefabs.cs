@@ -1,6 +1,8 @@
 // The brick prefabs (Unity kept them as prefab assets): for each kind of brick (S_Brick.BrickType) and each of the 7
 // shapes, the brick of 4 tiles that the player drops (S_Brick_Manager.p_brickPrefabs) and its button on the rail
 // (S_BrickHolder.p_brickPrefabs), both at index shape + 7 * type, with the ghost of the shape and the debris of a tile.
+// Each kind has its own scripts and parts: the jelly's bounce clips, the crumbling cracks, the bomb's counter and danger
+// outline, the voltage plate and sparks, the moving brick's plate.
 using UnityEngine;
 
 namespace Scenes
@@ -23,18 +25,25 @@ namespace Scenes
 		static readonly int[] Rotations = { 2, 1, 4, 4, 4, 2, 2 };
 		public static readonly string[] ShapeNames = { "I", "O", "T", "L", "J", "S", "Z" };
 
-		// The kinds built so far, with the colour of their tiles.
-		static readonly S_Brick.BrickType[] Kinds = { S_Brick.BrickType.NORMAL };
+		// The kinds, with the colour of their tiles.
+		static readonly S_Brick.BrickType[] Kinds = {
+			S_Brick.BrickType.NORMAL, S_Brick.BrickType.RUBBER, S_Brick.BrickType.CRUMBLING, S_Brick.BrickType.EXPLODING,
+			S_Brick.BrickType.VOLTAGE, S_Brick.BrickType.MOVING, S_Brick.BrickType.INDESTRUCTIBLE,
+		};
 		static readonly Color[] KindColors = {
 			new Color(0.85f, 0.6f, 0.2f), new Color(0.3f, 0.8f, 0.3f), new Color(0.6f, 0.5f, 0.4f), new Color(0.9f, 0.2f, 0.2f),
 			new Color(0.3f, 0.5f, 0.95f), new Color(0.7f, 0.4f, 0.9f), new Color(0.4f, 0.4f, 0.45f),
 		};
 
-		/// <summary>The bricks (49, shape + 7 * type; null for the kinds not built).</summary>
+		/// <summary>The bricks (49, shape + 7 * type).</summary>
 		public static GameObject[] Bricks;
 		/// <summary>The rail buttons (49, like the bricks).</summary>
 		public static GameObject[] Buttons;
 		public static GameObject HookDebris;
+		// What the kinds share: the crumbling cracks, the bomb's counter steps and danger outlines (by open sides), sparks.
+		static Material[] s_crumbleMaterials, s_counterMaterials;
+		static GameObject[] s_dangerAreas;
+		static GameObject s_sparks;
 
 		public static string Name(int shape, S_Brick.BrickType type) { return ShapeNames[shape] + "_" + type; }
 
@@ -50,6 +59,17 @@ namespace Scenes
 				GameObject explodeParticle = LevelPrefabs.Particle("BrickExplodeParticle");
 				GameObject impactParticle = LevelPrefabs.Particle("BrickImpactParticle");
 				Material focus = Kit.Material(new Color(1f, 1f, 1f, 0f));
+				s_crumbleMaterials = new Material[3];
+				for (int i = 0; i < 3; i++) s_crumbleMaterials[i] = Kit.Material(KindColors[(int)S_Brick.BrickType.CRUMBLING] * (1f - 0.25f * i));
+				s_counterMaterials = new Material[4];
+				for (int i = 0; i < 4; i++) s_counterMaterials[i] = Kit.Material(new Color(1f, 1f - i / 3f, 1f - i / 3f));
+				s_dangerAreas = new GameObject[5];
+				for (int i = 0; i < 5; i++)
+				{
+					s_dangerAreas[i] = Kit.Make("DangerArea" + i);
+					Kit.Quad(s_dangerAreas[i], 1f, 1f).sharedMaterial = Kit.Material(new Color(1f, 0f, 0f, 0.3f));
+				}
+				s_sparks = LevelPrefabs.Particle("VoltageTouchParticle");
 				for (int shape = 0; shape < ShapeCount; shape++)
 				{
 					GameObject ghost = Ghost(shape);
@@ -101,6 +121,7 @@ namespace Scenes
 				Kit.Set(tile, "p_TileOffsetArray", offsets);
 				brick.p_brickTileArray[i] = tile;
 			}
+			Parts(brick, shape);
 			return brick;
 		}
 
@@ -109,6 +130,12 @@ namespace Scenes
 		{
 			switch (type)
 			{
+				case S_Brick.BrickType.RUBBER: return go.AddComponent<S_RubberBrick>();
+				case S_Brick.BrickType.CRUMBLING: return go.AddComponent<S_CrumblingBrick>();
+				case S_Brick.BrickType.EXPLODING: return go.AddComponent<S_ExplodingBrick>();
+				case S_Brick.BrickType.VOLTAGE: return go.AddComponent<S_VoltageBrick>();
+				case S_Brick.BrickType.MOVING: return go.AddComponent<S_MovingBrick>();
+				case S_Brick.BrickType.INDESTRUCTIBLE: return go.AddComponent<S_IndestructibleBrick>();
 				default: return go.AddComponent<S_Brick>();
 			}
 		}
@@ -117,7 +144,72 @@ namespace Scenes
 		{
 			switch (type)
 			{
+				case S_Brick.BrickType.RUBBER: return go.AddComponent<S_RubberBrickTile>();
+				case S_Brick.BrickType.CRUMBLING: return go.AddComponent<S_CrumblingBrickTile>();
+				case S_Brick.BrickType.EXPLODING: return go.AddComponent<S_ExplodingBrickTile>();
+				case S_Brick.BrickType.VOLTAGE: return go.AddComponent<S_VoltageBrickTile>();
+				case S_Brick.BrickType.MOVING: return go.AddComponent<S_MovingBrickTile>();
+				case S_Brick.BrickType.INDESTRUCTIBLE: return go.AddComponent<S_IndestructibleBrickTile>();
 				default: return go.AddComponent<S_BrickTile>();
+			}
+		}
+
+		// The parts of each kind, wired to the brick and its tiles; the counter and the plates ride on the main tile.
+		static void Parts(S_Brick brick, int shape)
+		{
+			Transform root = brick.transform, main = brick.p_brickTileArray[0].transform;
+			switch (brick.p_type)
+			{
+				case S_Brick.BrickType.RUBBER:
+					// The jelly wobbles when a mouse bounces on it, a clip for each way it can be turned
+					Animation wobble = Kit.Animation(brick.gameObject);
+					for (int r = 0; r < Rotations[shape]; r++)
+					{
+						wobble.AddClip(Kit.Clip("A_RubberBrickBounce" + -r, 0.6f), "A_RubberBrickBounce" + -r);
+						wobble.AddClip(Kit.Clip("A_RubberBrickBounceMini" + -r, 0.4f), "A_RubberBrickBounceMini" + -r);
+					}
+					Renderer[] renderers = new Renderer[4];
+					for (int i = 0; i < 4; i++) renderers[i] = brick.p_brickTileArray[i].renderer;
+					Kit.Set(brick, "p_brickTileRenderers", renderers);
+					foreach (S_BrickTile tile in brick.p_brickTileArray) Kit.Set(tile, "p_animation", wobble);
+					break;
+				case S_Brick.BrickType.CRUMBLING:
+					Kit.Set(brick, "p_crumblingMaterials", s_crumbleMaterials);
+					foreach (S_BrickTile tile in brick.p_brickTileArray) Kit.Set(tile, "p_crumblingBrickScript", brick);
+					break;
+				case S_Brick.BrickType.EXPLODING:
+					GameObject counter = Kit.Make("Counter", main, 0f, 0f, -0.1f);
+					Kit.Set(brick, "p_counterRenderer", Kit.Quad(counter, 0.6f, 0.6f));
+					Kit.Set(brick, "p_counterTransform", counter.transform);
+					Kit.Set(brick, "p_counterMaterials", s_counterMaterials);
+					S_ExplodingBrickArea area = brick.gameObject.AddComponent<S_ExplodingBrickArea>();
+					area.explodingBrickScript = (S_ExplodingBrick)brick;
+					Kit.Set(area, "explodingAreaPrefabs", s_dangerAreas);
+					Kit.Set(brick, "p_explodingAreaScript", area);
+					foreach (S_BrickTile tile in brick.p_brickTileArray) Kit.Set(tile, "p_explodingBrickScript", brick);
+					Kit.Set(brick.p_brickTileArray[0], "p_linkedToCounter", true);
+					break;
+				case S_Brick.BrickType.VOLTAGE:
+					GameObject plate = Kit.Make("Plate", main, 0f, 0f, -0.1f);
+					Kit.Quad(plate, 0.6f, 0.6f).sharedMaterial = Kit.Material(Color.yellow);
+					Kit.Set(brick, "p_plateTransform", plate.transform);
+					Kit.Set(brick, "p_touchParticle", s_sparks);
+					foreach (S_BrickTile tile in brick.p_brickTileArray)
+					{
+						Kit.Set(tile, "p_voltageBrickScript", brick);
+						GameObject loop = Kit.Make("VoltageLoop", tile.transform, 0f, 0f, -0.2f);
+						loop.AddComponent<ParticleSystem>();
+						Kit.Set(tile, "p_voltageParticleLoop", loop);
+					}
+					Kit.Set(brick.p_brickTileArray[0], "p_linkedToPlate", true);
+					break;
+				case S_Brick.BrickType.MOVING:
+					GameObject handle = Kit.Make("Plate", main, 0f, 0f, -0.1f);
+					Kit.Quad(handle, 0.6f, 0.6f).sharedMaterial = Kit.Material(new Color(1f, 1f, 1f, 0.706f));
+					Kit.Set(brick, "p_plateTransform", handle.transform);
+					Kit.Set(brick, "p_plateGameObject", handle);
+					foreach (S_BrickTile tile in brick.p_brickTileArray) Kit.Set(tile, "p_movingBrickScript", brick);
+					break;
 			}
 		}
 

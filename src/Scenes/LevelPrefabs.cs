@@ -1,5 +1,6 @@
-// The prefabs a level instantiates (Unity kept them as prefab assets): the mouse, the cheese with its machine, the
-// reel, the invisible walls, the particles and the summary screens; and those of a lab's S_WorldAssets: the static
+// The prefabs a level instantiates (Unity kept them as prefab assets): the mouse and the rat, the cheese with its
+// machine, the reel, the anima stone and the destroy token, the water and acid cells, the invisible walls, the particles
+// and the summary screens; and those of a lab's S_WorldAssets: the static
 // element, the machine parts and the side cages. Blank placeholders with the clips the code plays.
 using UnityEngine;
 
@@ -7,7 +8,8 @@ namespace Scenes
 {
 	public static class LevelPrefabs
 	{
-		public static GameObject Mouse, Cheese, Reel, InvisibleWallLeft, InvisibleWallRight, PointOfInterestParticle;
+		public static GameObject Mouse, Rat, Cheese, Reel, InvisibleWallLeft, InvisibleWallRight, PointOfInterestParticle;
+		public static GameObject Star, DestroyToken, Water, Acid;
 		public static GameObject SummaryScreen, SummaryScreenNoAnima;
 
 		// The lengths of the mouse clips, one for each S_Mouse.MouseState but EMPTY, in its order (the last, FALLING,
@@ -21,7 +23,12 @@ namespace Scenes
 		{
 			using (Kit.Prefabs())
 			{
-				Mouse = MakeMouse();
+				Mouse = MakeMouse("Mouse", false);
+				Rat = MakeMouse("Rat", true);
+				Star = Collectible<S_Star>("AnimaStone", new Color(0.4f, 0.9f, 1f));
+				DestroyToken = Collectible<S_DestroyCollectible>("DestroyToken", new Color(1f, 0.4f, 0.1f));
+				Water = Liquid<S_WaterElement>("WaterElement", S_ArrayElement.Type.WATER_ELEMENT);
+				Acid = Liquid<S_AcidElement>("AcidElement", S_ArrayElement.Type.ACID_ELEMENT);
 				Cheese = MakeCheese();
 				Reel = MakeReel();
 				InvisibleWallLeft = Prop("InvisibleWallLeft", 0.2f, 1f);
@@ -56,12 +63,20 @@ namespace Scenes
 		}
 		#endregion
 
-		#region MOUSE
-		static GameObject MakeMouse()
+		#region MOUSE, RAT
+		// The rat walks like a mouse, with the same clips; it is no "mouse" (stones and tokens are for the mice) and
+		// it fights the mice it meets.
+		static GameObject MakeMouse(string name, bool rat)
 		{
-			GameObject root = Kit.Make("Mouse");
-			root.tag = "mouse";
-			S_Mouse mouse = root.AddComponent<S_Mouse>();
+			GameObject root = Kit.Make(name);
+			S_Mouse mouse;
+			if (rat)
+				((S_Rat)(mouse = root.AddComponent<S_Rat>())).fightParticle = Particle("RatFightParticle");
+			else
+			{
+				root.tag = "mouse";
+				mouse = root.AddComponent<S_Mouse>();
+			}
 			BoxCollider box = root.AddComponent<BoxCollider>();
 			box.size = new Vector3(0.5f, 0.5f, 0.5f);
 			box.isTrigger = true;
@@ -74,11 +89,12 @@ namespace Scenes
 			eat.wrapMode = WrapMode.Loop;
 			mouse.p_mouseAnimation.AddClip(eat, "eat");
 			Kit.Set(mouse, "animationClips", clips);
-			Kit.Set(mouse, "currentState", S_Mouse.MouseState.ON_REEL);
+			if (!rat) Kit.Set(mouse, "currentState", S_Mouse.MouseState.ON_REEL);
 
 			mouse.p_mouseTransform = root.transform;
 			GameObject body = Kit.Make("Body", root.transform);
 			mouse.p_mouseRenderer = Kit.Quad(body, 0.8f, 0.5f);
+			if (rat) mouse.p_mouseRenderer.sharedMaterial = Kit.Material(Color.gray);
 			mouse.p_animationRootTransform = body.transform;
 			Kit.Set(mouse, "p_mouseMaterial", Kit.Material(Color.white));
 			Kit.Set(mouse, "p_mouseMaterialLow", Kit.Material(Color.white));
@@ -108,6 +124,52 @@ namespace Scenes
 			mouse.jumpUpXCurve = Curve(0f, 0f, 0.5f, 0.2f, 1f, 1f);
 			mouse.jumpUpYCurve = Curve(0f, 0f, 0.6f, 1.3f, 1f, 1f);
 			mouse.moveToCheeseYCurve = Curve(0f, 0f, 0.5f, 1.5f, 1f, 1f);
+			return root;
+		}
+		#endregion
+
+		#region STONE, TOKEN, LIQUIDS
+		// An anima stone or a destroy token: picked up by a mouse that walks into it.
+		static GameObject Collectible<T>(string name, Color color) where T : MonoBehaviour
+		{
+			GameObject root = Kit.Make(name);
+			T script = root.AddComponent<T>();
+			BoxCollider box = root.AddComponent<BoxCollider>();
+			box.size = new Vector3(0.6f, 0.6f, 1f);
+			box.isTrigger = true;
+			GameObject body = Kit.Make("Body", root.transform);
+			Renderer r = Kit.Quad(body, 0.5f, 0.5f);
+			r.sharedMaterial = Kit.Material(color);
+			if (script is S_Star star)
+			{
+				Kit.Set(star, "p_thisTransform", root.transform);
+				Kit.Set(star, "p_renderer", r);
+				Kit.Set(star, "p_collectParticle", Particle("AnimaParticle"));
+			}
+			else ((S_DestroyCollectible)(object)script).collectParticlePrefab = Particle("DestroyTokenParticle");
+			return root;
+		}
+
+		// A cell of water or acid: its frame (merged with the others) and its surface, each picking its mesh by the
+		// cells around; a splash when a mouse falls in, and sparks on electrified water.
+		static GameObject Liquid<T>(string name, S_ArrayElement.Type type) where T : S_LiquidElement
+		{
+			GameObject root = Kit.Make(name);
+			T liquid = root.AddComponent<T>();
+			liquid.elementType = type;
+			Kit.Set(liquid, "p_thisTransform", root.transform);
+			GameObject frame = Kit.Make("Frame", root.transform, 0f, 0f, 0.4f);
+			Kit.Set(liquid, "p_frameTransform", frame.transform);
+			Kit.Set(liquid, "p_frameMesh", frame.AddComponent<MeshFilter>());
+			Kit.Set(liquid, "p_frameRenderer", frame.AddComponent<MeshRenderer>());
+			GameObject surface = Kit.Make("Liquid", root.transform);
+			Kit.Set(liquid, "p_liquidTransform", surface.transform);
+			Kit.Set(liquid, "p_liquidMesh", surface.AddComponent<MeshFilter>());
+			MeshRenderer r = surface.AddComponent<MeshRenderer>();
+			r.sharedMaterial = Kit.Material(type == S_ArrayElement.Type.WATER_ELEMENT ? new Color(0.2f, 0.4f, 1f, 0.6f) : new Color(0.4f, 1f, 0.2f, 0.6f));
+			Kit.Set(liquid, "p_liquidRenderer", r);
+			Kit.Set(liquid, "p_liquidParticle", Particle(name + "Splash"));
+			if (liquid is S_WaterElement) Kit.Set(liquid, "p_electricParticlePrefab", Particle("ElectricWaterParticle"));
 			return root;
 		}
 		#endregion

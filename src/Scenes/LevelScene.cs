@@ -114,6 +114,11 @@ namespace Scenes
 			Kit.Set(manager, "reelPrefab", LevelPrefabs.Reel);
 			Kit.Set(manager, "cheesePrefab", LevelPrefabs.Cheese);
 			Kit.Set(manager, "mousePrefab", LevelPrefabs.Mouse);
+			Kit.Set(manager, "ratPrefab", LevelPrefabs.Rat);
+			Kit.Set(manager, "starPrefab", LevelPrefabs.Star);
+			Kit.Set(manager, "destroyCollectiblePrefab", LevelPrefabs.DestroyToken);
+			Kit.Set(manager, "waterElementPrefab", LevelPrefabs.Water);
+			Kit.Set(manager, "acidElementPrefab", LevelPrefabs.Acid);
 			Kit.Set(manager, "invisibleWallLeft", LevelPrefabs.InvisibleWallLeft);
 			Kit.Set(manager, "invisibleWallRight", LevelPrefabs.InvisibleWallRight);
 			Kit.Set(manager, "p_pointOfInterestParticlePrefab", LevelPrefabs.PointOfInterestParticle);
@@ -238,7 +243,13 @@ namespace Scenes
 
 			UIPanel optionsButtons = Panel<UIPanel>("OptionsButtons", hud.transform, -10f, false);
 			Kit.Set(manager, "p_optionsButtons", optionsButtons);
-			Label("OptionsTitle", optionsButtons.transform, 0f, Py(0.3f), "menuOptions", 50f);
+			Label("OptionsTitle", optionsButtons.transform, 0f, Py(0.5f), "menuOptions", 50f);
+			// The options of the main menu, inside the level
+			S_OptionsController optionsController = optionsButtons.gameObject.AddComponent<S_OptionsController>();
+			optionsController.sfxVolumeSlider = Slider("SfxSlider", optionsButtons.transform, 0.3f, optionsController, "SetSFXSliderInInputManager", "optionsSfx");
+			optionsController.musicVolumeSlider = Slider("MusicSlider", optionsButtons.transform, 0.1f, optionsController, "SetMusicSliderInInputManager", "optionsMusic");
+			optionsController.tooltipsToggleBtn = Toggle("TooltipsToggle", Root("TooltipsRoot", optionsButtons.transform, -0.1f, -0.15f).transform, 100f, optionsController, "TooltipsToggleBtnPressed", "optionsTooltips");
+			optionsController.tutorialsToggleBtn = Toggle("TutorialsToggle", Root("TutorialsRoot", optionsButtons.transform, 0.1f, -0.15f).transform, 100f, optionsController, "TutorialsToggleBtnPressed", "optionsTutorials");
 			UIButton back = MenuButton("OptionsBack", optionsButtons.transform, 0f, -0.5f, manager, "HideOptionsFromButton", "menuBack");
 			#endregion
 
@@ -270,7 +281,10 @@ namespace Scenes
 			Kit.Set(manager, "gameButtonMapping", Mapping(hud, S_ButtonMapping.MappingType.GAME, true, play.transform, undoRoot.transform.GetChild(0),
 				pauseRoot.transform.GetChild(0), destroy.transform, pauseToggleRoot.transform.GetChild(0)));
 			Kit.Set(manager, "pauseButtonMapping", Mapping(hud, S_ButtonMapping.MappingType.GAME_PAUSE, false, resume.transform, restart.transform, options.transform, quit.transform));
-			Kit.Set(manager, "optionsButtonMapping", Mapping(hud, S_ButtonMapping.MappingType.GAME_PAUSE_OPTIONS, false, back.transform));
+			S_ButtonMapping optionsMapping = Mapping(hud, S_ButtonMapping.MappingType.GAME_PAUSE_OPTIONS, false, optionsController.sfxVolumeSlider.transform,
+				optionsController.musicVolumeSlider.transform, optionsController.tooltipsToggleBtn.transform, optionsController.tutorialsToggleBtn.transform, back.transform);
+			optionsMapping.isSlider[0] = optionsMapping.isSlider[1] = true;
+			Kit.Set(manager, "optionsButtonMapping", optionsMapping);
 			Kit.Set(manager, "winPanelButtonMapping", Mapping(hud, S_ButtonMapping.MappingType.WIN_PANEL, true, winNext.transform, winRestart.transform, winQuit.transform));
 			Kit.Set(manager, "gameOverPanelButtonMapping", Mapping(hud, S_ButtonMapping.MappingType.GAMEOVER_PANEL, true, lostRestart.transform, lostQuit.transform));
 			Kit.Set(manager, "gameOverEditorButtonMapping", Mapping(hud, S_ButtonMapping.MappingType.GAMEOVER_EDITOR_PANEL, true, editorRestart.transform, editorEdit.transform, editorQuit.transform));
@@ -376,6 +390,21 @@ namespace Scenes
 			UIStateToggleBtn toggle = Control<UIStateToggleBtn>(name, parent, 0f, 0f, size, target, method, labelKey);
 			toggle.states = new string[] { "Normal", "Active" };
 			return toggle;
+		}
+
+		// A volume slider of the options, its label on its left; its press hands the keys' horizontal axis to it.
+		static UISlider Slider(string name, Transform parent, float y, MonoBehaviour target, string method, string labelKey)
+		{
+			GameObject go = Kit.Make(name, parent, Px(0.1f), Py(y), 0f);
+			UISlider slider = go.AddComponent<UISlider>();
+			slider.SetSize(600f * s_unit, 40f * s_unit);
+			slider.knobSize = new Vector2(50f * s_unit, 80f * s_unit);
+			slider.scriptWithMethodToInvoke = target;
+			slider.methodToInvoke = method;
+			slider.whenToInvoke = POINTER_INFO.INPUT_EVENT.PRESS;
+			go.AddComponent<BoxCollider>().size = new Vector3(600f * s_unit, 40f * s_unit, 1f);
+			Label(name + "Label", go.transform, -480f * s_unit, 0f, labelKey, 40f);
+			return slider;
 		}
 
 		// A wide button of a menu panel, with its label on it.

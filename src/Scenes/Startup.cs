@@ -18,7 +18,7 @@ namespace Scenes
 			Engine.RegisterScene("logo", LogoScene.Build);
 			Engine.RegisterScene("menu", MenuScene.Build);
 			Engine.RegisterScene("mapa", MapScene.Build);
-			Engine.RegisterScene("levelEditor", () => { });
+			Engine.RegisterScene("levelEditor", EditorScene.Build);
 			for (int lab = 1; lab <= 4; lab++) LevelScene.Register(lab);
 			Engine.RegisterScene("videoPlayer_ffmpeg", VideoScene.BuildFFmpeg);
 			Engine.RegisterScene("videoPlayer", VideoScene.BuildMovieTexture);

@@ -191,13 +191,15 @@ namespace UnityEngine
 		}
 		#endregion
 
+		// As in Unity, a parent's OnDestroy still sees its children alive: they go after it.
 		internal override void OnDestroyNow()
 		{
-			foreach (Transform child in m_transform.m_children.ToArray())
-				child.m_gameObject.OnDestroyNow();
 			bool wasActive = activeInHierarchy;
 			foreach (Component c in m_components.ToArray())
-				if (!c.m_destroyed) Engine.DestroyComponent(c, wasActive);
+				if (!c.m_destroyed && !(c is Transform)) Engine.DestroyComponent(c, wasActive);
+			foreach (Transform child in m_transform.m_children.ToArray())
+				child.m_gameObject.OnDestroyNow();
+			if (!m_transform.m_destroyed) Engine.DestroyComponent(m_transform, wasActive);
 			if (m_transform.m_parent != null) m_transform.m_parent.m_children.Remove(m_transform);
 			m_destroyed = true;
 			Engine.Unregister(this);

@@ -110,7 +110,7 @@ namespace UnityEngine
 			if (path.StartsWith("localhost/", StringComparison.OrdinalIgnoreCase)) path = path.Substring(9);
 			if (path.Contains('%')) path = Uri.UnescapeDataString(path);
 			if (path.Length > 2 && path[0] == '/' && path[2] == ':') path = path.Substring(1);
-			if (Path.DirectorySeparatorChar == '/') path = path.Replace('\\', '/');
+			if (Path.DirectorySeparatorChar == '/' && !File.Exists(path)) path = path.Replace('\\', '/');
 			return path;
 		}
 
