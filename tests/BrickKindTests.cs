@@ -336,7 +336,7 @@ namespace MouseCraftTests
 
 			// The way is open
 			Play(host, true);
-			Until(host, Manager.GetLevelEnded);
+			Until(host, () => UnityEngine.Object.FindObjectOfType<S_BrickPresenter>() != null);	// won: the destroy feature's presenter
 			Assert.Equal(3, Manager.GetMouseCount());
 			Assert.Empty(Engine.Exceptions);
 		}

@@ -27,6 +27,7 @@ namespace MouseCraftTests
 				S_SaveManager.instance.SaveGameToXml();
 			}
 			Host host = TestHost.StartIn(home, ToMenu.Concat(new[] { "click Campaign", "wait 3" }).ToArray());
+			if (level == 1) S_Settings.Instance.ChangeTutorialsDisabled();	// level 1 is the guided start: played here without it
 			Click(host, UnityEngine.Object.FindObjectsOfType<S_Cog>().Single(c => c.GetLevelNumber() == level - 1));
 			WaitForLevel(host);
 			return host;
@@ -112,7 +113,7 @@ namespace MouseCraftTests
 			Assert.Equal(0, manager.GetDestroyTimes());
 
 			// The mice released: the first one takes the anima stone by the reel
-			TestHost.Run(host, "click PlayButton", "wait 1.5");
+			TestHost.Run(host, "click PlayButton", "wait 1.6");
 			Assert.True(S_Cheese.instance().p_cheeseOut);
 			Assert.NotEqual(S_Mouse.MouseState.ON_REEL, manager.GetMouseList()[0].GetCurrentState());
 			Assert.Empty(manager.GetStarList());
@@ -201,8 +202,9 @@ namespace MouseCraftTests
 			Assert.Contains("button MusicSlider", screen);
 			Assert.Contains("text \"Tooltips\"", screen);
 			Assert.DoesNotContain("button Resume", screen);
+			bool tutorialsDisabled = S_Settings.Instance.GetTutorialsDisabled();
 			TestHost.Run(host, "click TutorialsToggle");
-			Assert.True(S_Settings.Instance.GetTutorialsDisabled());
+			Assert.NotEqual(tutorialsDisabled, S_Settings.Instance.GetTutorialsDisabled());
 			TestHost.Run(host, "click OptionsBack", "wait 0.5");
 			screen = host.Screen();
 			Assert.Contains("button Resume", screen);

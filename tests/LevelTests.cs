@@ -41,6 +41,7 @@ namespace MouseCraftTests
 				S_SaveManager.instance.SaveGameToXml();
 			}
 			Host host = TestHost.StartIn(home, ToMenu.Concat(new[] { "click Campaign", "wait 3" }).ToArray());
+			if (level == 1) S_Settings.Instance.ChangeTutorialsDisabled();	// level 1 is the guided start: played here without it
 			Click(host, UnityEngine.Object.FindObjectsOfType<S_Cog>().Single(c => c.GetLevelNumber() == level - 1));
 			Until(host, () => S_Brick_Manager.instance() != null && S_Brick_Manager.instance().GetLevelLoaded()
 				&& !S_BrickHolder.instance().AreBricksMoving() && (level == 1 || !S_BrickHolder.instance().moving));

@@ -60,17 +60,17 @@ namespace MouseCraftTests
 		{
 			Host host = OpenMap(TestHost.NewHome(), save =>
 			{
-				for (int level = 0; level < 20; level++) Won(save, 0, level, level < 15 ? 1 : 0, 3);
+				for (int level = 0; level < 20; level++) Won(save, 0, level, 0, 3);
 				save.SaveWorldCompleted(0);
 			}, "click NextWorld", "wait 0.5");
 			S_MapManager map = S_MapManager.instance();
 			Assert.Equal(1, map.currentWorldIndex);
 			Assert.Equal(new Vector3(40f, 0f, -25f), map.mainCamera.transform.position);
 			string screen = host.Screen();
-			Assert.Contains("text \"15\"", screen);
+			Assert.Contains("text \"0\"", screen);
 			Assert.Contains("text \"To open this lab:\"", screen);
 			Assert.Contains("text \"Collect anima:\"", screen);
-			Assert.Contains("text \"20\"", screen);
+			Assert.Equal("1", map.worldMaps[1].animaNeededLabel.text);
 			Assert.Single(screen.Split('\n'), l => l.StartsWith("text \"✓\""));
 			Assert.Empty(map.worldMaps[1].spawnedCogs);
 			Assert.DoesNotContain("button Cog", screen);

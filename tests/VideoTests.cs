@@ -92,6 +92,7 @@ namespace MouseCraftTests
 			Until(host, () => host.Screen().Contains("button CogNew(Clone)"));
 
 			TestHost.Run(host, "click PreviousWorld", "wait 1");
+			S_Settings.Instance.ChangeTutorialsDisabled();	// level 1 without its guided start, which hides the tools
 			S_Cog cog = UnityEngine.Object.FindObjectsOfType<S_Cog>().Single(c => c.GetWorldNumber() == 0 && c.GetLevelNumber() == 0);
 			Vector3 p = ScreenView.Clickables().Single(pair => pair.Key.transform == cog.transform).Value;
 			host.Execute(string.Format(CultureInfo.InvariantCulture, "click {0} {1}", p.x, p.y));

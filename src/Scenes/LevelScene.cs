@@ -21,6 +21,7 @@ namespace Scenes
 			Persistent.Build();
 			LevelPrefabs.Build();
 			BrickPrefabs.Build();
+			TutorialPrefabs.Build();
 			s_halfWidth = Screen.width / 2f;
 			s_halfHeight = Screen.height / 2f;
 			s_unit = Screen.height / 1080f;
@@ -57,6 +58,16 @@ namespace Scenes
 			SunShafts shafts = brickCamera.gameObject.AddComponent<SunShafts>();
 			ScreenOverlay overlay = brickCamera.gameObject.AddComponent<ScreenOverlay>();
 			grayscale.enabled = shafts.enabled = overlay.enabled = false;
+			// The feature presenter's brick over the darkened level, and over a cut-scene (S_BrickPresenter); its blueprint
+			// 1000 above the GUI's place
+			foreach (string layer in new string[] { "Presenter", "VideoOverlay" })
+			{
+				Camera over = Kit.Camera(layer + "Camera", rig.transform, false, 55f, new string[] { layer }, layer == "Presenter" ? 2f : 11f);
+				over.clearFlags = CameraClearFlags.Depth;
+			}
+			Camera bluePrintCamera = Kit.Camera("BluePrintCamera", null, true, Screen.height / 2f, new string[] { "Presenter" }, 1f);
+			bluePrintCamera.transform.position = new Vector3(0f, 1000f, -100f);
+			bluePrintCamera.clearFlags = CameraClearFlags.Depth;
 			#endregion
 
 			#region GRID
@@ -124,6 +135,8 @@ namespace Scenes
 			Kit.Set(manager, "p_pointOfInterestParticlePrefab", LevelPrefabs.PointOfInterestParticle);
 			Kit.Set(manager, "p_summaryScreenPrefab", LevelPrefabs.SummaryScreen);
 			Kit.Set(manager, "p_summaryScreenNoAnimaPrefab", LevelPrefabs.SummaryScreenNoAnima);
+			Kit.Set(manager, "p_screenPrefabs", TutorialPrefabs.Screens);
+			Kit.Set(manager, "p_featurePrefabs", PresenterPrefabs.Build());
 			Kit.Set(manager, "p_staticElementMergedMesh", MergedMesh("StaticElements", labColor));
 			Kit.Set(manager, "p_liquidFrameMergedMesh", MergedMesh("LiquidFrames", Color.gray));
 			Kit.Set(manager, "p_waterElementMergedMesh", MergedMesh("WaterElements", Color.blue));

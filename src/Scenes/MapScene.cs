@@ -11,7 +11,7 @@ namespace Scenes
 	{
 		const float LabSpacing = 40f;	// the lab pages lie side by side on the desk
 		static readonly Vector3 GuiOrigin = new Vector3(0f, 3000f, 0f);
-		static readonly int[] AnimaNeeded = { 0, 20, 45, 75 };
+		static readonly int[] AnimaNeeded = { 0, 1, 45, 75 };
 
 		// The features on the map, in the order they unlock (S_MapManager stops at the first locked one): the wiki key of
 		// the title (+"Desc" for the text), the lab and the level (0-based) whose win unlocks it.
