@@ -12,14 +12,13 @@ namespace MouseCraftTests
 	// (src/Resources/Levels/lab2_01 ... lab4_16), played from the pointer as a player would.
 	public class BrickKindTests
 	{
-		static readonly string[] ToMenu = { "wait 1", "click Launch", "wait 2", "key Space", "wait 3.5" };
 
 		// From the menu, a level of the campaign (lab and level 1-based); waits until its bricks are on the rail.
 		static Host OpenLevel(int lab, int level)
 		{
-			Host host = TestHost.Start(ToMenu);
+			Host host = TestHost.Start(TestHost.ToMenu);
 			S_LevelLoader.instance().LoadPremadeLevel(lab - 1, level - 1, S_LevelLoader.LoadType.PLAY);
-			Until(host, () => S_Brick_Manager.instance() != null && S_Brick_Manager.instance().GetLevelLoaded()
+			TestHost.Until(host, () => S_Brick_Manager.instance() != null && S_Brick_Manager.instance().GetLevelLoaded()
 				&& !S_BrickHolder.instance().AreBricksMoving() && !S_BrickHolder.instance().moving);
 			Assert.Equal("universalLevel" + lab, Application.loadedLevelName);
 			return host;
@@ -60,12 +59,6 @@ namespace MouseCraftTests
 			if (fast) TestHost.Run(host, "wait 0.5", "click SpeedToggle");
 		}
 
-		static void Until(Host host, Func<bool> done, int maxFrames = 3600)
-		{
-			for (int i = 0; i < maxFrames && !done(); i++) host.Frames(1);
-			Assert.True(done());
-		}
-
 		static S_Brick_Manager Manager { get { return S_Brick_Manager.instance(); } }
 		static List<S_Mouse> Mice() { return Manager.GetMouseList().ToList(); }
 		static int Stat(S_StatsManager.StatTypes type) { return S_StatsManager.instance().GetStat(type); }
@@ -86,11 +79,11 @@ namespace MouseCraftTests
 			S_Mouse first = Mice()[0];
 			Play(host, true);
 			HashSet<S_Mouse.MouseState> seen = new HashSet<S_Mouse.MouseState>();
-			Until(host, () => { seen.Add(first.GetCurrentState()); return first.GetCurrentState() == S_Mouse.MouseState.BOUNCE; });
+			TestHost.Until(host, () => { seen.Add(first.GetCurrentState()); return first.GetCurrentState() == S_Mouse.MouseState.BOUNCE; });
 			Assert.Contains(S_Mouse.MouseState.FALLING, seen);
 			Assert.Equal(new Vector2(4, 2), first.GetIndexPosition());
 			Assert.True(jelly.animation.IsPlaying("A_RubberBrickBounce0"));
-			Until(host, () => first.GetCurrentState() == S_Mouse.MouseState.EAT);
+			TestHost.Until(host, () => first.GetCurrentState() == S_Mouse.MouseState.EAT);
 			Assert.Equal(0, Stat(S_StatsManager.StatTypes.MICE_KILLED));
 			Assert.Empty(Engine.Exceptions);
 		}
@@ -107,14 +100,14 @@ namespace MouseCraftTests
 			S_CrumblingBrick brick = (S_CrumblingBrick)top.GetBrick();
 			List<S_Mouse> mice = Mice();
 			Play(host, true);
-			Until(host, () => mice[0].GetIndexPosition().x > 7);
+			TestHost.Until(host, () => mice[0].GetIndexPosition().x > 7);
 			Assert.Equal(1, top.currentTouchCount);
 			Assert.Same(brick.GetCrumblingBrickMaterial(1), top.renderer.sharedMaterial);
 			Assert.Same(top, Cell(7, 4));
 
-			Until(host, () => mice[1].GetIndexPosition().x > 7);
+			TestHost.Until(host, () => mice[1].GetIndexPosition().x > 7);
 			Assert.Equal(2, top.currentTouchCount);
-			Until(host, () => Cell(7, 4) == null);
+			TestHost.Until(host, () => Cell(7, 4) == null);
 			Assert.Equal(3, brick.p_brickTileList.Count);
 			Assert.All(mice.Take(2), m => Assert.True(m));
 			Assert.Empty(Engine.Exceptions);
@@ -128,16 +121,16 @@ namespace MouseCraftTests
 			Host host = OpenLevel(4, 1);
 			S_Rat rat = Manager.GetRatList().Single();
 			TakeBrick(host, "O_EXPLODING");
-			Until(host, () => rat.GetIndexPosition().x == 5);
+			TestHost.Until(host, () => rat.GetIndexPosition().x == 5);
 			Drop(host, 6, 1);
 			S_ExplodingBrick bomb = (S_ExplodingBrick)Placed(S_Brick.BrickType.EXPLODING);
 			Assert.False(bomb.GetIsArmed());
-			Until(host, bomb.GetIsArmed, 120);
+			TestHost.Until(host, bomb.GetIsArmed, 120);
 			float armed = Time.time;
 			TestHost.Run(host, "wait 0.2", "click PlayButton");
 			S_Mouse first = Mice()[0];
 			S_Brick wall = Placed(S_Brick.BrickType.NORMAL);
-			Until(host, () => !bomb);
+			TestHost.Until(host, () => !bomb);
 			Assert.InRange(Time.time - armed, 3.4f, 3.7f);
 			Assert.False(rat);
 			Assert.False(first);
@@ -162,9 +155,9 @@ namespace MouseCraftTests
 			Assert.Equal(S_BrickTile.InLiquid.IN_WATER, voltage.p_brickTileArray[0].GetLiquidStatus());
 			S_Mouse first = Mice()[0];
 			Play(host, false);
-			Until(host, () => first.GetCurrentState() == S_Mouse.MouseState.ELECTROCUTE_FALL);
+			TestHost.Until(host, () => first.GetCurrentState() == S_Mouse.MouseState.ELECTROCUTE_FALL);
 			Assert.Equal(new Vector2(6, 3), first.GetIndexPosition());
-			Until(host, () => !first);
+			TestHost.Until(host, () => !first);
 			Assert.Equal(1, Stat(S_StatsManager.StatTypes.MICE_KILLED_ELECTRIC));
 			Assert.Equal(2, Manager.GetMouseCount());
 			Assert.Empty(Engine.Exceptions);
@@ -193,7 +186,7 @@ namespace MouseCraftTests
 			Drop(host, 10, 2);
 			host.Frames(2);
 			Assert.Equal(new Vector2(10, 2), moving.GetMainTileIndex());
-			Until(host, () => moving.p_brickTileList.Count < 4, 400);
+			TestHost.Until(host, () => moving.p_brickTileList.Count < 4, 400);
 			Assert.False(moving.IsMovable);
 			ClickAt(host, 10, 3);
 			Assert.False(Manager.IsBrickInHand());
@@ -229,11 +222,11 @@ namespace MouseCraftTests
 			Host host = OpenLevel(2, 1);
 			S_Mouse first = Mice()[0];
 			Play(host, true);
-			Until(host, first.GetIsUnderWater);
+			TestHost.Until(host, first.GetIsUnderWater);
 			float dived = Time.time;
 			Assert.Equal(new Vector2(5, 2), first.GetIndexPosition());
 			Assert.Contains("text \"10\"", host.Screen());
-			Until(host, () => !first);
+			TestHost.Until(host, () => !first);
 			Assert.InRange(Time.time - dived, 10f, 10.8f);
 			Assert.Equal(1, Stat(S_StatsManager.StatTypes.MICE_KILLED_WATER));
 			Assert.Empty(Engine.Exceptions);
@@ -249,9 +242,9 @@ namespace MouseCraftTests
 			Assert.Equal(2, brick.p_brickTileList.Count);
 			first = Mice()[0];
 			Play(host, true);
-			Until(host, () => first.GetCurrentState() == S_Mouse.MouseState.JUMP_DOWN);
+			TestHost.Until(host, () => first.GetCurrentState() == S_Mouse.MouseState.JUMP_DOWN);
 			Assert.Equal(new Vector2(6, 1), first.GetIndexPosition());
-			Until(host, () => !first, 30);
+			TestHost.Until(host, () => !first, 30);
 			Assert.Equal(1, Stat(S_StatsManager.StatTypes.MICE_KILLED_ACID));
 			Assert.Empty(Engine.Exceptions);
 		}
@@ -265,18 +258,18 @@ namespace MouseCraftTests
 			HashSet<S_Mouse.MouseState> seen = new HashSet<S_Mouse.MouseState>();
 			HashSet<float> places = new HashSet<float>();
 			HashSet<S_Mouse.MouseState> walk = new HashSet<S_Mouse.MouseState> { S_Mouse.MouseState.WALK, S_Mouse.MouseState.BEFORE_TURN, S_Mouse.MouseState.TURN };
-			Until(host, () => { seen.Add(rat.GetCurrentState()); places.Add(rat.GetIndexPosition().x); return places.Count == 5 && seen.IsSupersetOf(walk); });
+			TestHost.Until(host, () => { seen.Add(rat.GetCurrentState()); places.Add(rat.GetIndexPosition().x); return places.Count == 5 && seen.IsSupersetOf(walk); });
 
 			S_Mouse first = Mice()[0];
 			Play(host, true);
-			Until(host, () => !first);
+			TestHost.Until(host, () => !first);
 			Assert.Equal(1, Stat(S_StatsManager.StatTypes.MICE_KILLED_RAT));
 
 			// A brick dropped on it crushes it
 			TakeBrick(host, "I_NORMAL");
-			Until(host, () => rat.GetIndexPosition().x == 10);
+			TestHost.Until(host, () => rat.GetIndexPosition().x == 10);
 			Drop(host, 9, 1);
-			Until(host, () => !rat, 120);
+			TestHost.Until(host, () => !rat, 120);
 			Assert.Equal(1, LevelStat(S_StatsManager.StatTypes.RATS_KILLED_BRICK));
 			Assert.Empty(Manager.GetRatList());
 			Assert.Empty(Engine.Exceptions);
@@ -293,11 +286,11 @@ namespace MouseCraftTests
 			Drop(host, 8, 1);
 			S_Mouse first = Mice()[0];
 			Play(host, true);
-			Until(host, () => first.GetIndexPosition().x == 5);
+			TestHost.Until(host, () => first.GetIndexPosition().x == 5);
 			host.Frames(10);
 			Assert.Single(Manager.GetStarList());
 			Assert.Contains("text \"1/2\"", host.Screen());
-			Until(host, () => first.GetCurrentState() == S_Mouse.MouseState.MOVE_TO_CHEESE);
+			TestHost.Until(host, () => first.GetCurrentState() == S_Mouse.MouseState.MOVE_TO_CHEESE);
 			Assert.Empty(Manager.GetStarList());
 			Assert.Equal(1, Manager.GetDestroyTimes());
 			host.Frames(60);
@@ -336,7 +329,7 @@ namespace MouseCraftTests
 
 			// The way is open
 			Play(host, true);
-			Until(host, () => UnityEngine.Object.FindObjectOfType<S_BrickPresenter>() != null);	// won: the destroy feature's presenter
+			TestHost.Until(host, () => UnityEngine.Object.FindObjectOfType<S_BrickPresenter>() != null);	// won: the destroy feature's presenter
 			Assert.Equal(3, Manager.GetMouseCount());
 			Assert.Empty(Engine.Exceptions);
 		}

@@ -10,12 +10,11 @@ namespace MouseCraftTests
 	// The campaign: the last level of lab 1 won opens lab 2 on the map; the stats of a finished level are saved.
 	public class CampaignTests
 	{
-		static readonly string[] ToMenu = { "wait 1", "click Launch", "wait 2", "key Space", "wait 3.5" };
 
 		// The save holds these levels won with 3 mice (lab and level 0-based), with the anima of lab 1 level 13.
 		static void Won(string home, int lab, int levels, bool labCompleted = false)
 		{
-			TestHost.StartIn(home, ToMenu);
+			TestHost.StartIn(home, TestHost.ToMenu);
 			S_SaveManager save = S_SaveManager.instance;
 			for (int l = 0; l < 20 * lab + levels; l++)
 			{
@@ -37,16 +36,10 @@ namespace MouseCraftTests
 			TestHost.Run(host, string.Format(CultureInfo.InvariantCulture, "mouse {0} {1}", p.x, p.y), "press 0", "release 0", "wait 1.5");
 		}
 
-		static void Until(Host host, Func<bool> done, int maxFrames = 3600)
-		{
-			for (int i = 0; i < maxFrames && !done(); i++) host.Frames(1);
-			Assert.True(done());
-		}
-
 		static void PlayToTheEnd(Host host)
 		{
 			TestHost.Run(host, "click PlayButton", "wait 0.5", "click SpeedToggle");
-			Until(host, S_Brick_Manager.instance().GetLevelEnded);
+			TestHost.Until(host, S_Brick_Manager.instance().GetLevelEnded);
 			Assert.Equal(3, S_Brick_Manager.instance().GetMouseList().Count(m => m.HasFinishedLevel()));
 		}
 
@@ -57,12 +50,12 @@ namespace MouseCraftTests
 		{
 			string home = TestHost.NewHome();
 			Won(home, 0, 19);
-			Host host = TestHost.StartIn(home, ToMenu.Concat(new[] { "click Campaign", "wait 3" }).ToArray());
+			Host host = TestHost.StartIn(home, TestHost.ToMenu.Concat(new[] { "click Campaign", "wait 3" }).ToArray());
 			Assert.True(S_MapManager.instance().worldMaps[1].toDoSticker.activeSelf);
 
 			// Lab 1 level 20: two Os fill the pit, the T is a step to the wall, an O and the I standing a way down
 			TestHost.Run(host, "click Lab1/Level20/CogNew(Clone)");
-			Until(host, () => S_Brick_Manager.instance() != null && S_Brick_Manager.instance().GetLevelLoaded() && !S_BrickHolder.instance().AreBricksMoving());
+			TestHost.Until(host, () => S_Brick_Manager.instance() != null && S_Brick_Manager.instance().GetLevelLoaded() && !S_BrickHolder.instance().AreBricksMoving());
 			Place(host, "O_NORMAL", 3, 8);
 			Place(host, "O_NORMAL", 3, 8);
 			Place(host, "O_NORMAL", 11, 8);
@@ -72,15 +65,15 @@ namespace MouseCraftTests
 
 			// Back on the map the lab-completed sequence moves on to lab 2 and ticks its boxes, then the new lab's video
 			TestHost.Run(host, "wait 1.5", "click WinNext");
-			Until(host, () => Application.loadedLevelName == "mapa" && S_MapManager.instance() != null && S_MapManager.instance().currentWorldIndex == 1);
+			TestHost.Until(host, () => Application.loadedLevelName == "mapa" && S_MapManager.instance() != null && S_MapManager.instance().currentWorldIndex == 1);
 			TestHost.Run(host, "wait 2");
 			string screen = host.Screen();
 			Assert.Contains("text \"Lab 2\"", screen);
 			Assert.Equal(2, screen.Split('\n').Count(l => l.StartsWith("text \"✓\"")));
 			Assert.True(S_SaveManager.instance.GetIfWorldCompletedInfo(0));
-			Until(host, () => Application.loadedLevelName == "videoPlayer_ffmpeg");
+			TestHost.Until(host, () => Application.loadedLevelName == "videoPlayer_ffmpeg");
 			TestHost.Run(host, "wait 0.5", "key Space");
-			Until(host, () => Application.loadedLevelName == "mapa" && S_MapManager.instance() != null);
+			TestHost.Until(host, () => Application.loadedLevelName == "mapa" && S_MapManager.instance() != null);
 			TestHost.Run(host, "wait 2");
 			Assert.Equal(1, S_MapManager.instance().currentWorldIndex);
 			Assert.False(S_MapManager.instance().worldMaps[1].toDoSticker.activeSelf);
@@ -93,13 +86,13 @@ namespace MouseCraftTests
 		{
 			string home = TestHost.NewHome();
 			Won(home, 1, 11, true);
-			Host host = TestHost.StartIn(home, ToMenu.Concat(new[] { "click Campaign", "wait 3", "click Lab2/Level12/CogNew(Clone)" }).ToArray());
-			Until(host, () => S_Brick_Manager.instance() != null && S_Brick_Manager.instance().GetLevelLoaded() && !S_BrickHolder.instance().AreBricksMoving());
+			Host host = TestHost.StartIn(home, TestHost.ToMenu.Concat(new[] { "click Campaign", "wait 3", "click Lab2/Level12/CogNew(Clone)" }).ToArray());
+			TestHost.Until(host, () => S_Brick_Manager.instance() != null && S_Brick_Manager.instance().GetLevelLoaded() && !S_BrickHolder.instance().AreBricksMoving());
 			S_Brick_Manager manager = S_Brick_Manager.instance();
 
 			// Lab 2 level 12 played without bricks: the first mouse falls from the ledge and dies; undo puts it back on the reel
 			host.Execute("click PlayButton");
-			Until(host, () => manager.GetMouseCount() == 2);
+			TestHost.Until(host, () => manager.GetMouseCount() == 2);
 			TestHost.Run(host, "click UndoButton", "wait 1.5");
 			Assert.Equal(3, manager.GetMouseCount());
 
@@ -109,7 +102,7 @@ namespace MouseCraftTests
 			PlayToTheEnd(host);
 			TestHost.Run(host, "wait 1.5", "click WinQuit", "wait 2");
 
-			TestHost.StartIn(home, ToMenu);
+			TestHost.StartIn(home, TestHost.ToMenu);
 			Assert.Equal(1, Stat(S_StatsManager.StatTypes.MICE_KILLED));
 			Assert.Equal(1, Stat(S_StatsManager.StatTypes.MICE_KILLED_HEIGHT));
 			Assert.Equal(1, Stat(S_StatsManager.StatTypes.UNDO_USED));

@@ -12,31 +12,24 @@ namespace MouseCraftTests
 {
 	public class EditorTests
 	{
-		static readonly string[] ToMenu = { "wait 1", "click Launch", "wait 2", "key Space", "wait 3.5" };
 
 		// The main menu's "Level editor": a new level, once the editor has started.
 		static Host NewLevel(string home)
 		{
-			Host host = TestHost.StartIn(home, ToMenu.Concat(new[] { "click NewLevel" }).ToArray());
+			Host host = TestHost.StartIn(home, TestHost.ToMenu.Concat(new[] { "click NewLevel" }).ToArray());
 			UntilEditor(host);
 			return host;
 		}
 
 		static void UntilEditor(Host host)
 		{
-			Until(host, () => Application.loadedLevelName == "levelEditor" && S_LevelEditor.instance() != null && S_LevelEditor.instance().tileGhostScript != null);
+			TestHost.Until(host, () => Application.loadedLevelName == "levelEditor" && S_LevelEditor.instance() != null && S_LevelEditor.instance().tileGhostScript != null);
 			TestHost.Run(host, "wait 0.5");
 		}
 
 		static void UntilLevel(Host host, string scene)
 		{
-			Until(host, () => Application.loadedLevelName == scene && S_Brick_Manager.instance() != null && S_Brick_Manager.instance().GetLevelLoaded());
-		}
-
-		static void Until(Host host, Func<bool> done, int maxFrames = 1200)
-		{
-			for (int i = 0; i < maxFrames && !done(); i++) host.Frames(1);
-			Assert.True(done());
+			TestHost.Until(host, () => Application.loadedLevelName == scene && S_Brick_Manager.instance() != null && S_Brick_Manager.instance().GetLevelLoaded());
 		}
 
 		static S_Brick_ManagerEditor Manager { get { return S_Brick_ManagerEditor.instance(); } }
@@ -253,7 +246,7 @@ namespace MouseCraftTests
 			TestHost.Run(host, "click SaveButton", "wait 0.5");
 			TypeName(host, "mine");
 			TestHost.Run(host, "click SaveWindowSave", "wait 1", "click QuitToMenuButton", "wait 0.5", "click QuitWindowOK");
-			Until(host, () => ScreenView.PointOf("level_mine") != null);
+			TestHost.Until(host, () => ScreenView.PointOf("level_mine") != null);
 
 			string screen = host.Screen();
 			Assert.Contains("text \"mine\"", screen);
@@ -266,7 +259,7 @@ namespace MouseCraftTests
 			Assert.Equal("mine", S_LevelLoader.instance().currentLevelName);
 			Assert.False(S_LevelLoader.instance().playingFromEditor);
 			TestHost.Run(host, "click PauseToggle", "wait 0.5", "click QuitToMenu");
-			Until(host, () => ScreenView.PointOf("EditLevel") != null);
+			TestHost.Until(host, () => ScreenView.PointOf("EditLevel") != null);
 			TestHost.Run(host, "click EditLevel");
 			UntilEditor(host);
 			Assert.Equal(before, Level());
@@ -296,7 +289,7 @@ namespace MouseCraftTests
 			TestHost.Run(host, "click QuitToMenuButton", "wait 0.5");
 			Assert.Contains("text \"Back to the main menu? Save the level first?\"", host.Screen());
 			TestHost.Run(host, "click QuitWindowOK");
-			Until(host, () => Application.loadedLevelName == "menu" && ScreenView.PointOf("CustomLevelsBack") != null);
+			TestHost.Until(host, () => Application.loadedLevelName == "menu" && ScreenView.PointOf("CustomLevelsBack") != null);
 			Assert.Empty(Directory.GetFiles(LevelsDir));
 
 			host = NewLevel(home);
@@ -304,7 +297,7 @@ namespace MouseCraftTests
 			TestHost.Run(host, "click QuitToMenuButton", "wait 0.5", "click QuitWindowSave", "wait 0.5");
 			TypeName(host, "kept");
 			TestHost.Run(host, "click SaveWindowSave");
-			Until(host, () => Application.loadedLevelName == "menu" && ScreenView.PointOf("level_kept") != null);
+			TestHost.Until(host, () => Application.loadedLevelName == "menu" && ScreenView.PointOf("level_kept") != null);
 			Assert.Contains("<cheese x=\"2\" y=\"1\"/>", S_MclFileCreator.GetXmlTextFromLevelName("kept"));
 			Assert.Empty(Engine.Exceptions);
 		}

@@ -12,7 +12,6 @@ namespace MouseCraftTests
 	// wide level and the cat.
 	public class LevelControlTests
 	{
-		static readonly string[] ToMenu = { "wait 1", "click Launch", "wait 2", "key Space", "wait 3.5" };
 
 		// From the map, the cog of a lab 1 level (1-based), the levels before it won; waits until the level is loaded
 		// and its bricks are on the rail.
@@ -21,12 +20,12 @@ namespace MouseCraftTests
 			string home = TestHost.NewHome();
 			if (level > 1)
 			{
-				TestHost.StartIn(home, ToMenu);
+				TestHost.StartIn(home, TestHost.ToMenu);
 				for (int won = 0; won < level - 1; won++)
 					S_SaveManager.instance.AddLevelInfoToList(new LevelInfo { worldNumber = 0, levelNumber = won, miceSurvived = 3 });
 				S_SaveManager.instance.SaveGameToXml();
 			}
-			Host host = TestHost.StartIn(home, ToMenu.Concat(new[] { "click Campaign", "wait 3" }).ToArray());
+			Host host = TestHost.StartIn(home, TestHost.ToMenu.Concat(new[] { "click Campaign", "wait 3" }).ToArray());
 			if (level == 1) S_Settings.Instance.ChangeTutorialsDisabled();	// level 1 is the guided start: played here without it
 			Click(host, UnityEngine.Object.FindObjectsOfType<S_Cog>().Single(c => c.GetLevelNumber() == level - 1));
 			WaitForLevel(host);
@@ -35,7 +34,7 @@ namespace MouseCraftTests
 
 		static void WaitForLevel(Host host)
 		{
-			Until(host, () => S_Brick_Manager.instance() != null && S_Brick_Manager.instance().GetLevelLoaded()
+			TestHost.Until(host, () => S_Brick_Manager.instance() != null && S_Brick_Manager.instance().GetLevelLoaded()
 				&& !S_BrickHolder.instance().AreBricksMoving() && (S_Brick_Manager.instance().GetLevelNumber() == 0 || !S_BrickHolder.instance().moving));
 		}
 
@@ -62,12 +61,6 @@ namespace MouseCraftTests
 			TestHost.Run(host, "press 0", "release 0");
 		}
 
-		static void Until(Host host, Func<bool> done, int maxFrames = 3600)
-		{
-			for (int i = 0; i < maxFrames && !done(); i++) host.Frames(1);
-			Assert.True(done());
-		}
-
 		static List<Vector2> Cells(S_Brick brick)
 		{
 			return brick.p_brickTileArray.Select(t => S_Brick_Manager.instance().CalculateIndex(t.transform.position)).OrderBy(v => v.x).ThenBy(v => v.y).ToList();
@@ -75,7 +68,7 @@ namespace MouseCraftTests
 
 		static void Watch(Host host, Func<bool> done, Action watch, int maxFrames = 3600)
 		{
-			Until(host, () => { watch(); return done(); }, maxFrames);
+			TestHost.Until(host, () => { watch(); return done(); }, maxFrames);
 		}
 
 		// Lab 1 level 20 won: the two O bricks fill the pit, the T is a step to the wall, the I and the last O a way down.
@@ -91,7 +84,7 @@ namespace MouseCraftTests
 			TestHost.Run(host, string.Format(CultureInfo.InvariantCulture, "mouse {0} {1}", p.x, p.y), "press 0", "frames 2", "release 0", "press 1", "release 1");
 			PointAt(host, 10, 7);
 			TestHost.Run(host, "press 0", "release 0", "wait 1.5", "click PlayButton", "wait 0.5", "click SpeedToggle");
-			Until(host, manager.GetLevelEnded);
+			TestHost.Until(host, manager.GetLevelEnded);
 		}
 
 		[Fact]
@@ -173,7 +166,7 @@ namespace MouseCraftTests
 
 			// and it plays again
 			host.Execute("click PlayButton");
-			Until(host, () => manager.GetMouseList()[0].GetCurrentState() == S_Mouse.MouseState.WALK);
+			TestHost.Until(host, () => manager.GetMouseList()[0].GetCurrentState() == S_Mouse.MouseState.WALK);
 			Assert.Empty(Engine.Exceptions);
 		}
 
@@ -265,7 +258,7 @@ namespace MouseCraftTests
 			TestHost.Run(host, "click PlayButton", "wait 1");
 			Assert.Contains("button SpeedToggle [Normal]", host.Screen());
 			S_Mouse mouse = manager.GetMouseList()[0];
-			Until(host, () => mouse.GetCurrentState() == S_Mouse.MouseState.WALK);
+			TestHost.Until(host, () => mouse.GetCurrentState() == S_Mouse.MouseState.WALK);
 			float x = mouse.GetIndexPosition().x;
 			host.Frames(60);
 			float normal = mouse.GetIndexPosition().x - x;
@@ -292,7 +285,7 @@ namespace MouseCraftTests
 			S_Brick_Manager manager = S_Brick_Manager.instance();
 			Transform rig = manager.GetBrickCameraTransform();
 			TestHost.Run(host, "click PlayButton", "wait 0.5", "click SpeedToggle");
-			Until(host, manager.GetLevelEnded);
+			TestHost.Until(host, manager.GetLevelEnded);
 			TestHost.Run(host, "wait 1.5", "click WinNext");
 			float farthest = 0f;
 			Watch(host, () => manager.GetLevelLoaded() && !manager.IfLoadingNextLevel(), () => farthest = Mathf.Max(farthest, rig.position.x));

@@ -11,7 +11,6 @@ namespace MouseCraftTests
 {
 	public class LevelTests
 	{
-		static readonly string[] ToMenu = { "wait 1", "click Launch", "wait 2", "key Space", "wait 3.5" };
 
 		// Lab 1, level 2 (src/Resources/Levels/lab1_02.xml), as the grid holds it: walls (#), the pre-placed brick (B).
 		static readonly string[] Level2 = {
@@ -35,15 +34,15 @@ namespace MouseCraftTests
 			string home = TestHost.NewHome();
 			if (level > 1)
 			{
-				TestHost.StartIn(home, ToMenu);
+				TestHost.StartIn(home, TestHost.ToMenu);
 				for (int won = 0; won < level - 1; won++)
 					S_SaveManager.instance.AddLevelInfoToList(new LevelInfo { worldNumber = 0, levelNumber = won, miceSurvived = 3 });
 				S_SaveManager.instance.SaveGameToXml();
 			}
-			Host host = TestHost.StartIn(home, ToMenu.Concat(new[] { "click Campaign", "wait 3" }).ToArray());
+			Host host = TestHost.StartIn(home, TestHost.ToMenu.Concat(new[] { "click Campaign", "wait 3" }).ToArray());
 			if (level == 1) S_Settings.Instance.ChangeTutorialsDisabled();	// level 1 is the guided start: played here without it
 			Click(host, UnityEngine.Object.FindObjectsOfType<S_Cog>().Single(c => c.GetLevelNumber() == level - 1));
-			Until(host, () => S_Brick_Manager.instance() != null && S_Brick_Manager.instance().GetLevelLoaded()
+			TestHost.Until(host, () => S_Brick_Manager.instance() != null && S_Brick_Manager.instance().GetLevelLoaded()
 				&& !S_BrickHolder.instance().AreBricksMoving() && (level == 1 || !S_BrickHolder.instance().moving));
 			return host;
 		}
@@ -73,12 +72,6 @@ namespace MouseCraftTests
 		{
 			PointAt(host, x, y);
 			TestHost.Run(host, "press 0", "release 0");
-		}
-
-		static void Until(Host host, Func<bool> done, int maxFrames = 3600)
-		{
-			for (int i = 0; i < maxFrames && !done(); i++) host.Frames(1);
-			Assert.True(done());
 		}
 
 		static string Grid(IEnumerable<string> rows)
@@ -159,14 +152,14 @@ namespace MouseCraftTests
 
 			host.Execute("click PlayButton");
 			Assert.True(S_Cheese.instance().p_cheeseOut);
-			Until(host, () => watch() || mice[0].GetCurrentState() == S_Mouse.MouseState.WALK);
+			TestHost.Until(host, () => watch() || mice[0].GetCurrentState() == S_Mouse.MouseState.WALK);
 			Assert.Equal(S_Mouse.MouseState.ON_REEL, mice[1].GetCurrentState());
 			float firstOff = Time.time;
-			Until(host, () => watch() || mice[1].GetCurrentState() == S_Mouse.MouseState.WALK);
+			TestHost.Until(host, () => watch() || mice[1].GetCurrentState() == S_Mouse.MouseState.WALK);
 			Assert.InRange(Time.time - firstOff, 2.9f, 3.1f);
 
 			// The first mouse turns at the wall and jumps into the pit: too high
-			Until(host, () => watch() || !mice[0]);
+			TestHost.Until(host, () => watch() || !mice[0]);
 			Assert.Superset(new HashSet<S_Mouse.MouseState> { S_Mouse.MouseState.WALK, S_Mouse.MouseState.TURN, S_Mouse.MouseState.JUMP_DOWN, S_Mouse.MouseState.FALLING }, first);
 			Assert.Equal(1, S_StatsManager.instance().GetStat(S_StatsManager.StatTypes.MICE_KILLED_HEIGHT));
 			Assert.Equal(2, manager.GetMouseCount());
@@ -174,7 +167,7 @@ namespace MouseCraftTests
 			// A step for the others: they climb it and the shelf, and eat
 			TakeBrick(host, "BrickButtonI_NORMAL(Clone)");
 			Drop(host, 4, 5);
-			Until(host, () => watch() || mice.Skip(1).All(m => m.GetCurrentState() == S_Mouse.MouseState.EAT));
+			TestHost.Until(host, () => watch() || mice.Skip(1).All(m => m.GetCurrentState() == S_Mouse.MouseState.EAT));
 			Assert.Superset(new HashSet<S_Mouse.MouseState> { S_Mouse.MouseState.WALK, S_Mouse.MouseState.TURN, S_Mouse.MouseState.JUMP_UP, S_Mouse.MouseState.MOVE_TO_CHEESE, S_Mouse.MouseState.EAT }, others);
 			Assert.DoesNotContain(S_Mouse.MouseState.FALLING, others);
 			Assert.Contains("text \"2/3\"", host.Screen());
@@ -188,7 +181,7 @@ namespace MouseCraftTests
 			S_Brick_Manager manager = S_Brick_Manager.instance();
 			TestHost.Run(host, "click PlayButton", "wait 0.5", "click SpeedToggle");
 			Assert.Equal(3f, Time.timeScale);
-			Until(host, manager.GetLevelEnded);
+			TestHost.Until(host, manager.GetLevelEnded);
 			Assert.Equal(1f, Time.timeScale);
 			host.Frames(1);
 			string screen = host.Screen();
@@ -196,7 +189,7 @@ namespace MouseCraftTests
 			Assert.Contains("button WinNext", screen);
 			Assert.Contains("button WinQuit", screen);
 			S_SummaryScreen summary = UnityEngine.Object.FindObjectOfType<S_SummaryScreen>();
-			Until(host, () => summary.p_levelMarkLabel.text != "");
+			TestHost.Until(host, () => summary.p_levelMarkLabel.text != "");
 			Assert.Equal("3/3", summary.p_statsLabel.text);
 			Assert.Equal("Perfect!", summary.p_levelMarkLabel.text);
 			LevelInfo saved = S_SaveManager.instance.GetLevelInfo(0, 0);
@@ -212,10 +205,10 @@ namespace MouseCraftTests
 
 			// Level 2 without a brick: every mouse falls into the pit
 			Click(host, next);
-			Until(host, () => S_Brick_Manager.instance() != null && S_Brick_Manager.instance().GetLevelLoaded());
+			TestHost.Until(host, () => S_Brick_Manager.instance() != null && S_Brick_Manager.instance().GetLevelLoaded());
 			manager = S_Brick_Manager.instance();
 			TestHost.Run(host, "click PlayButton", "wait 0.5", "click SpeedToggle");
-			Until(host, manager.GetLevelEnded);
+			TestHost.Until(host, manager.GetLevelEnded);
 			Assert.Equal(0, manager.GetMouseCount());
 			host.Frames(1);
 			screen = host.Screen();

@@ -8,15 +8,14 @@ namespace MouseCraftTests
 {
 	public class MapTests
 	{
-		static readonly string[] ToMenu = { "wait 1", "click Launch", "wait 2", "key Space", "wait 3.5" };
 
 		// The game writes the save through S_SaveManager; started again, it reads it and the campaign button opens the map.
 		static Host OpenMap(string home, Action<S_SaveManager> prepare, params string[] then)
 		{
-			TestHost.StartIn(home, ToMenu);
+			TestHost.StartIn(home, TestHost.ToMenu);
 			prepare(S_SaveManager.instance);
 			S_SaveManager.instance.SaveGameToXml();
-			return TestHost.StartIn(home, ToMenu.Concat(new[] { "click Campaign", "wait 3" }).Concat(then).ToArray());
+			return TestHost.StartIn(home, TestHost.ToMenu.Concat(new[] { "click Campaign", "wait 3" }).Concat(then).ToArray());
 		}
 
 		static void Won(S_SaveManager save, int lab, int level, int anima, int mice)
@@ -150,7 +149,7 @@ namespace MouseCraftTests
 			Assert.Equal("videoPlayer_ffmpeg", Application.loadedLevelName);
 			Assert.Equal(S_VideoManager.VideoType.NEW_WORLD, S_VideoManager.instance().GetCurrentVideoType());
 
-			host = TestHost.StartIn(home, ToMenu.Concat(new[] { "click Campaign", "wait 3" }).ToArray());
+			host = TestHost.StartIn(home, TestHost.ToMenu.Concat(new[] { "click Campaign", "wait 3" }).ToArray());
 			Assert.True(S_SaveManager.instance.GetIfWorldCompletedInfo(0));
 			Assert.Equal(1, S_MapManager.instance().currentWorldIndex);
 			Assert.False(AudioController.IsPlaying("LabComplete"));

@@ -36,5 +36,15 @@ namespace MouseCraftTests
 		{
 			foreach (string line in script) host.Execute(line);
 		}
+
+		/// <summary>From the start to the main menu: the launcher's Launch, the logo skipped.</summary>
+		public static readonly string[] ToMenu = { "wait 1", "click Launch", "wait 2", "key Space", "wait 3.5" };
+
+		/// <summary>Runs frames until the condition holds, and fails if it never does.</summary>
+		public static void Until(Host host, Func<bool> done, int maxFrames = 3600)
+		{
+			for (int i = 0; i < maxFrames && !done(); i++) host.Frames(1);
+			Xunit.Assert.True(done());
+		}
 	}
 }

@@ -9,24 +9,17 @@ namespace MouseCraftTests
 {
 	public class VideoTests
 	{
-		static readonly string[] ToMenu = { "wait 1", "click Launch", "wait 2", "key Space", "wait 3.5" };
 
 		static void Won(S_SaveManager save, int lab, int level)
 		{
 			save.AddLevelInfoToList(new LevelInfo { worldNumber = lab, levelNumber = level, animaCollected = 2, miceSurvived = 3, maximumAmountOfAnima = 3 });
 		}
 
-		static void Until(Host host, Func<bool> done, int maxFrames = 1200)
-		{
-			for (int i = 0; i < maxFrames && !done(); i++) host.Frames(1);
-			Assert.True(done());
-		}
-
 		[Fact]
 		public void TheGalleryPlaysAnUnlockedVideoWithItsSubtitlesInTheCurrentLanguageAndReturnsToTheMenu()
 		{
 			string home = TestHost.NewHome();
-			TestHost.StartIn(home, ToMenu);
+			TestHost.StartIn(home, TestHost.ToMenu);
 			Won(S_SaveManager.instance, 0, 3);
 			S_SaveManager.instance.SaveGameToXml();
 
@@ -55,7 +48,7 @@ namespace MouseCraftTests
 		{
 			Host host = TestHost.Start("wait 1");
 			S_Settings.Instance.useFFmpegVideos = false;
-			TestHost.Run(host, ToMenu.Skip(1).Concat(new[] { "click Videos", "wait 1", "click Video1", "wait 2.5" }).ToArray());
+			TestHost.Run(host, TestHost.ToMenu.Skip(1).Concat(new[] { "click Videos", "wait 1", "click Video1", "wait 2.5" }).ToArray());
 			Assert.Equal("videoPlayer", Application.loadedLevelName);
 			Assert.Contains("text \"Build paths of bricks and lead the mice to the cheese.\"", host.Screen());
 
@@ -75,28 +68,28 @@ namespace MouseCraftTests
 		public void TheCutScenesPlayWhereTheCodePlaysThemAndReturnWhereItSendsThem()
 		{
 			string home = TestHost.NewHome();
-			TestHost.StartIn(home, ToMenu);
+			TestHost.StartIn(home, TestHost.ToMenu);
 			for (int i = 0; i < 20; i++) Won(S_SaveManager.instance, 0, i);
 			S_SaveManager.instance.SaveGameToXml();
-			Host host = TestHost.StartIn(home, ToMenu.Concat(new[] { "click Campaign", "wait 3" }).ToArray());
+			Host host = TestHost.StartIn(home, TestHost.ToMenu.Concat(new[] { "click Campaign", "wait 3" }).ToArray());
 			S_VideoManager videos = S_VideoManager.instance();
 
-			Until(host, () => Application.loadedLevelName == "videoPlayer_ffmpeg");
+			TestHost.Until(host, () => Application.loadedLevelName == "videoPlayer_ffmpeg");
 			Assert.Equal(S_VideoManager.VideoType.NEW_WORLD, videos.GetCurrentVideoType());
 			TestHost.Run(host, "wait 1");
 			Assert.Contains("text \"A new lab is open!\"", host.Screen());
 			// the map destroys the video it kept and shows the new lab's first cog
-			Until(host, () => Application.loadedLevelName == "mapa" && S_MapManager.instance() != null && !videos.GetIsPlayingMovie());
+			TestHost.Until(host, () => Application.loadedLevelName == "mapa" && S_MapManager.instance() != null && !videos.GetIsPlayingMovie());
 			Assert.Null(UnityEngine.Object.FindObjectOfType<S_Video>());
 			Assert.Equal(1, S_MapManager.instance().currentWorldIndex);
-			Until(host, () => host.Screen().Contains("button CogNew(Clone)"));
+			TestHost.Until(host, () => host.Screen().Contains("button CogNew(Clone)"));
 
 			TestHost.Run(host, "click PreviousWorld", "wait 1");
 			S_Settings.Instance.ChangeTutorialsDisabled();	// level 1 without its guided start, which hides the tools
 			S_Cog cog = UnityEngine.Object.FindObjectsOfType<S_Cog>().Single(c => c.GetWorldNumber() == 0 && c.GetLevelNumber() == 0);
 			Vector3 p = ScreenView.Clickables().Single(pair => pair.Key.transform == cog.transform).Value;
 			host.Execute(string.Format(CultureInfo.InvariantCulture, "click {0} {1}", p.x, p.y));
-			Until(host, () => S_Brick_Manager.instance() != null && S_Brick_Manager.instance().GetLevelLoaded());
+			TestHost.Until(host, () => S_Brick_Manager.instance() != null && S_Brick_Manager.instance().GetLevelLoaded());
 			S_Brick_Manager level = S_Brick_Manager.instance();
 
 			videos.PlayVideoOnSameScene(S_VideoManager.VideoType.CUTSCENE);
@@ -105,7 +98,7 @@ namespace MouseCraftTests
 			string screen = host.Screen();
 			Assert.Contains("text \"An anima stone! It glows with a strange power.\"", screen);
 			Assert.Contains("button PlayButton", screen);
-			Until(host, () => !videos.GetIsPlayingMovie());
+			TestHost.Until(host, () => !videos.GetIsPlayingMovie());
 			TestHost.Run(host, "frames 1");
 			Assert.True(level == S_Brick_Manager.instance());
 			Assert.Null(UnityEngine.Object.FindObjectOfType<S_Video>());
@@ -115,11 +108,11 @@ namespace MouseCraftTests
 			level.levelNumber = 19;
 			Scenes.Kit.Set(level, "levelEnded", true);
 			level.SendMessage("LoadNextLevel");
-			Until(host, () => videos.GetCurrentVideoType() == S_VideoManager.VideoType.OUTRO && UnityEngine.Object.FindObjectOfType<S_Video>() != null);
+			TestHost.Until(host, () => videos.GetCurrentVideoType() == S_VideoManager.VideoType.OUTRO && UnityEngine.Object.FindObjectOfType<S_Video>() != null);
 			Assert.True(S_Brick_Manager.instance() == null);
 			TestHost.Run(host, "wait 1");
 			Assert.Contains("text \"The last experiment is over.\"", host.Screen());
-			Until(host, () => Application.loadedLevelName == "mapa" && S_MapManager.instance() != null);
+			TestHost.Until(host, () => Application.loadedLevelName == "mapa" && S_MapManager.instance() != null);
 			Assert.False(videos.GetIsPlayingMovie());
 			Assert.Empty(Engine.Exceptions);
 		}
