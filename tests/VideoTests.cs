@@ -62,14 +62,36 @@ namespace MouseCraftTests
 			Assert.Empty(Engine.Exceptions);
 		}
 
-		// The new-world video after the lab-completed sequence, back to the map; then, in a level, the anima presenter's
-		// cut-scene over the level (its call) and the outro after the last level of lab 4 (the next level after it).
+		// The brick from its hook on the rail, dropped with its main tile over a cell of the grid (it falls).
+		static void Drop(Host host, string button, int x, int y)
+		{
+			Vector3 p = ScreenView.PointOf("BrickButton" + button + "(Clone)").Value;
+			TestHost.Run(host, string.Format(CultureInfo.InvariantCulture, "mouse {0} {1}", p.x, p.y), "press 0", "frames 2", "release 0");
+			PointAt(host, x, y);
+			TestHost.Run(host, "press 0", "release 0", "wait 0.6");
+		}
+
+		static void PointAt(Host host, int x, int y)
+		{
+			S_Brick_Manager level = S_Brick_Manager.instance();
+			Vector3 p = level.GetBrickCamera().WorldToScreenPoint(level.CalculateBrickPosition(new Vector2(x, y)));
+			host.Execute(string.Format(CultureInfo.InvariantCulture, "mouse {0} {1}", p.x, p.y));
+		}
+
+		static S_Brick_Manager LevelLoaded(Host host)
+		{
+			TestHost.Until(host, () => S_Brick_Manager.instance() != null && S_Brick_Manager.instance().GetLevelLoaded() && !S_BrickHolder.instance().AreBricksMoving());
+			return S_Brick_Manager.instance();
+		}
+
+		// The new-world video after the lab-completed sequence, back to the map; there lab 2 level 2, the anima feature's
+		// first level, won: its presenter's click plays the cut-scene over the level, then the blueprint, and the level ends.
 		[Fact]
-		public void TheCutScenesPlayWhereTheCodePlaysThemAndReturnWhereItSendsThem()
+		public void TheNewLabVideoReturnsToTheMapAndTheAnimaPresentersCutScenePlaysOverItsLevel()
 		{
 			string home = TestHost.NewHome();
 			TestHost.StartIn(home, TestHost.ToMenu);
-			for (int i = 0; i < 20; i++) Won(S_SaveManager.instance, 0, i);
+			for (int i = 0; i < 21; i++) Won(S_SaveManager.instance, i / 20, i % 20);
 			S_SaveManager.instance.SaveGameToXml();
 			Host host = TestHost.StartIn(home, TestHost.ToMenu.Concat(new[] { "click Campaign", "wait 3" }).ToArray());
 			S_VideoManager videos = S_VideoManager.instance();
@@ -78,42 +100,83 @@ namespace MouseCraftTests
 			Assert.Equal(S_VideoManager.VideoType.NEW_WORLD, videos.GetCurrentVideoType());
 			TestHost.Run(host, "wait 1");
 			Assert.Contains("text \"A new lab is open!\"", host.Screen());
-			// the map destroys the video it kept and shows the new lab's first cog
+			// the map destroys the video it kept and shows the new lab's next cog
 			TestHost.Until(host, () => Application.loadedLevelName == "mapa" && S_MapManager.instance() != null && !videos.GetIsPlayingMovie());
 			Assert.Null(UnityEngine.Object.FindObjectOfType<S_Video>());
 			Assert.Equal(1, S_MapManager.instance().currentWorldIndex);
 			TestHost.Until(host, () => host.Screen().Contains("button CogNew(Clone)"));
 
-			TestHost.Run(host, "click PreviousWorld", "wait 1");
-			S_Settings.Instance.ChangeTutorialsDisabled();	// level 1 without its guided start, which hides the tools
-			S_Cog cog = UnityEngine.Object.FindObjectsOfType<S_Cog>().Single(c => c.GetWorldNumber() == 0 && c.GetLevelNumber() == 0);
-			Vector3 p = ScreenView.Clickables().Single(pair => pair.Key.transform == cog.transform).Value;
-			host.Execute(string.Format(CultureInfo.InvariantCulture, "click {0} {1}", p.x, p.y));
-			TestHost.Until(host, () => S_Brick_Manager.instance() != null && S_Brick_Manager.instance().GetLevelLoaded());
-			S_Brick_Manager level = S_Brick_Manager.instance();
+			// Lab 2 level 2: the I is a step before the wall; the presenter drops beside the cheese
+			host.Execute("click Lab2/Level2/CogNew(Clone)");
+			S_Brick_Manager level = LevelLoaded(host);
+			Drop(host, "I_NORMAL", 8, 1);
+			TestHost.Run(host, "click PlayButton", "wait 0.5", "click SpeedToggle");
+			TestHost.Until(host, () => host.Screen().Contains("button PresenterANIMA(Clone)"));
+			Assert.Equal(2, level.GetNumberOfCollectedAnima());
 
-			videos.PlayVideoOnSameScene(S_VideoManager.VideoType.CUTSCENE);
-			TestHost.Run(host, "wait 1.2");
-			Assert.True(videos.GetIsPlayingMovie());
-			string screen = host.Screen();
-			Assert.Contains("text \"An anima stone! It glows with a strange power.\"", screen);
-			Assert.Contains("button PlayButton", screen);
-			TestHost.Until(host, () => !videos.GetIsPlayingMovie());
-			TestHost.Run(host, "frames 1");
+			// its click: the cut-scene over the level, with its subtitles
+			TestHost.Run(host, "click PresenterANIMA(Clone)");
+			TestHost.Until(host, () => host.Screen().Contains("text \"An anima stone! It glows with a strange power.\""), 300);
+			Assert.Equal(S_VideoManager.VideoType.CUTSCENE, videos.GetCurrentVideoType());
+			Assert.NotNull(UnityEngine.Object.FindObjectOfType<S_Video>());
+			Assert.Contains("button PauseToggle", host.Screen());
 			Assert.True(level == S_Brick_Manager.instance());
+			TestHost.Run(host, "wait 2");
+			Assert.Contains("text \"Collect the anima stones: they open new labs.\"", host.Screen());
+
+			// back to the level: the blueprint, whose OK lets the level end
+			TestHost.Until(host, () => !videos.GetIsPlayingMovie(), 300);
+			TestHost.Run(host, "frames 1");
 			Assert.Null(UnityEngine.Object.FindObjectOfType<S_Video>());
 			Assert.Equal(CameraClearFlags.Depth, S_GUICamera_MouseCraft.instance().orthoCamera.clearFlags);
-
-			level.worldNumber = 3;
-			level.levelNumber = 19;
-			Scenes.Kit.Set(level, "levelEnded", true);
-			level.SendMessage("LoadNextLevel");
-			TestHost.Until(host, () => videos.GetCurrentVideoType() == S_VideoManager.VideoType.OUTRO && UnityEngine.Object.FindObjectOfType<S_Video>() != null);
-			Assert.True(S_Brick_Manager.instance() == null);
+			Assert.False(level.GetLevelEnded());
+			TestHost.Until(host, () => host.Screen().Contains("button BluePrintOK"), 300);
+			Assert.Contains("text \"Anima stone\"", host.Screen());
+			TestHost.Run(host, "click BluePrintOK");
+			TestHost.Until(host, level.GetLevelEnded, 300);
 			TestHost.Run(host, "wait 1");
-			Assert.Contains("text \"The last experiment is over.\"", host.Screen());
+			Assert.Contains("text \"Level complete!\"", host.Screen());
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		// Lab 4 level 20, the last level, won: Next level plays the outro, which returns to the map of the completed lab 4.
+		[Fact]
+		public void NextLevelAfterTheLastLevelOfLab4PlaysTheOutroAndReturnsToTheMap()
+		{
+			string home = TestHost.NewHome();
+			TestHost.StartIn(home, TestHost.ToMenu);
+			for (int i = 0; i < 79; i++) Won(S_SaveManager.instance, i / 20, i % 20);
+			S_SaveManager.instance.SaveGameToXml();
+			for (int lab = 0; lab < 3; lab++) S_SaveManager.instance.SaveWorldCompleted(lab);
+			Host host = TestHost.StartIn(home, TestHost.ToMenu.Concat(new[] { "click Campaign", "wait 3", "click Lab4/Level20/CogNew(Clone)" }).ToArray());
+			S_VideoManager videos = S_VideoManager.instance();
+
+			// The bomb between the two standing Is, the indestructible O into the acid; once a mouse has the token, the bomb destroyed
+			S_Brick_Manager level = LevelLoaded(host);
+			Drop(host, "O_EXPLODING", 5, 5);
+			Drop(host, "O_INDESTRUCTIBLE", 9, 4);
+			TestHost.Run(host, "click PlayButton", "wait 5", "click DestroyToggle");
+			PointAt(host, 5, 2);
+			TestHost.Run(host, "press 0", "release 0", "wait 0.5", "click SpeedToggle");
+			TestHost.Until(host, level.GetLevelEnded);
+			Assert.Equal(3, level.GetMouseList().Count(m => m.HasFinishedLevel()));
+
+			TestHost.Until(host, () => host.Screen().Contains("button WinNext"));
+			host.Execute("click WinNext");
+			TestHost.Until(host, () => Application.loadedLevelName == "videoPlayer_ffmpeg");
+			Assert.Equal(S_VideoManager.VideoType.OUTRO, videos.GetCurrentVideoType());
+			Assert.True(S_Brick_Manager.instance() == null);
+			TestHost.Until(host, () => host.Screen().Contains("text \"The last experiment is over.\""), 300);
+			TestHost.Run(host, "wait 2.5");
+			Assert.Contains("text \"Thank you for playing MouseCraft!\"", host.Screen());
+
 			TestHost.Until(host, () => Application.loadedLevelName == "mapa" && S_MapManager.instance() != null);
 			Assert.False(videos.GetIsPlayingMovie());
+			Assert.Null(UnityEngine.Object.FindObjectOfType<S_Video>());
+			TestHost.Run(host, "frames 2");
+			Assert.Equal(3, S_MapManager.instance().currentWorldIndex);
+			Assert.True(S_SaveManager.instance.GetIfWorldCompletedInfo(3));
+			Assert.Contains("text \"Lab 4\"", host.Screen());
 			Assert.Empty(Engine.Exceptions);
 		}
 	}
