@@ -92,7 +92,9 @@ namespace MouseCraftPlayer
 			foreach (TextMesh tm in Object.FindObjectsOfType<TextMesh>())
 			{
 				Renderer r = tm.renderer;
-				if (r == null || !r.enabled || string.IsNullOrEmpty(tm.text) || !OnScreen(tm.transform.position, tm.gameObject.layer, out Vector3 p)) continue;
+				Vector3 scale = tm.transform.lossyScale;
+				if (r == null || !r.enabled || string.IsNullOrEmpty(tm.text) || scale.x == 0f || scale.y == 0f) continue;
+				if (!OnScreen(tm.transform.position, tm.gameObject.layer, out Vector3 p)) continue;
 				lines.Add((p, "text \"" + tm.text.Replace("\n", "\\n") + "\"" + At(p)));
 			}
 			foreach (SpriteText st in Object.FindObjectsOfType<SpriteText>())

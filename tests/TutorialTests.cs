@@ -96,12 +96,21 @@ namespace MouseCraftTests
 			Until(host, () => !screen, 300);
 			Assert.True(CursorIs(S_CursorManager.CursorType.NORMAL));
 
+			// The screens placed in labs 3 and 4 (WaterShock, Crumbling, ActivePause) show their first frames
+			foreach (var (lab, level, text) in new[] { (3, 3, "A voltage brick lies in the water."),
+				(3, 20, "Use up your destroy charges before you drop a brick."), (4, 14, "Keep an eye on the mice.") })
+			{
+				S_LevelLoader.instance().LoadPremadeLevel(lab - 1, level - 1, S_LevelLoader.LoadType.PLAY);
+				Until(host, () => host.Screen().Contains("text \"" + text + "\""), 900);
+				WaitForLevel(host);
+			}
+
 			// Tutorials off in the pause menu's options: the level restarted shows none
 			TestHost.Run(host, "click PauseToggle", "click Options", "wait 0.5", "click TutorialsToggle", "click OptionsBack", "wait 0.5", "click Restart");
 			WaitForLevel(host);
 			Assert.True(S_Settings.Instance.GetTutorialsDisabled());
 			Assert.Null(Screen());
-			Assert.DoesNotContain("Press Play first", host.Screen());
+			Assert.DoesNotContain("Keep an eye on the mice.", host.Screen());
 			Assert.Empty(Engine.Exceptions);
 		}
 
