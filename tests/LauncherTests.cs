@@ -22,6 +22,20 @@ namespace MouseCraftTests
 		}
 
 		[Fact]
+		public void SettingsTheLauncherCannotUseFallBackToTheDefaults()
+		{
+			string home = TestHost.NewHome();
+			File.WriteAllText(Path.Combine(home, "Documents") + "\\MiriZa\\MouseCraft\\settings.xml",
+				"<?xml version=\"1.0\"?><settings><languageKey>xx</languageKey><quality>9</quality><screenMode>maybe</screenMode><resolution width=\"123\" height=\"45\" /></settings>");
+			Host host = TestHost.StartIn(home, "wait 1");
+			string screen = host.Screen();
+			Assert.Contains("text \"English\"", screen);
+			Assert.Contains("text \"Medium quality\"", screen);
+			Assert.Contains("text \"1920 x 1080\"", screen);
+			Assert.Contains("text \"Fullscreen\"", screen);
+		}
+
+		[Fact]
 		public void ArrowsChangeTheSettingsAndTheLanguageRelabelsEveryLabel()
 		{
 			Host host = TestHost.Start("wait 1", "click LanguagesRight", "click ResolutionsLeft", "click ScreenRight");

@@ -55,6 +55,17 @@ namespace MouseCraftTests
 		}
 
 		[Fact]
+		public void AnOldPlainTextSaveIsReadAsTheProgress()
+		{
+			string home = TestHost.NewHome();
+			System.IO.File.WriteAllText(System.IO.Path.Combine(home, "Documents") + "\\MiriZa\\MouseCraft\\save.xml",
+				"<?xml version=\"1.0\"?><save><puzzle><level worldNumber=\"0\" levelNumber=\"0\" animaCollected=\"0\" miceNumber=\"3\" maximumAnima=\"0\" /></puzzle><version versionNumber=\"4\" /></save>");
+			TestHost.StartIn(home, TestHost.ToMenu.Concat(new[] { "click Campaign", "wait 3" }).ToArray());
+			Assert.Equal(new[] { "CogGold(Clone)", "CogNew(Clone)" },
+				S_MapManager.instance().worldMaps[0].spawnedCogs.Select(c => c.name).Reverse().ToArray());
+		}
+
+		[Fact]
 		public void IndicatorsAndArrowsMoveBetweenLabsAndALabShortOfAnimaStaysLocked()
 		{
 			Host host = OpenMap(TestHost.NewHome(), save =>
