@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using MouseCraftPlayer;
 using UnityEngine;
 using Xunit;
+using static MouseCraftTests.LevelSteps;
 
 namespace MouseCraftTests
 {
@@ -12,25 +12,6 @@ namespace MouseCraftTests
 	// (src/Resources/Levels/lab2_01 ... lab4_16), played from the pointer as a player would.
 	public class BrickKindTests
 	{
-
-		// From the menu, a level of the campaign (lab and level 1-based); waits until its bricks are on the rail.
-		static Host OpenLevel(int lab, int level)
-		{
-			Host host = TestHost.Start(TestHost.ToMenu);
-			S_LevelLoader.instance().LoadPremadeLevel(lab - 1, level - 1, S_LevelLoader.LoadType.PLAY);
-			TestHost.Until(host, () => S_Brick_Manager.instance() != null && S_Brick_Manager.instance().GetLevelLoaded()
-				&& !S_BrickHolder.instance().AreBricksMoving() && !S_BrickHolder.instance().moving);
-			Assert.Equal("universalLevel" + lab, Application.loadedLevelName);
-			return host;
-		}
-
-		static void PointAt(Host host, int x, int y)
-		{
-			S_Brick_Manager manager = S_Brick_Manager.instance();
-			Vector3 p = manager.GetBrickCamera().WorldToScreenPoint(manager.CalculateBrickPosition(new Vector2(x, y)));
-			host.Execute(string.Format(CultureInfo.InvariantCulture, "mouse {0} {1}", p.x, p.y));
-		}
-
 		// A click on a cell of the grid: press and release there.
 		static void ClickAt(Host host, int x, int y)
 		{
@@ -41,16 +22,7 @@ namespace MouseCraftTests
 		// Takes a brick from its hook on the rail: press on it and hold a moment.
 		static void TakeBrick(Host host, string button)
 		{
-			Vector3 p = ScreenView.PointOf("BrickButton" + button + "(Clone)").Value;
-			TestHost.Run(host, string.Format(CultureInfo.InvariantCulture, "mouse {0} {1}", p.x, p.y), "press 0", "frames 2", "release 0");
-		}
-
-		// The brick in hand, turned (right button) and dropped with its main tile over a cell.
-		static void Drop(Host host, int x, int y, int turns = 0)
-		{
-			for (int i = 0; i < turns; i++) TestHost.Run(host, "press 1", "release 1");
-			PointAt(host, x, y);
-			TestHost.Run(host, "press 0", "release 0");
+			LevelSteps.TakeBrick(host, "BrickButton" + button + "(Clone)");
 		}
 
 		static void Play(Host host, bool fast)

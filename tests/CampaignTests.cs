@@ -1,16 +1,15 @@
 using System;
-using System.Globalization;
 using System.Linq;
 using MouseCraftPlayer;
 using UnityEngine;
 using Xunit;
+using static MouseCraftTests.LevelSteps;
 
 namespace MouseCraftTests
 {
 	// The campaign: the last level of lab 1 won opens lab 2 on the map; the stats of a finished level are saved.
 	public class CampaignTests
 	{
-
 		// The save holds these levels won with 3 mice (lab and level 0-based), with the anima of lab 1 level 13.
 		static void Won(string home, int lab, int levels, bool labCompleted = false)
 		{
@@ -28,12 +27,9 @@ namespace MouseCraftTests
 		// The brick from its hook on the rail, turned, dropped over a cell of the grid.
 		static void Place(Host host, string button, int x, int y, int turns = 0)
 		{
-			Vector3 p = ScreenView.PointOf("BrickButton" + button + "(Clone)").Value;
-			TestHost.Run(host, string.Format(CultureInfo.InvariantCulture, "mouse {0} {1}", p.x, p.y), "press 0", "frames 2", "release 0");
-			for (int i = 0; i < turns; i++) TestHost.Run(host, "press 1", "release 1");
-			S_Brick_Manager manager = S_Brick_Manager.instance();
-			p = manager.GetBrickCamera().WorldToScreenPoint(manager.CalculateBrickPosition(new Vector2(x, y)));
-			TestHost.Run(host, string.Format(CultureInfo.InvariantCulture, "mouse {0} {1}", p.x, p.y), "press 0", "release 0", "wait 1.5");
+			TakeBrick(host, "BrickButton" + button + "(Clone)");
+			Drop(host, x, y, turns);
+			TestHost.Run(host, "wait 1.5");
 		}
 
 		static void PlayToTheEnd(Host host)

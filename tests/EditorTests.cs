@@ -12,7 +12,6 @@ namespace MouseCraftTests
 {
 	public class EditorTests
 	{
-
 		// The main menu's "Level editor": a new level, once the editor has started.
 		static Host NewLevel(string home)
 		{

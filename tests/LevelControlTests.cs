@@ -5,6 +5,7 @@ using System.Linq;
 using MouseCraftPlayer;
 using UnityEngine;
 using Xunit;
+using static MouseCraftTests.LevelSteps;
 
 namespace MouseCraftTests
 {
@@ -12,55 +13,6 @@ namespace MouseCraftTests
 	// wide level and the cat.
 	public class LevelControlTests
 	{
-
-		// From the map, the cog of a lab 1 level (1-based), the levels before it won; waits until the level is loaded
-		// and its bricks are on the rail.
-		static Host OpenLevel(int level)
-		{
-			string home = TestHost.NewHome();
-			if (level > 1)
-			{
-				TestHost.StartIn(home, TestHost.ToMenu);
-				for (int won = 0; won < level - 1; won++)
-					S_SaveManager.instance.AddLevelInfoToList(new LevelInfo { worldNumber = 0, levelNumber = won, miceSurvived = 3 });
-				S_SaveManager.instance.SaveGameToXml();
-			}
-			Host host = TestHost.StartIn(home, TestHost.ToMenu.Concat(new[] { "click Campaign", "wait 3" }).ToArray());
-			if (level == 1) S_Settings.Instance.ChangeTutorialsDisabled();	// level 1 is the guided start: played here without it
-			Click(host, UnityEngine.Object.FindObjectsOfType<S_Cog>().Single(c => c.GetLevelNumber() == level - 1));
-			WaitForLevel(host);
-			return host;
-		}
-
-		static void WaitForLevel(Host host)
-		{
-			TestHost.Until(host, () => S_Brick_Manager.instance() != null && S_Brick_Manager.instance().GetLevelLoaded()
-				&& !S_BrickHolder.instance().AreBricksMoving() && (S_Brick_Manager.instance().GetLevelNumber() == 0 || !S_BrickHolder.instance().moving));
-		}
-
-		static void Click(Host host, Component c)
-		{
-			Vector3 p = ScreenView.Clickables().Single(pair => pair.Key.transform == c.transform).Value;
-			host.Execute(string.Format(CultureInfo.InvariantCulture, "click {0} {1}", p.x, p.y));
-		}
-
-		// The pointer over a cell of the grid.
-		static void PointAt(Host host, int x, int y)
-		{
-			S_Brick_Manager manager = S_Brick_Manager.instance();
-			Vector3 p = manager.GetBrickCamera().WorldToScreenPoint(manager.CalculateBrickPosition(new Vector2(x, y)));
-			host.Execute(string.Format(CultureInfo.InvariantCulture, "mouse {0} {1}", p.x, p.y));
-		}
-
-		// Takes a brick from its hook on the rail and drops it over a cell.
-		static void PlaceBrick(Host host, string button, int x, int y)
-		{
-			Vector3 p = ScreenView.PointOf(button).Value;
-			TestHost.Run(host, string.Format(CultureInfo.InvariantCulture, "mouse {0} {1}", p.x, p.y), "press 0", "frames 2", "release 0");
-			PointAt(host, x, y);
-			TestHost.Run(host, "press 0", "release 0");
-		}
-
 		static List<Vector2> Cells(S_Brick brick)
 		{
 			return brick.p_brickTileArray.Select(t => S_Brick_Manager.instance().CalculateIndex(t.transform.position)).OrderBy(v => v.x).ThenBy(v => v.y).ToList();

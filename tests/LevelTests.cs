@@ -1,17 +1,16 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using MouseCraftPlayer;
 using UnityEngine;
 using Xunit;
+using static MouseCraftTests.LevelSteps;
 
 namespace MouseCraftTests
 {
 	public class LevelTests
 	{
-
 		// Lab 1, level 2 (src/Resources/Levels/lab1_02.xml), as the grid holds it: walls (#), the pre-placed brick (B).
 		static readonly string[] Level2 = {
 			"...............",
@@ -25,54 +24,6 @@ namespace MouseCraftTests
 			"...############",
 			"###############",
 		};
-
-		// From the map, the cog of a lab 1 level (1-based); the levels before it were won in an earlier game (the save
-		// written through S_SaveManager, read when the game starts again). Waits until the level is loaded and its
-		// bricks are on the rail.
-		static Host OpenLevel(int level)
-		{
-			string home = TestHost.NewHome();
-			if (level > 1)
-			{
-				TestHost.StartIn(home, TestHost.ToMenu);
-				for (int won = 0; won < level - 1; won++)
-					S_SaveManager.instance.AddLevelInfoToList(new LevelInfo { worldNumber = 0, levelNumber = won, miceSurvived = 3 });
-				S_SaveManager.instance.SaveGameToXml();
-			}
-			Host host = TestHost.StartIn(home, TestHost.ToMenu.Concat(new[] { "click Campaign", "wait 3" }).ToArray());
-			if (level == 1) S_Settings.Instance.ChangeTutorialsDisabled();	// level 1 is the guided start: played here without it
-			Click(host, UnityEngine.Object.FindObjectsOfType<S_Cog>().Single(c => c.GetLevelNumber() == level - 1));
-			TestHost.Until(host, () => S_Brick_Manager.instance() != null && S_Brick_Manager.instance().GetLevelLoaded()
-				&& !S_BrickHolder.instance().AreBricksMoving() && (level == 1 || !S_BrickHolder.instance().moving));
-			return host;
-		}
-
-		static void Click(Host host, Component c)
-		{
-			Vector3 p = ScreenView.Clickables().Single(pair => pair.Key.transform == c.transform).Value;
-			host.Execute(string.Format(CultureInfo.InvariantCulture, "click {0} {1}", p.x, p.y));
-		}
-
-		// The pointer over a cell of the grid.
-		static void PointAt(Host host, int x, int y)
-		{
-			S_Brick_Manager manager = S_Brick_Manager.instance();
-			Vector3 p = manager.GetBrickCamera().WorldToScreenPoint(manager.CalculateBrickPosition(new Vector2(x, y)));
-			host.Execute(string.Format(CultureInfo.InvariantCulture, "mouse {0} {1}", p.x, p.y));
-		}
-
-		// Takes a brick from its hook on the rail: press on it and hold a moment.
-		static void TakeBrick(Host host, string button)
-		{
-			Vector3 p = ScreenView.PointOf(button).Value;
-			TestHost.Run(host, string.Format(CultureInfo.InvariantCulture, "mouse {0} {1}", p.x, p.y), "press 0", "frames 2", "release 0");
-		}
-
-		static void Drop(Host host, int x, int y)
-		{
-			PointAt(host, x, y);
-			TestHost.Run(host, "press 0", "release 0");
-		}
 
 		static string Grid(IEnumerable<string> rows)
 		{

@@ -8,7 +8,6 @@ namespace MouseCraftTests
 {
 	public class MapTests
 	{
-
 		// The game writes the save through S_SaveManager; started again, it reads it and the campaign button opens the map.
 		static Host OpenMap(string home, Action<S_SaveManager> prepare, params string[] then)
 		{

@@ -1,54 +1,16 @@
 using System;
-using System.Globalization;
 using System.Linq;
 using Holoville.HOTween;
 using MouseCraftPlayer;
 using UnityEngine;
 using Xunit;
+using static MouseCraftTests.LevelSteps;
 
 namespace MouseCraftTests
 {
 	// The tutorial screens of the levels (<screens>) and the feature presenters (<feature>), played from the pointer.
 	public class TutorialTests
 	{
-		static readonly string[] ToMenu = { "wait 1", "click Launch", "wait 2", "key Space", "wait 3.5" };
-
-		// From the menu, a level of the campaign (lab and level 1-based); waits until its bricks are on the rail.
-		static Host OpenLevel(int lab, int level)
-		{
-			Host host = TestHost.Start(ToMenu);
-			S_LevelLoader.instance().LoadPremadeLevel(lab - 1, level - 1, S_LevelLoader.LoadType.PLAY);
-			WaitForLevel(host);
-			return host;
-		}
-
-		static void WaitForLevel(Host host)
-		{
-			Until(host, () => S_Brick_Manager.instance() != null && S_Brick_Manager.instance().GetLevelLoaded()
-				&& !S_BrickHolder.instance().AreBricksMoving() && !S_BrickHolder.instance().moving);
-		}
-
-		static void Until(Host host, Func<bool> done, int maxFrames = 3600)
-		{
-			for (int i = 0; i < maxFrames && !done(); i++) host.Frames(1);
-			Assert.True(done());
-		}
-
-		static void MouseAt(Host host, Vector3 p)
-		{
-			host.Execute(string.Format(CultureInfo.InvariantCulture, "mouse {0} {1}", p.x, p.y));
-		}
-
-		// Takes a brick from its hook and drops it with its main tile over a cell of the grid.
-		static void PlaceBrick(Host host, string button, int x, int y)
-		{
-			MouseAt(host, ScreenView.PointOf("BrickButton" + button + "(Clone)").Value);
-			TestHost.Run(host, "press 0", "frames 2", "release 0");
-			S_Brick_Manager manager = S_Brick_Manager.instance();
-			MouseAt(host, manager.GetBrickCamera().WorldToScreenPoint(manager.CalculateBrickPosition(new Vector2(x, y))));
-			TestHost.Run(host, "press 0", "release 0");
-		}
-
 		static S_TutorialProjector Screen() { return UnityEngine.Object.FindObjectsOfType<S_TutorialProjector>().SingleOrDefault(p => p.GetComponent<S_Tutorial>() != null); }
 
 		// The projector has reached its place (no flight on).
@@ -69,19 +31,19 @@ namespace MouseCraftTests
 			Assert.Contains("button TutorialPoint(Clone)", host.Screen());
 
 			// A brick dropped before Play: it flies to the Undo button, and back once the brick is taken back
-			PlaceBrick(host, "L_NORMAL", 8, 8);
-			Until(host, () => Settled() && host.Screen().Contains("Not like that: press Undo to take it back."), 300);
+			PlaceBrick(host, "BrickButtonL_NORMAL(Clone)", 8, 8);
+			TestHost.Until(host, () => Settled() && host.Screen().Contains("Not like that: press Undo to take it back."), 300);
 			Assert.True(screen.transform.position.x > 4f);
 			TestHost.Run(host, "click UndoButton");
-			Until(host, () => host.Screen().Contains("text \"Press Play first and see where the mice go.\""), 300);
+			TestHost.Until(host, () => host.Screen().Contains("text \"Press Play first and see where the mice go.\""), 300);
 			Assert.Empty(manager.GetActiveBrickArray());
 
 			// Play: the next step; a brick dropped now ends it, and it flies off
 			TestHost.Run(host, "click PlayButton", "wait 1.5");
 			Assert.Equal(1, screen.PathPositionIndex);
 			Assert.Contains("text \"Now drop the brick where it helps them.\"", host.Screen());
-			PlaceBrick(host, "L_NORMAL", 8, 8);
-			Until(host, () => !screen, 300);
+			PlaceBrick(host, "BrickButtonL_NORMAL(Clone)", 8, 8);
+			TestHost.Until(host, () => !screen, 300);
 			Assert.DoesNotContain("Now drop the brick", host.Screen());
 
 			// The level again (pause menu, Restart): a right click on the screen dismisses it
@@ -93,7 +55,7 @@ namespace MouseCraftTests
 			Assert.True(CursorIs(S_CursorManager.CursorType.KILL_MICE));
 			TestHost.Run(host, "press 1", "release 1");
 			Assert.DoesNotContain("Press Play first", host.Screen());
-			Until(host, () => !screen, 300);
+			TestHost.Until(host, () => !screen, 300);
 			Assert.True(CursorIs(S_CursorManager.CursorType.NORMAL));
 
 			// The screens placed in labs 3 and 4 (WaterShock, Crumbling, ActivePause) show their first frames
@@ -101,7 +63,7 @@ namespace MouseCraftTests
 				(3, 20, "Use up your destroy charges before you drop a brick."), (4, 14, "Keep an eye on the mice.") })
 			{
 				S_LevelLoader.instance().LoadPremadeLevel(lab - 1, level - 1, S_LevelLoader.LoadType.PLAY);
-				Until(host, () => host.Screen().Contains("text \"" + text + "\""), 900);
+				TestHost.Until(host, () => host.Screen().Contains("text \"" + text + "\""), 900);
 				WaitForLevel(host);
 			}
 
@@ -120,9 +82,9 @@ namespace MouseCraftTests
 			// Lab 4, level 6: acid; the brick laid across the pit
 			Host host = OpenLevel(4, 6);
 			S_Brick_Manager manager = S_Brick_Manager.instance();
-			PlaceBrick(host, "I_NORMAL", 6, 6);
+			PlaceBrick(host, "BrickButtonI_NORMAL(Clone)", 6, 6);
 			TestHost.Run(host, "wait 1", "click PlayButton", "wait 0.5", "click SpeedToggle");
-			Until(host, () => UnityEngine.Object.FindObjectOfType<S_BrickPresenter>() != null);
+			TestHost.Until(host, () => UnityEngine.Object.FindObjectOfType<S_BrickPresenter>() != null);
 			S_BrickPresenter presenter = UnityEngine.Object.FindObjectOfType<S_BrickPresenter>();
 			Assert.Equal(S_BrickPresenter.FeatureType.ACID, presenter.thisType);
 			Assert.Equal(3, manager.GetMouseCount());
@@ -138,7 +100,7 @@ namespace MouseCraftTests
 			// The click: the blueprint with the feature's title and text, then its OK button
 			TestHost.Run(host, "click PresenterACID(Clone)", "wait 1");
 			Assert.DoesNotContain("button PresenterACID(Clone)", host.Screen());
-			Until(host, () => host.Screen().Contains("button BluePrintOK"), 600);
+			TestHost.Until(host, () => host.Screen().Contains("button BluePrintOK"), 600);
 			string screen = host.Screen();
 			Assert.Contains("text \"Acid\"", screen);
 			Assert.Contains("text \"Acid kills the mice that fall into it.\"", screen);
@@ -146,7 +108,7 @@ namespace MouseCraftTests
 
 			// OK: it goes, and the level ends with its win panel
 			TestHost.Run(host, "click BluePrintOK");
-			Until(host, () => !presenter && manager.GetLevelEnded(), 300);
+			TestHost.Until(host, () => !presenter && manager.GetLevelEnded(), 300);
 			TestHost.Run(host, "wait 1");
 			screen = host.Screen();
 			Assert.DoesNotContain("text \"Acid\"", screen);

@@ -1,15 +1,14 @@
 using System;
-using System.Globalization;
 using System.Linq;
 using MouseCraftPlayer;
 using UnityEngine;
 using Xunit;
+using static MouseCraftTests.LevelSteps;
 
 namespace MouseCraftTests
 {
 	public class VideoTests
 	{
-
 		static void Won(S_SaveManager save, int lab, int level)
 		{
 			save.AddLevelInfoToList(new LevelInfo { worldNumber = lab, levelNumber = level, animaCollected = 2, miceSurvived = 3, maximumAmountOfAnima = 3 });
@@ -65,17 +64,8 @@ namespace MouseCraftTests
 		// The brick from its hook on the rail, dropped with its main tile over a cell of the grid (it falls).
 		static void Drop(Host host, string button, int x, int y)
 		{
-			Vector3 p = ScreenView.PointOf("BrickButton" + button + "(Clone)").Value;
-			TestHost.Run(host, string.Format(CultureInfo.InvariantCulture, "mouse {0} {1}", p.x, p.y), "press 0", "frames 2", "release 0");
-			PointAt(host, x, y);
-			TestHost.Run(host, "press 0", "release 0", "wait 0.6");
-		}
-
-		static void PointAt(Host host, int x, int y)
-		{
-			S_Brick_Manager level = S_Brick_Manager.instance();
-			Vector3 p = level.GetBrickCamera().WorldToScreenPoint(level.CalculateBrickPosition(new Vector2(x, y)));
-			host.Execute(string.Format(CultureInfo.InvariantCulture, "mouse {0} {1}", p.x, p.y));
+			PlaceBrick(host, "BrickButton" + button + "(Clone)", x, y);
+			TestHost.Run(host, "wait 0.6");
 		}
 
 		static S_Brick_Manager LevelLoaded(Host host)

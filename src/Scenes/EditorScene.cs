@@ -43,16 +43,7 @@ namespace Scenes
 			#region GRID
 			// The active field, 10 cells high, its bottom row at y -5 (S_Brick_Manager.CalculateIndex). In the editor it keeps
 			// its collider (the bounds a brick must be in), out of the way of the pointer.
-			GameObject gridObject = Kit.Layer(Kit.Make("Grid", null, 0f, -0.5f, 16.3f), "Ignore Raycast");
-			gridObject.transform.localScale = new Vector3(15f, 10f, 1f);
-			S_Grid grid = gridObject.AddComponent<S_Grid>();
-			Kit.Set(grid, "p_thisTransform", gridObject.transform);
-			Kit.Set(grid, "p_activeFieldRenderer", Kit.Quad(gridObject, 1f, 1f));
-			Animation stripes = Kit.Animation(gridObject, Kit.Clip("stripeMask", 2f));
-			stripes.clip.wrapMode = WrapMode.Loop;
-			Kit.Set(grid, "p_stripeMaskAnimation", stripes);
-			Kit.Set(grid, "p_stripeMask", new Texture2D(4, 4));
-			Kit.Set(grid, "p_circleMask", new Texture2D(4, 4));
+			Kit.Layer(LevelScene.Grid(), "Ignore Raycast");
 			#endregion
 
 			#region LEVEL MODEL
@@ -63,10 +54,10 @@ namespace Scenes
 			manager.dragCamera = brickCamera;
 			Kit.Set(manager, "assetsHolder", assets);
 			Kit.Set(manager, "p_brickPrefabs", BrickPrefabs.Bricks);
-			Kit.Set(manager, "p_staticMeshes", Meshes("StaticMesh", 19));
-			Kit.Set(manager, "p_frameMeshes", Meshes("LiquidFrameMesh", 24));
-			Kit.Set(manager, "p_liquidMeshes", Meshes("LiquidMesh", 24));
-			Kit.Set(manager, "p_staticElementMergedMesh", MergedMesh("StaticElements"));
+			Kit.Set(manager, "p_staticMeshes", LevelScene.Meshes("StaticMesh", 19));
+			Kit.Set(manager, "p_frameMeshes", LevelScene.Meshes("LiquidFrameMesh", 24));
+			Kit.Set(manager, "p_liquidMeshes", LevelScene.Meshes("LiquidMesh", 24));
+			Kit.Set(manager, "p_staticElementMergedMesh", LevelScene.MergedMesh("StaticElements", LabColor));
 			Kit.Set(manager, "p_brickCamera", brickCamera);
 			Kit.Set(manager, "p_mainCameraTransform", rig.transform);
 			using (Kit.Prefabs())
@@ -84,21 +75,6 @@ namespace Scenes
 			Gui();
 		}
 
-		static Mesh[] Meshes(string name, int count)
-		{
-			Mesh[] meshes = new Mesh[count];
-			for (int i = 0; i < count; i++) meshes[i] = new Mesh { name = name + i };
-			return meshes;
-		}
-
-		static MeshFilter MergedMesh(string name)
-		{
-			GameObject go = Kit.Make(name);
-			MeshFilter filter = go.AddComponent<MeshFilter>();
-			filter.sharedMesh = new Mesh { name = name };
-			go.AddComponent<MeshRenderer>().sharedMaterial = Kit.Material(LabColor);
-			return filter;
-		}
 
 		#region PREFABS
 		// The cheese (2 cells) or the reel (3 x 2 cells) that the editor carries and drops: placed at its index less the
@@ -409,13 +385,7 @@ namespace Scenes
 		// An EZ GUI control of that size (pixels of a 1080 high screen) that calls the target's method.
 		static T Control<T>(string name, Transform parent, float x, float y, float size, MonoBehaviour target, string method) where T : AutoSpriteControlBase
 		{
-			GameObject go = Kit.Make(name, parent, x, y, 0f);
-			T control = go.AddComponent<T>();
-			control.SetSize(size * s_unit, size * s_unit);
-			control.scriptWithMethodToInvoke = target;
-			control.methodToInvoke = method;
-			go.AddComponent<BoxCollider>().size = new Vector3(size * s_unit, size * s_unit, 1f);
-			return control;
+			return Kit.Control<T>(name, parent, x, y, size * s_unit, size * s_unit, target, method);
 		}
 
 		static UIStateToggleBtn Toggle(string name, Transform parent, float x, float y, float size, MonoBehaviour target, string method, params string[] states)
@@ -438,17 +408,7 @@ namespace Scenes
 		// A text in the current language (S_GUI_TextMeshElement sets and sizes it at its start).
 		static TextMesh Label(string name, Transform parent, float x, float y, string key, float size, TextAnchor anchor = TextAnchor.MiddleCenter)
 		{
-			TextMesh text = Kit.Text(name, parent, x, y, "", size * s_unit, anchor);
-			text.transform.localPosition = new Vector3(x, y, -0.5f);
-			S_GUI_TextMeshElement element = text.gameObject.AddComponent<S_GUI_TextMeshElement>();
-			element.elementTransform = text.transform;
-			element.textMesh = text;
-			element.useLocals = true;
-			element.localsKey = key;
-			element.scaleType = S_GUI_Element.GUIScaleType.SCALE_BY_HEIGHT;
-			element.basicCharacterSize = size * 1800f / 1080f;
-			element.dontSetPosition = true;
-			return text;
+			return Kit.Label(name, parent, x, y, -0.5f, key, size * s_unit, size * 1800f / 1080f, anchor).textMesh;
 		}
 		#endregion
 	}

@@ -99,16 +99,39 @@ namespace Scenes
 			return tm;
 		}
 
+		/// <summary>A localized text: its S_GUI_TextMeshElement sets the key's text and sizes it (basicCharacterSize, by the
+		/// screen) at its start, in place.</summary>
+		public static S_GUI_TextMeshElement Label(string name, Transform parent, float x, float y, float z, string key, float characterSize, float basicCharacterSize, TextAnchor anchor = TextAnchor.MiddleCenter)
+		{
+			TextMesh text = Text(name, parent, x, y, "", characterSize, anchor);
+			text.transform.localPosition = new Vector3(x, y, z);
+			S_GUI_TextMeshElement element = text.gameObject.AddComponent<S_GUI_TextMeshElement>();
+			element.elementTransform = text.transform;
+			element.textMesh = text;
+			element.useLocals = true;
+			element.localsKey = key;
+			element.scaleType = S_GUI_Element.GUIScaleType.SCALE_BY_HEIGHT;
+			element.basicCharacterSize = basicCharacterSize;
+			element.dontSetPosition = true;
+			return element;
+		}
+
 		/// <summary>An EZ GUI button whose methodToInvoke is the target's method.</summary>
 		public static UIButton Button(string name, Transform parent, float x, float y, float width, float height, MonoBehaviour target, string method)
 		{
+			return Control<UIButton>(name, parent, x, y, width, height, target, method);
+		}
+
+		/// <summary>An EZ GUI control of that size, with its collider, whose methodToInvoke is the target's method.</summary>
+		public static T Control<T>(string name, Transform parent, float x, float y, float width, float height, MonoBehaviour target, string method) where T : AutoSpriteControlBase
+		{
 			GameObject go = Make(name, parent, x, y, 0f);
-			UIButton button = go.AddComponent<UIButton>();
-			button.SetSize(width, height);
-			button.scriptWithMethodToInvoke = target;
-			button.methodToInvoke = method;
+			T control = go.AddComponent<T>();
+			control.SetSize(width, height);
+			control.scriptWithMethodToInvoke = target;
+			control.methodToInvoke = method;
 			go.AddComponent<BoxCollider>().size = new Vector3(width, height, 1f);
-			return button;
+			return control;
 		}
 
 		public static Camera Camera(string name, Transform parent, bool orthographic, float size, string[] layers, float depth)

@@ -71,17 +71,7 @@ namespace Scenes
 			#endregion
 
 			#region GRID
-			// The active field, 10 cells high, its bottom row at y -5 (S_Brick_Manager.CalculateIndex); S_Grid sizes it.
-			GameObject gridObject = Kit.Make("Grid", null, 0f, -0.5f, 16.3f);
-			gridObject.transform.localScale = new Vector3(15f, 10f, 1f);
-			S_Grid grid = gridObject.AddComponent<S_Grid>();
-			Kit.Set(grid, "p_thisTransform", gridObject.transform);
-			Kit.Set(grid, "p_activeFieldRenderer", Kit.Quad(gridObject, 1f, 1f));
-			Animation stripes = Kit.Animation(gridObject, Kit.Clip("stripeMask", 2f));
-			stripes.clip.wrapMode = WrapMode.Loop;
-			Kit.Set(grid, "p_stripeMaskAnimation", stripes);
-			Kit.Set(grid, "p_stripeMask", new Texture2D(4, 4));
-			Kit.Set(grid, "p_circleMask", new Texture2D(4, 4));
+			Grid();
 			#endregion
 
 			#region RAIL
@@ -155,14 +145,30 @@ namespace Scenes
 			Hud(manager, holder);
 		}
 
-		static Mesh[] Meshes(string name, int count)
+		// The active field, 10 cells high, its bottom row at y -5 (S_Brick_Manager.CalculateIndex); S_Grid sizes it.
+		internal static GameObject Grid()
+		{
+			GameObject gridObject = Kit.Make("Grid", null, 0f, -0.5f, 16.3f);
+			gridObject.transform.localScale = new Vector3(15f, 10f, 1f);
+			S_Grid grid = gridObject.AddComponent<S_Grid>();
+			Kit.Set(grid, "p_thisTransform", gridObject.transform);
+			Kit.Set(grid, "p_activeFieldRenderer", Kit.Quad(gridObject, 1f, 1f));
+			Animation stripes = Kit.Animation(gridObject, Kit.Clip("stripeMask", 2f));
+			stripes.clip.wrapMode = WrapMode.Loop;
+			Kit.Set(grid, "p_stripeMaskAnimation", stripes);
+			Kit.Set(grid, "p_stripeMask", new Texture2D(4, 4));
+			Kit.Set(grid, "p_circleMask", new Texture2D(4, 4));
+			return gridObject;
+		}
+
+		internal static Mesh[] Meshes(string name, int count)
 		{
 			Mesh[] meshes = new Mesh[count];
 			for (int i = 0; i < count; i++) meshes[i] = new Mesh { name = name + i };
 			return meshes;
 		}
 
-		static MeshFilter MergedMesh(string name, Color color)
+		internal static MeshFilter MergedMesh(string name, Color color)
 		{
 			GameObject go = Kit.Make(name);
 			MeshFilter filter = go.AddComponent<MeshFilter>();
@@ -388,13 +394,8 @@ namespace Scenes
 		// An EZ GUI control that calls the manager's method, with its localized label under it.
 		static T Control<T>(string name, Transform parent, float x, float y, float size, MonoBehaviour target, string method, string labelKey) where T : AutoSpriteControlBase
 		{
-			GameObject go = Kit.Make(name, parent, x, y, 0f);
-			T control = go.AddComponent<T>();
-			control.SetSize(size * s_unit, size * s_unit);
-			control.scriptWithMethodToInvoke = target;
-			control.methodToInvoke = method;
-			go.AddComponent<BoxCollider>().size = new Vector3(size * s_unit, size * s_unit, 1f);
-			Label(name + "Label", go.transform, 0f, -0.65f * size * s_unit, labelKey, size / 5f);
+			T control = Kit.Control<T>(name, parent, x, y, size * s_unit, size * s_unit, target, method);
+			Label(name + "Label", control.transform, 0f, -0.65f * size * s_unit, labelKey, size / 5f);
 			return control;
 		}
 
@@ -436,16 +437,7 @@ namespace Scenes
 		// A text in the current language (S_GUI_TextMeshElement sets and sizes it at its start).
 		static TextMesh Label(string name, Transform parent, float x, float y, string key, float size)
 		{
-			TextMesh text = Kit.Text(name, parent, x, y, "", size * s_unit);
-			S_GUI_TextMeshElement element = text.gameObject.AddComponent<S_GUI_TextMeshElement>();
-			element.elementTransform = text.transform;
-			element.textMesh = text;
-			element.useLocals = true;
-			element.localsKey = key;
-			element.scaleType = S_GUI_Element.GUIScaleType.SCALE_BY_HEIGHT;
-			element.basicCharacterSize = size * 1800f / 1080f;
-			element.dontSetPosition = true;
-			return text;
+			return Kit.Label(name, parent, x, y, 0f, key, size * s_unit, size * 1800f / 1080f).textMesh;
 		}
 
 		// A button mapping: its elements in a row (left/right) or a column (up/down).

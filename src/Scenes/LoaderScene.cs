@@ -63,17 +63,11 @@ namespace Scenes
 		// A localized title: the element places it (xPosition/yPosition are fractions of half the screen) and scales it.
 		static TextMesh Title(Transform parent, string name, string key, float yPosition)
 		{
-			TextMesh text = Kit.Text(name, parent, 0f, 0f, "", 0.5f);
-			S_GUI_TextMeshElement element = text.gameObject.AddComponent<S_GUI_TextMeshElement>();
-			element.elementTransform = text.transform;
-			element.textMesh = text;
-			element.useLocals = true;
-			element.localsKey = key;
-			element.scaleType = S_GUI_Element.GUIScaleType.SCALE_BY_HEIGHT;
-			element.basicCharacterSize = 1.5f;
+			S_GUI_TextMeshElement element = Kit.Label(name, parent, 0f, 0f, 0f, key, 0.5f, 1.5f);
+			element.dontSetPosition = false;
 			element.xPosition = parent.name == "Launch" ? 0f : -0.55f;
 			element.yPosition = yPosition;
-			return text;
+			return element.textMesh;
 		}
 	}
 }

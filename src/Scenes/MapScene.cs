@@ -222,16 +222,7 @@ namespace Scenes
 		// A localized label: the element scales it and sets its text, in place.
 		static TextMesh Label(string name, Transform parent, float x, float y, string key, float size)
 		{
-			TextMesh text = Kit.Text(name, parent, x, y, "", size);
-			S_GUI_TextMeshElement element = text.gameObject.AddComponent<S_GUI_TextMeshElement>();
-			element.elementTransform = text.transform;
-			element.textMesh = text;
-			element.useLocals = true;
-			element.localsKey = key;
-			element.dontSetPosition = true;
-			element.scaleType = S_GUI_Element.GUIScaleType.SCALE_BY_HEIGHT;
-			element.basicCharacterSize = size;
-			return text;
+			return Kit.Label(name, parent, x, y, 0f, key, size, size).textMesh;
 		}
 
 		// The sprite element of a button (the map waits until the arrows' elements are initiated to hide them); its click sound.

@@ -83,17 +83,7 @@ namespace Scenes
 		// A text of the blueprint, localized and sized by its element when the blueprint is set up.
 		static TextMesh Label(string name, Transform parent, float x, float y, string key, float size, float unit)
 		{
-			TextMesh text = Kit.Text(name, parent, x, y, "", size * unit);
-			text.transform.localPosition = new Vector3(x, y, -0.5f);
-			S_GUI_TextMeshElement element = text.gameObject.AddComponent<S_GUI_TextMeshElement>();
-			element.elementTransform = text.transform;
-			element.textMesh = text;
-			element.useLocals = true;
-			element.localsKey = key;
-			element.scaleType = S_GUI_Element.GUIScaleType.SCALE_BY_HEIGHT;
-			element.basicCharacterSize = size;
-			element.dontSetPosition = true;
-			return text;
+			return Kit.Label(name, parent, x, y, -0.5f, key, size * unit, size).textMesh;
 		}
 
 		static S_ButtonMapping Mapping(GameObject host, S_ButtonMapping.MappingType type, Transform element)

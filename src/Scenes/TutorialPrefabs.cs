@@ -129,15 +129,7 @@ namespace Scenes
 		{
 			GameObject frame = Kit.Make(name, strip, x, 0f, 0f);
 			Kit.Quad(frame, ScreenWidth, ScreenHeight).sharedMaterial = Kit.Material(new Color(0.9f, 0.95f, 1f));
-			TextMesh text = Kit.Text(name + "Text", frame.transform, 0f, 0f, "", 0.12f);
-			text.transform.localPosition = new Vector3(0f, 0f, -0.05f);
-			S_GUI_TextMeshElement element = text.gameObject.AddComponent<S_GUI_TextMeshElement>();
-			element.elementTransform = text.transform;
-			element.textMesh = text;
-			element.useLocals = true;
-			element.localsKey = key;
-			element.scaleType = S_GUI_Element.GUIScaleType.NOT_SCALE;
-			element.dontSetPosition = true;
+			Kit.Label(name + "Text", frame.transform, 0f, 0f, -0.05f, key, 0.12f, 0f).scaleType = S_GUI_Element.GUIScaleType.NOT_SCALE;
 		}
 	}
 }
