@@ -17,13 +17,10 @@ public class AudioObject : MonoBehaviour
 	[NonSerialized] FadeEnd m_fadeEnd;
 
 	public string audioID { get { return m_item != null ? m_item.Name : ""; } }
-	public AudioItem audioItem { get { return m_item; } }
 	public AudioCategory category { get { return m_category; } }
 	public AudioClip clip { get { return m_clip; } }
 	public float clipLength { get { return m_clip != null ? m_clip.length : 0f; } }
-	public float audioTime { get { Sync(); return m_position; } }
 	public float volume { get { return m_volume; } set { m_volume = value; } }
-	public float volumeTotal { get { Sync(); return m_volume * (m_category != null ? m_category.Volume : 1f) * m_fade; } }
 	public float pitch { get { return m_pitch; } set { Sync(); m_pitch = value; } }
 
 	internal void Setup(AudioItem item, AudioCategory category, AudioClip clip, float volume, float delay, float startTime)

@@ -36,10 +36,7 @@ public abstract class AutoSpriteControlBase : AutoSpriteBase, IUIObject
 	}
 
 	public void AddInputDelegate(EZInputDelegate del) { m_inputDelegate += del; }
-	public void RemoveInputDelegate(EZInputDelegate del) { m_inputDelegate -= del; }
 	public void SetInputDelegate(EZInputDelegate del) { m_inputDelegate = del; }
-	public void AddValueChangedDelegate(EZValueChangedDelegate del) { m_changeDelegate += del; }
-	public void RemoveValueChangedDelegate(EZValueChangedDelegate del) { m_changeDelegate -= del; }
 	public void SetValueChangedDelegate(EZValueChangedDelegate del) { m_changeDelegate = del; }
 
 	// An event from the UIManager: the input delegates first (they may change the event), then the control's own
@@ -336,7 +333,6 @@ public class UITextField : AutoSpriteControlBase, IKeyFocusable
 		}
 	}
 
-	public bool HasFocus { get { return m_focused; } }
 	public string Content { get { return text; } }
 
 	protected override void Start()
@@ -346,8 +342,6 @@ public class UITextField : AutoSpriteControlBase, IKeyFocusable
 	}
 
 	public void AddCommitDelegate(EZKeyboardCommitDelegate del) { m_commitDelegate += del; }
-	public void RemoveCommitDelegate(EZKeyboardCommitDelegate del) { m_commitDelegate -= del; }
-	public void SetCommitDelegate(EZKeyboardCommitDelegate del) { m_commitDelegate = del; }
 
 	public void GotFocus() { m_focused = true; }
 	public void LostFocus() { m_focused = false; }
@@ -404,22 +398,12 @@ public class UIScrollList : MonoBehaviour
 	[NonSerialized] readonly List<GameObject> m_items = new List<GameObject>();
 
 	public int Count { get { return m_items.Count; } }
-	public GameObject GetItem(int index) { return index >= 0 && index < m_items.Count ? m_items[index] : null; }
 
 	public void AddItem(GameObject item) { InsertItem(item, m_items.Count); }
 	public void InsertItem(GameObject item, int index)
 	{
 		item.transform.parent = transform;
 		m_items.Insert(Mathf.Clamp(index, 0, m_items.Count), item);
-		PositionItems();
-	}
-
-	public void RemoveItem(int index, bool destroy)
-	{
-		if (index < 0 || index >= m_items.Count) return;
-		GameObject item = m_items[index];
-		m_items.RemoveAt(index);
-		if (destroy) Destroy(item);
 		PositionItems();
 	}
 

@@ -95,7 +95,6 @@ public class EZTransition
 	}
 
 	public void AddTransitionStartDelegate(OnTransitionStartDelegate del) { m_startDelegate += del; }
-	public void RemoveTransitionStartDelegate(OnTransitionStartDelegate del) { m_startDelegate -= del; }
 	public void AddTransitionEndDelegate(OnTransitionEndDelegate del) { m_endDelegate += del; }
 	public void RemoveTransitionEndDelegate(OnTransitionEndDelegate del) { m_endDelegate -= del; }
 

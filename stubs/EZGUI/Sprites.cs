@@ -68,7 +68,6 @@ public class AutoSpriteBase : SpriteBase
 	[NonSerialized] int m_animIndex = -1;
 	[NonSerialized] string m_animName = "";
 
-	public int CurAnimIndex { get { return m_animIndex; } }
 	public string CurAnimName { get { return m_animName; } }
 	public bool IsAnimating() { return m_animIndex >= 0 || m_animName != ""; }
 
@@ -90,7 +89,6 @@ public class AutoSpriteBase : SpriteBase
 		m_animName = name ?? "";
 	}
 
-	public void StopAnim() { m_animIndex = -1; m_animName = ""; }
 }
 
 public class PackedSprite : AutoSpriteBase { }

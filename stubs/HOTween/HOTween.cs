@@ -17,8 +17,6 @@ namespace Holoville.HOTween
 		}
 
 		#region INIT
-		public static void Init() { Init(false, true, false); }
-		public static void Init(bool permanentInstance) { Init(permanentInstance, true, false); }
 		public static void Init(bool permanentInstance, bool renameInstanceToCountTweens, bool allowOverlap)
 		{
 			if (s_instance) return;
@@ -50,7 +48,7 @@ namespace Holoville.HOTween
 
 		internal static void Add(ABSTweenComponent tween)
 		{
-			if (!s_instance) Init();
+			if (!s_instance) Init(false, true, false);
 			if (!s_tweens.Contains(tween)) s_tweens.Add(tween);
 		}
 		internal static void Remove(ABSTweenComponent tween) { s_tweens.Remove(tween); }
@@ -58,28 +56,16 @@ namespace Holoville.HOTween
 
 		#region TWEEN
 		public static Tweener To(object target, float duration, TweenParms parms) { return Make(target, duration, parms, false); }
-		public static Tweener To(object target, float duration, string propName, object endValue)
-		{
-			return To(target, duration, propName, endValue, false);
-		}
-		public static Tweener To(object target, float duration, string propName, object endValue, bool isRelative)
-		{
-			return Make(target, duration, new TweenParms().Prop(propName, endValue, isRelative), false);
-		}
 
 		public static Tweener From(object target, float duration, TweenParms parms) { return Make(target, duration, parms, true); }
 		public static Tweener From(object target, float duration, string propName, object fromValue)
 		{
-			return From(target, duration, propName, fromValue, false);
-		}
-		public static Tweener From(object target, float duration, string propName, object fromValue, bool isRelative)
-		{
-			return Make(target, duration, new TweenParms().Prop(propName, fromValue, isRelative), true);
+			return Make(target, duration, new TweenParms().Prop(propName, fromValue), true);
 		}
 
 		static Tweener Make(object target, float duration, TweenParms parms, bool isFrom)
 		{
-			if (!s_instance) Init();
+			if (!s_instance) Init(false, true, false);
 			if (target == null || (target is UnityEngine.Object o && !o))
 			{
 				Debug.LogWarning("HOTween: can't tween a null target");
@@ -92,37 +78,20 @@ namespace Holoville.HOTween
 		#endregion
 
 		#region CONTROL
-		public static int Kill() { return ForEach(t => true, t => t.Kill()); }
 		public static int Kill(object target) { return ForEach(t => IsOf(t, target), t => t.Kill()); }
 		public static int Kill(string id) { return ForEach(t => t.m_id == id, t => t.Kill()); }
-		public static int Kill(int intId) { return ForEach(t => t.m_intId == intId, t => t.Kill()); }
 
 		public static int Complete() { return ForEach(t => true, t => t.Complete()); }
 		public static int Complete(object target) { return ForEach(t => IsOf(t, target), t => t.Complete()); }
 		public static int Complete(string id) { return ForEach(t => t.m_id == id, t => t.Complete()); }
-		public static int Complete(int intId) { return ForEach(t => t.m_intId == intId, t => t.Complete()); }
 
-		public static int Pause() { return ForEach(t => true, t => t.Pause()); }
 		public static int Pause(object target) { return ForEach(t => IsOf(t, target), t => t.Pause()); }
-		public static int Pause(string id) { return ForEach(t => t.m_id == id, t => t.Pause()); }
-		public static int Pause(int intId) { return ForEach(t => t.m_intId == intId, t => t.Pause()); }
 
-		public static int Play() { return ForEach(t => true, t => t.Play()); }
-		public static int Play(object target) { return ForEach(t => IsOf(t, target), t => t.Play()); }
-		public static int Play(string id) { return ForEach(t => t.m_id == id, t => t.Play()); }
-		public static int Play(int intId) { return ForEach(t => t.m_intId == intId, t => t.Play()); }
-
-		// True while a tween of the target (or with the id) is running: not paused, not complete.
+		// True while a tween of the target is running: not paused, not complete.
 		public static bool IsTweening(object target)
 		{
 			foreach (ABSTweenComponent t in s_tweens)
 				if (IsOf(t, target) && t is Tweener tw && tw.IsRunning) return true;
-			return false;
-		}
-		public static bool IsTweening(string id)
-		{
-			foreach (ABSTweenComponent t in s_tweens)
-				if (t.m_id == id && t is Tweener tw && tw.IsRunning) return true;
 			return false;
 		}
 

@@ -13,17 +13,9 @@ namespace Holoville.HOTween
 	public class PlugSetColor
 	{
 		internal readonly Color m_endValue;
-		internal readonly bool m_isRelative;
-		internal EaseType? m_easeType;
 		internal string m_propertyName = "_Color";
 
 		public PlugSetColor(Color endValue) { m_endValue = endValue; }
-		public PlugSetColor(Color endValue, bool isRelative) { m_endValue = endValue; m_isRelative = isRelative; }
-		public PlugSetColor(Color endValue, EaseType easeType) { m_endValue = endValue; m_easeType = easeType; }
-		public PlugSetColor(Color endValue, EaseType easeType, bool isRelative)
-		{
-			m_endValue = endValue; m_easeType = easeType; m_isRelative = isRelative;
-		}
 
 		public PlugSetColor Property(string colorName) { m_propertyName = colorName; return this; }
 	}

@@ -188,7 +188,7 @@ namespace Holoville.HOTween
 				case LoopType.Incremental: offset = loop; break;
 			}
 			foreach (PropTween p in m_props)
-				p.Apply(offset, Easing.Evaluate(p.m_easeType ?? m_parms.m_easeType, m_parms.m_easeCurve, t));
+				p.Apply(offset, Easing.Evaluate(m_parms.m_easeType, m_parms.m_easeCurve, t));
 		}
 
 		void Finish()
@@ -234,7 +234,6 @@ namespace Holoville.HOTween
 		Kind m_kind;
 		float[] m_start;
 		float[] m_change;
-		internal EaseType? m_easeType;
 
 		internal static PropTween Create(object target, TweenParms.PropSpec spec)
 		{
@@ -249,8 +248,6 @@ namespace Holoville.HOTween
 				p.m_plug = plug;
 				p.m_kind = Kind.Color;
 				p.m_endValue = plug.m_endValue;
-				p.m_isRelative = plug.m_isRelative;
-				p.m_easeType = plug.m_easeType;
 				return p;
 			}
 			Type memberType = null;

@@ -11,15 +11,11 @@ namespace UnityEngine
 		public static string loadedLevelName { get { return m_loadedLevelName; } }
 		public static bool isEditor { get { return false; } }
 		public static bool isPlaying { get { return true; } }
-		public static bool isLoadingLevel { get { return false; } }
 		public static RuntimePlatform platform { get { return RuntimePlatform.WindowsPlayer; } }
 		public static string dataPath { get { return Engine.DataPath; } }
 		public static string persistentDataPath { get { return Engine.PersistentDataPath; } }
-		public static bool runInBackground { get; set; }
-		public static int targetFrameRate { get; set; } = -1;
 
 		public static void LoadLevel(string name) { Engine.QueueLoad(name, new AsyncOperation()); }
-		public static void LoadLevelAdditive(string name) { Engine.QueueLoad(name, new AsyncOperation { m_additive = true }); }
 		public static AsyncOperation LoadLevelAsync(string levelName)
 		{
 			AsyncOperation op = new AsyncOperation();

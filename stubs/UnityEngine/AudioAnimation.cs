@@ -167,8 +167,6 @@ namespace UnityEngine
 		public void Rewind(string name) { AnimationState s = Find(name); if (s != null) s.time = 0f; }
 		public void Sample() { }
 
-		public AnimationClip GetClip(string name) { return Find(name)?.clip; }
-		public int GetClipCount() { return States().Count; }
 		public void AddClip(AnimationClip clip, string newName)
 		{
 			int i = m_clipNames.IndexOf(newName);
@@ -274,8 +272,6 @@ namespace UnityEngine
 		internal AudioClip() { }
 
 		public float length { get { return m_length; } }
-		public int samples { get { return (int)Math.Round(m_length * m_frequency); } }
-		public int frequency { get { return m_frequency; } }
 		public int channels { get { return m_channels; } }
 
 		/// <summary>A silent clip of that length (the stand-ins make clips this way).</summary>
@@ -300,7 +296,6 @@ namespace UnityEngine
 		public float volume { get { return m_volume; } set { m_volume = Mathf.Clamp01(value); } }
 		public float pitch { get { return m_pitch; } set { Sync(); m_pitch = value; } }
 		public bool loop { get { return m_loop; } set { Sync(); m_loop = value; } }
-		public bool mute { get { return m_mute; } set { m_mute = value; } }
 		public bool playOnAwake { get { return m_playOnAwake; } set { m_playOnAwake = value; } }
 		public float time
 		{

@@ -22,7 +22,6 @@ namespace UnityEngine
 
 		public bool isOrthoGraphic { get { return orthographic; } set { orthographic = value; } }
 		public float aspect { get { return m_aspect > 0f ? m_aspect : pixelWidth / Mathf.Max(1f, pixelHeight); } set { m_aspect = value; } }
-		public void ResetAspect() { m_aspect = -1f; }
 		public Rect pixelRect
 		{
 			get { return new Rect(rect.x * Screen.width, rect.y * Screen.height, rect.width * Screen.width, rect.height * Screen.height); }
@@ -40,7 +39,6 @@ namespace UnityEngine
 			get { return Object.FindObjectsOfType<Camera>().Where(c => c.enabled).ToArray(); }
 		}
 		public static Camera current { get { return main; } }
-		public static int allCamerasCount { get { return allCameras.Length; } }
 
 		#region CONVERSIONS
 		// Camera space here: x right, y up, z forward (the distance in front of the camera).
@@ -84,7 +82,5 @@ namespace UnityEngine
 		}
 		public Ray ScreenPointToRay(Vector3 position) { return ViewportPointToRay(ScreenToViewportPoint(position)); }
 		#endregion
-
-		public void Render() { }
 	}
 }

@@ -26,8 +26,6 @@ namespace UnityEngine
 		bool m_done;
 		public bool isDone { get { return m_done; } }
 		public float progress { get { return m_done ? 1f : 0f; } }
-		public bool allowSceneActivation { get; set; } = true;
-		public int priority { get; set; }
 		internal void Complete() { m_done = true; }
 		bool IYieldWait.keepWaiting { get { return !m_done; } }
 	}

@@ -19,8 +19,6 @@ namespace UnityEngine
 		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
 		public static void DrawRay(Vector3 start, Vector3 dir) { }
 		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-		public static void Break() { }
-		public static bool isDebugBuild { get { return false; } }
 
 		static string Text(object message) { return message == null ? "Null" : message.ToString(); }
 	}

@@ -46,7 +46,6 @@ namespace UnityEngine
 
 		#region HOST
 		public static void RegisterScene(string name, Action build) { s_scenes[name] = build; }
-		public static bool HasScene(string name) { return s_scenes.ContainsKey(name); }
 		public static void RegisterResource(string path, Object obj) { s_resources[path] = obj; }
 
 		/// <summary>Destroys everything and starts time again; the scene table and resources stay.</summary>

@@ -180,14 +180,9 @@ namespace UnityEngine
 			}
 			return Engine.LiveObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
 		}
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
 		public static GameObject FindGameObjectWithTag(string tag)
 		{
 			return Engine.LiveObjects().FirstOrDefault(g => g.m_tag == tag && g.activeInHierarchy);
-		}
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			return Engine.LiveObjects().Where(g => g.m_tag == tag && g.activeInHierarchy).ToArray();
 		}
 		#endregion
 

@@ -52,7 +52,6 @@ namespace UnityEngine
 		public static void DeviceKey(KeyCode key, bool down) { if (down) s_held.Add(key); else s_held.Remove(key); }
 		public static void DeviceButton(int button, bool down) { DeviceKey(KeyCode.Mouse0 + button, down); }
 		public static void DeviceType(string text) { s_typed += text; }
-		public static void DeviceScroll(float delta) { s_scroll += delta; }
 
 		internal static void Reset()
 		{
@@ -74,10 +73,8 @@ namespace UnityEngine
 
 		#region KEYS
 		public static Vector3 mousePosition { get { return s_frameMouse; } }
-		public static bool anyKey { get { return s_frame.Count > 0; } }
 		public static bool anyKeyDown { get { return s_frame.Any(k => !s_previous.Contains(k)); } }
 		public static string inputString { get { return s_frameTyped; } }
-		public static bool mousePresent { get { return true; } }
 
 		public static bool GetKey(KeyCode key) { return s_frame.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return s_frame.Contains(key) && !s_previous.Contains(key); }
@@ -88,7 +85,6 @@ namespace UnityEngine
 		public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
 		public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
 		public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
-		public static void ResetInputAxes() { s_previous = new HashSet<KeyCode>(s_frame); }
 		#endregion
 
 		#region AXES

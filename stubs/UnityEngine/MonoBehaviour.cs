@@ -8,8 +8,6 @@ namespace UnityEngine
 		internal bool m_awoken;
 		internal bool m_started;
 
-		public bool useGUILayout { get; set; } = true;
-
 		public static void print(object message) { Debug.Log(message); }
 
 		#region COROUTINES
@@ -23,7 +21,6 @@ namespace UnityEngine
 			object routine = m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { value });
 			return Coroutines.Start(this, (IEnumerator)routine, methodName);
 		}
-		public Coroutine StartCoroutine_Auto(IEnumerator routine) { return StartCoroutine(routine); }
 		public void StopCoroutine(string methodName) { Coroutines.Stop(this, c => c.m_methodName == methodName); }
 		public void StopCoroutine(IEnumerator routine) { Coroutines.Stop(this, c => c.m_routine == routine); }
 		public void StopCoroutine(Coroutine routine) { Coroutines.Stop(this, c => c == routine); }
@@ -32,7 +29,6 @@ namespace UnityEngine
 
 		#region INVOKE
 		public void Invoke(string methodName, float time) { Invokes.Add(this, methodName, time, -1f); }
-		public void InvokeRepeating(string methodName, float time, float repeatRate) { Invokes.Add(this, methodName, time, repeatRate); }
 		public void CancelInvoke() { Invokes.CancelAll(this, null); }
 		public void CancelInvoke(string methodName) { Invokes.CancelAll(this, methodName); }
 		public bool IsInvoking() { return Invokes.IsInvoking(this, null); }

@@ -20,8 +20,6 @@ namespace UnityEngine
 			set { if (this is Component c && !ReferenceEquals(c.m_gameObject, null)) c.m_gameObject.m_name = value; else m_name = value ?? ""; }
 		}
 
-		public HideFlags hideFlags { get; set; }
-
 		public int GetInstanceID() { return m_id; }
 		internal void NewIdentity() { m_id = st_nextId++; m_destroyed = false; m_destroyPending = false; }
 
@@ -98,7 +96,4 @@ namespace UnityEngine
 		public static T[] FindObjectsOfType<T>() where T : Object { return FindObjectsOfType(typeof(T)).Cast<T>().ToArray(); }
 		#endregion
 	}
-
-	[Flags]
-	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 4, NotEditable = 8, HideAndDontSave = 13 }
 }

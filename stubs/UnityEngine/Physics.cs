@@ -32,7 +32,6 @@ namespace UnityEngine
 			for (int i = 0; i < 32; i++) s_names[i] = i < names.Length ? names[i] ?? "" : "";
 		}
 		public static int NameToLayer(string layerName) { return Array.IndexOf(s_names, layerName); }
-		public static string LayerToName(int layer) { return layer >= 0 && layer < 32 ? s_names[layer] ?? "" : ""; }
 		public static int GetMask(params string[] layerNames)
 		{
 			int mask = 0;
@@ -126,43 +125,14 @@ namespace UnityEngine
 		static float Face(float r, float s) { return s > 0f && Mathf.Abs(Mathf.Abs(r) - s * 0.5f) < 1e-3f * Mathf.Max(1f, s) ? Mathf.Sign(r) : 0f; }
 	}
 
-	public class SphereCollider : Collider
-	{
-		public Vector3 center = Vector3.zero;
-		public float radius = 0.5f;
-
-		float WorldRadius { get { Vector3 s = transform.lossyScale; return radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Max(Mathf.Abs(s.y), Mathf.Abs(s.z))); } }
-		public override Bounds bounds { get { return new Bounds(transform.TransformPoint(center), Vector3.one * 2f * WorldRadius); } }
-
-		internal override bool Hit(Ray ray, out float distance, out Vector3 normal)
-		{
-			Vector3 c = transform.TransformPoint(center);
-			float r = WorldRadius;
-			Vector3 oc = ray.origin - c;
-			float b = Vector3.Dot(oc, ray.direction), q = Vector3.Dot(oc, oc) - r * r, disc = b * b - q;
-			distance = 0f; normal = Vector3.zero;
-			if (disc < 0f) return false;
-			float t = -b - Mathf.Sqrt(disc);
-			if (t < 0f) t = q <= 0f ? 0f : -b + Mathf.Sqrt(disc);
-			if (t < 0f) return false;
-			distance = t;
-			normal = (ray.GetPoint(t) - c).normalized;
-			return true;
-		}
-	}
-
 	public class Rigidbody : Component
 	{
 		public bool isKinematic;
-		public bool useGravity = true;
 		public float mass = 1f;
-		public float drag, angularDrag = 0.05f;
-		public Vector3 velocity, angularVelocity;
+		public Vector3 velocity;
 		bool m_sleeping;
 
 		public void WakeUp() { m_sleeping = false; }
-		public void Sleep() { m_sleeping = true; }
-		public bool IsSleeping() { return m_sleeping; }
 		public void AddForce(Vector3 force) { if (!isKinematic) velocity += force / Mathf.Max(mass, 1e-6f) * Time.fixedDeltaTime; }
 		public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius) { AddExplosionForce(explosionForce, explosionPosition, explosionRadius, 0f); }
 		public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius, float upwardsModifier)
@@ -177,7 +147,6 @@ namespace UnityEngine
 	{
 		public const int IgnoreRaycastLayer = 4;
 		public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-		public const int AllLayers = -1;
 		static readonly HashSet<(Collider, Collider)> s_overlaps = new HashSet<(Collider, Collider)>();
 
 		internal static IEnumerable<Collider> LiveColliders()

@@ -126,7 +126,6 @@ namespace UnityEngine
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 		public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
-		public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
 
 		// A colour never set reads as the usual shader defaults: white, or half grey for particle tints.
 		public Color GetColor(string propertyName)
@@ -141,14 +140,7 @@ namespace UnityEngine
 		public void SetTexture(string propertyName, Texture texture) { m_textures[propertyName] = texture; }
 		public Vector2 GetTextureScale(string propertyName) { return m_scales.TryGetValue(propertyName, out Vector2 v) ? v : new Vector2(1f, 1f); }
 		public void SetTextureScale(string propertyName, Vector2 scale) { m_scales[propertyName] = scale; }
-		public Vector2 GetTextureOffset(string propertyName) { return m_offsets.TryGetValue(propertyName, out Vector2 v) ? v : Vector2.zero; }
 		public void SetTextureOffset(string propertyName, Vector2 offset) { m_offsets[propertyName] = offset; }
-
-		public bool HasProperty(string propertyName)
-		{
-			return propertyName == "_Color" || propertyName == "_MainTex" || m_colors.ContainsKey(propertyName) || m_floats.ContainsKey(propertyName)
-				|| m_textures.ContainsKey(propertyName) || m_scales.ContainsKey(propertyName) || m_offsets.ContainsKey(propertyName);
-		}
 	}
 
 	public struct CombineInstance : IEquatable<CombineInstance>
@@ -159,7 +151,6 @@ namespace UnityEngine
 
 		public Mesh mesh { get { return m_mesh; } set { m_mesh = value; } }
 		public Matrix4x4 transform { get { return m_transform; } set { m_transform = value; } }
-		public int subMeshIndex { get { return m_subMeshIndex; } set { m_subMeshIndex = value; } }
 
 		// Field by field, as a struct compares (List.Remove finds the instance it was given).
 		public bool Equals(CombineInstance other) { return Equals(m_mesh, other.m_mesh) && m_transform.Equals(other.m_transform) && m_subMeshIndex == other.m_subMeshIndex; }
@@ -181,10 +172,8 @@ namespace UnityEngine
 		// The getters hand out copies and the setters take copies, so the arrays are never changed in place.
 		public Vector3[] vertices { get { return (Vector3[])m_vertices.Clone(); } set { m_vertices = Copy(value); RecalculateBounds(); } }
 		public Vector3[] normals { get { return (Vector3[])m_normals.Clone(); } set { m_normals = Copy(value); } }
-		public Vector2[] uv { get { return (Vector2[])m_uv.Clone(); } set { m_uv = Copy(value); } }
 		public Color[] colors { get { return (Color[])m_colors.Clone(); } set { m_colors = Copy(value); } }
 		public int[] triangles { get { return (int[])m_triangles.Clone(); } set { m_triangles = Copy(value); RecalculateBounds(); } }
-		public int vertexCount { get { return m_vertices.Length; } }
 		public Bounds bounds { get { return m_bounds; } set { m_bounds = value; } }
 
 		static T[] Copy<T>(T[] a) { return a == null ? new T[0] : (T[])a.Clone(); }
@@ -243,18 +232,6 @@ namespace UnityEngine
 		}
 
 		// Each vertex gets the area-weighted average of the normals of the triangles that use it.
-		public void RecalculateNormals()
-		{
-			Vector3[] n = new Vector3[m_vertices.Length];
-			for (int i = 0; i + 2 < m_triangles.Length; i += 3)
-			{
-				int a = m_triangles[i], b = m_triangles[i + 1], c = m_triangles[i + 2];
-				Vector3 face = Vector3.Cross(m_vertices[b] - m_vertices[a], m_vertices[c] - m_vertices[a]);
-				n[a] += face; n[b] += face; n[c] += face;
-			}
-			for (int i = 0; i < n.Length; i++) n[i] = n[i].normalized;
-			m_normals = n;
-		}
 
 		public void Optimize() { }
 
@@ -339,7 +316,6 @@ namespace UnityEngine
 		float m_startTime, m_pausedAt;
 
 		public bool enableEmission { get; set; } = true;
-		public float emissionRate { get; set; } = 10f;
 		public bool playOnAwake { get; set; } = true;
 		public float duration { get; set; } = 5f;
 		public bool loop { get; set; } = true;
@@ -354,7 +330,6 @@ namespace UnityEngine
 			}
 		}
 		public bool isPaused { get { return m_state == State.Paused; } }
-		public bool isStopped { get { return !isPlaying && !isPaused; } }
 
 		public void Play() { Play(true); }
 		public void Play(bool withChildren)

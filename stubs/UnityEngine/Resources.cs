@@ -51,6 +51,5 @@ namespace UnityEngine
 			foreach (var pair in new List<KeyValuePair<string, Object>>(s_loaded))
 				if (ReferenceEquals(pair.Value, assetToUnload)) s_loaded.Remove(pair.Key);
 		}
-		public static AsyncOperation UnloadUnusedAssets() { AsyncOperation op = new AsyncOperation(); op.Complete(); return op; }
 	}
 }

@@ -21,9 +21,7 @@ namespace UnityEngine
 		public static bool fullScreen { get; set; }
 		public static bool lockCursor { get; set; }
 		public static bool showCursor { get; set; } = true;
-		public static float dpi { get { return 96f; } }
 		public static Resolution[] resolutions { get { return s_resolutions.ToArray(); } }
-		public static Resolution currentResolution { get { return new Resolution { width = width, height = height, refreshRate = 60 }; } }
 
 		/// <summary>The display's modes, handed in by the start; the screen starts at the last (largest) one.</summary>
 		public static void SetSupportedResolutions(Resolution[] modes)

@@ -72,11 +72,9 @@ namespace UnityEngine
 		public static void SetFloat(string key, float value) { s_values[key] = value; }
 		public static float GetFloat(string key) { return Get(key, 0f); }
 		public static float GetFloat(string key, float defaultValue) { return Get(key, defaultValue); }
-		public static void SetString(string key, string value) { s_values[key] = value ?? ""; }
 		public static string GetString(string key) { return Get(key, ""); }
 		public static string GetString(string key, string defaultValue) { return Get(key, defaultValue); }
 		public static bool HasKey(string key) { return s_values.ContainsKey(key); }
-		public static void DeleteKey(string key) { s_values.Remove(key); }
 		public static void DeleteAll() { s_values.Clear(); }
 		public static void Save() { }
 	}

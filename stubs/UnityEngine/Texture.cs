@@ -24,7 +24,6 @@ namespace UnityEngine
 		public int height { get { return m_height; } }
 		public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
 		public TextureWrapMode wrapMode { get; set; } = TextureWrapMode.Repeat;
-		public int anisoLevel { get; set; } = 1;
 	}
 
 	public sealed class Texture2D : Texture, ICloneHook
@@ -87,12 +86,6 @@ namespace UnityEngine
 			return Color.Lerp(bottom, top, fy);
 		}
 
-		public Color[] GetPixels()
-		{
-			Color[] colors = new Color[m_pixels.Length];
-			for (int i = 0; i < colors.Length; i++) colors[i] = m_pixels[i];
-			return colors;
-		}
 		public void SetPixels(Color[] colors)
 		{
 			if (colors == null || colors.Length < m_pixels.Length) throw new ArgumentException("SetPixels: the array must hold width * height colours.");
@@ -135,7 +128,6 @@ namespace UnityEngine
 		public float duration { get { return m_duration; } }
 		public AudioClip audioClip { get { return m_audioClip; } }
 		public bool loop { get; set; }
-		public bool isReadyToPlay { get { return true; } }
 
 		float Position() { return m_playing ? m_position + Time.time - m_startTime : m_position; }
 		// It plays for its duration from Play, unless it loops.

@@ -12,14 +12,11 @@ namespace UnityEngine
 
 		public static float time { get; private set; }
 		public static float deltaTime { get { return m_inFixed ? fixedDeltaTime : s_deltaTime; } }
-		public static float smoothDeltaTime { get { return deltaTime; } }
 		public static float unscaledDeltaTime { get { return s_unscaledDeltaTime; } }
 		public static float fixedDeltaTime { get; set; } = 0.02f;
-		public static float fixedTime { get { return m_fixedTime; } }
 		public static float timeScale { get; set; } = 1f;
 		public static int frameCount { get; private set; }
 		public static float realtimeSinceStartup { get; private set; }
-		public static float timeSinceLevelLoad { get { return time - m_levelLoadTime; } }
 
 		internal static void BeginFrame(float unscaled)
 		{

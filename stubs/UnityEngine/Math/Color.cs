@@ -20,8 +20,6 @@ public struct Color : IEquatable<Color>
 	public static Color green => new Color(0f, 1f, 0f, 1f);
 	public static Color blue => new Color(0f, 0f, 1f, 1f);
 	public static Color yellow => new Color(1f, 0.92156863f, 0.015686275f, 1f);
-	public static Color cyan => new Color(0f, 1f, 1f, 1f);
-	public static Color magenta => new Color(1f, 0f, 1f, 1f);
 	public static Color gray => new Color(0.5f, 0.5f, 0.5f, 1f);
 	public static Color grey => new Color(0.5f, 0.5f, 0.5f, 1f);
 	public static Color clear => new Color(0f, 0f, 0f, 0f);
@@ -32,12 +30,7 @@ public struct Color : IEquatable<Color>
 		return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
 	}
 
-	public static Color operator +(Color a, Color b) => new Color(a.r + b.r, a.g + b.g, a.b + b.b, a.a + b.a);
-	public static Color operator -(Color a, Color b) => new Color(a.r - b.r, a.g - b.g, a.b - b.b, a.a - b.a);
-	public static Color operator *(Color a, Color b) => new Color(a.r * b.r, a.g * b.g, a.b * b.b, a.a * b.a);
 	public static Color operator *(Color a, float d) => new Color(a.r * d, a.g * d, a.b * d, a.a * d);
-	public static Color operator *(float d, Color a) => new Color(a.r * d, a.g * d, a.b * d, a.a * d);
-	public static Color operator /(Color a, float d) => new Color(a.r / d, a.g / d, a.b / d, a.a / d);
 	public static bool operator ==(Color a, Color b) => (Vector4)a == (Vector4)b;
 	public static bool operator !=(Color a, Color b) => !(a == b);
 

@@ -58,21 +58,6 @@ public static class Mathf
 
 	public static float Lerp(float from, float to, float t) => from + (to - from) * Clamp01(t);
 
-	public static float LerpAngle(float a, float b, float t)
-	{
-		float delta = Repeat(b - a, 360f);
-		if (delta > 180f) delta -= 360f;
-		return a + delta * Clamp01(t);
-	}
-
-	public static float InverseLerp(float from, float to, float value) => from != to ? Clamp01((value - from) / (to - from)) : 0f;
-
-	public static float MoveTowards(float current, float target, float maxDelta)
-	{
-		if (Abs(target - current) <= maxDelta) return target;
-		return current + Sign(target - current) * maxDelta;
-	}
-
 	public static float SmoothStep(float from, float to, float t)
 	{
 		t = Clamp01(t);
@@ -83,11 +68,9 @@ public static class Mathf
 	public static bool Approximately(float a, float b) => Abs(b - a) < Max(1e-6f * Max(Abs(a), Abs(b)), Epsilon * 8f);
 
 	public static float Floor(float f) => MathF.Floor(f);
-	public static float Ceil(float f) => MathF.Ceiling(f);
 	public static float Round(float f) => MathF.Round(f, MidpointRounding.ToEven);
 	public static int FloorToInt(float f) => (int)MathF.Floor(f);
 	public static int CeilToInt(float f) => (int)MathF.Ceiling(f);
-	public static int RoundToInt(float f) => (int)MathF.Round(f, MidpointRounding.ToEven);
 
 	public static float Sign(float f) => f >= 0f ? 1f : -1f;
 	public static float Sqrt(float f) => MathF.Sqrt(f);
@@ -111,10 +94,4 @@ public static class Mathf
 		return length - Abs(t - length);
 	}
 
-	public static float DeltaAngle(float current, float target)
-	{
-		float delta = Repeat(target - current, 360f);
-		if (delta > 180f) delta -= 360f;
-		return delta;
-	}
 }

@@ -56,18 +56,6 @@ public struct Matrix4x4 : IEquatable<Matrix4x4>
 		return r;
 	}
 
-	public static Vector4 operator *(Matrix4x4 m, Vector4 v) => new Vector4(
-		m.m00 * v.x + m.m01 * v.y + m.m02 * v.z + m.m03 * v.w,
-		m.m10 * v.x + m.m11 * v.y + m.m12 * v.z + m.m13 * v.w,
-		m.m20 * v.x + m.m21 * v.y + m.m22 * v.z + m.m23 * v.w,
-		m.m30 * v.x + m.m31 * v.y + m.m32 * v.z + m.m33 * v.w);
-
-	public Vector3 MultiplyPoint(Vector3 v)
-	{
-		Vector4 r = this * new Vector4(v.x, v.y, v.z, 1f);
-		float w = 1f / r.w;
-		return new Vector3(r.x * w, r.y * w, r.z * w);
-	}
 
 	public Vector3 MultiplyPoint3x4(Vector3 v) => new Vector3(
 		m00 * v.x + m01 * v.y + m02 * v.z + m03,
@@ -134,30 +122,7 @@ public struct Matrix4x4 : IEquatable<Matrix4x4>
 		return m;
 	}
 
-	public void SetTRS(Vector3 pos, Quaternion q, Vector3 s) { this = TRS(pos, q, s); }
-
 	public static Matrix4x4 Scale(Vector3 s) => new Matrix4x4 { m00 = s.x, m11 = s.y, m22 = s.z, m33 = 1f };
-
-	public static Matrix4x4 Ortho(float left, float right, float bottom, float top, float zNear, float zFar)
-	{
-		Matrix4x4 m = identity;
-		m.m00 = 2f / (right - left); m.m03 = -(right + left) / (right - left);
-		m.m11 = 2f / (top - bottom); m.m13 = -(top + bottom) / (top - bottom);
-		m.m22 = -2f / (zFar - zNear); m.m23 = -(zFar + zNear) / (zFar - zNear);
-		return m;
-	}
-
-	public static Matrix4x4 Perspective(float fov, float aspect, float zNear, float zFar)
-	{
-		float f = 1f / MathF.Tan(fov * Mathf.Deg2Rad * 0.5f);
-		Matrix4x4 m = new Matrix4x4();
-		m.m00 = f / aspect;
-		m.m11 = f;
-		m.m22 = (zFar + zNear) / (zNear - zFar);
-		m.m23 = 2f * zFar * zNear / (zNear - zFar);
-		m.m32 = -1f;
-		return m;
-	}
 
 	Vector4 Column(int c) => new Vector4(this[0, c], this[1, c], this[2, c], this[3, c]);
 

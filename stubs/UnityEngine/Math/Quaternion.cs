@@ -137,12 +137,6 @@ public struct Quaternion : IEquatable<Quaternion>
 	public static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
 
 	// 2 acos|dot|, computed from the relative rotation so that small angles keep their precision.
-	public static float Angle(Quaternion a, Quaternion b)
-	{
-		Quaternion r = Inverse(a) * b;
-		float s = MathF.Sqrt(r.x * r.x + r.y * r.y + r.z * r.z);
-		return 2f * MathF.Atan2(s, MathF.Abs(r.w)) * Mathf.Rad2Deg;
-	}
 
 	public static Quaternion Lerp(Quaternion a, Quaternion b, float t)
 	{
@@ -150,8 +144,6 @@ public struct Quaternion : IEquatable<Quaternion>
 		float sign = Dot(a, b) < 0f ? -1f : 1f;
 		return Normalized(new Quaternion(a.x + (sign * b.x - a.x) * t, a.y + (sign * b.y - a.y) * t, a.z + (sign * b.z - a.z) * t, a.w + (sign * b.w - a.w) * t));
 	}
-
-	public static Quaternion Slerp(Quaternion a, Quaternion b, float t) => SlerpRaw(a, b, Mathf.Clamp01(t));
 
 	static Quaternion SlerpRaw(Quaternion a, Quaternion b, float t)
 	{
@@ -166,13 +158,6 @@ public struct Quaternion : IEquatable<Quaternion>
 			wb = MathF.Sin(t * th) / s;
 		}
 		return Normalized(new Quaternion(a.x * wa + b.x * wb, a.y * wa + b.y * wb, a.z * wa + b.z * wb, a.w * wa + b.w * wb));
-	}
-
-	public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegreesDelta)
-	{
-		float angle = Angle(from, to);
-		if (angle == 0f) return to;
-		return SlerpRaw(from, to, MathF.Min(1f, maxDegreesDelta / angle));
 	}
 
 	public static Quaternion operator *(Quaternion a, Quaternion b) => new Quaternion(
