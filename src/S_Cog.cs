@@ -220,10 +220,5 @@ public class S_Cog : S_Mono
 	{
 		return this.p_worldNumber;
 	}
-
-	public bool IsShown()
-	{
-		return this.p_shown;
-	}
 	#endregion
 }

@@ -59,11 +59,6 @@ public class S_MapFeature : S_Mono
 			this.pigObject.SetActive(pig);
 		}
 	}
-
-	public bool IsLocked()
-	{
-		return this.p_locked;
-	}
 	#endregion
 
 	#region COLLIDER

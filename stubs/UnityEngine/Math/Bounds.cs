@@ -2,85 +2,86 @@
 using System;
 using System.Globalization;
 
-namespace UnityEngine;
-
-public struct Bounds : IEquatable<Bounds>
+namespace UnityEngine
 {
-	Vector3 m_Center;
-	Vector3 m_Extents;
-
-	public Bounds(Vector3 center, Vector3 size) { m_Center = center; m_Extents = size * 0.5f; }
-
-	public Vector3 center { get => m_Center; set => m_Center = value; }
-	public Vector3 size { get => m_Extents * 2f; set => m_Extents = value * 0.5f; }
-	public Vector3 extents { get => m_Extents; set => m_Extents = value; }
-	public Vector3 min { get => m_Center - m_Extents; set => SetMinMax(value, max); }
-	public Vector3 max { get => m_Center + m_Extents; set => SetMinMax(min, value); }
-
-	public void SetMinMax(Vector3 min, Vector3 max)
+	public struct Bounds : IEquatable<Bounds>
 	{
-		m_Extents = (max - min) * 0.5f;
-		m_Center = min + m_Extents;
-	}
+		Vector3 m_Center;
+		Vector3 m_Extents;
 
-	public void Encapsulate(Vector3 point) => SetMinMax(Min(min, point), Max(max, point));
+		public Bounds(Vector3 center, Vector3 size) { m_Center = center; m_Extents = size * 0.5f; }
 
-	public void Encapsulate(Bounds bounds)
-	{
-		Encapsulate(bounds.min);
-		Encapsulate(bounds.max);
-	}
+		public Vector3 center { get => m_Center; set => m_Center = value; }
+		public Vector3 size { get => m_Extents * 2f; set => m_Extents = value * 0.5f; }
+		public Vector3 extents { get => m_Extents; set => m_Extents = value; }
+		public Vector3 min { get => m_Center - m_Extents; set => SetMinMax(value, max); }
+		public Vector3 max { get => m_Center + m_Extents; set => SetMinMax(min, value); }
 
-	public void Expand(float amount) => m_Extents += new Vector3(amount, amount, amount) * 0.5f;
-	public void Expand(Vector3 amount) => m_Extents += amount * 0.5f;
-
-	public bool Contains(Vector3 point)
-	{
-		Vector3 lo = min, hi = max;
-		return point.x >= lo.x && point.x <= hi.x && point.y >= lo.y && point.y <= hi.y && point.z >= lo.z && point.z <= hi.z;
-	}
-
-	public bool Intersects(Bounds bounds)
-	{
-		Vector3 lo = min, hi = max, blo = bounds.min, bhi = bounds.max;
-		return lo.x <= bhi.x && hi.x >= blo.x && lo.y <= bhi.y && hi.y >= blo.y && lo.z <= bhi.z && hi.z >= blo.z;
-	}
-
-	public bool IntersectRay(Ray ray) => IntersectRay(ray, out _);
-
-	// Slab method; an origin inside the box hits at distance 0.
-	public bool IntersectRay(Ray ray, out float distance)
-	{
-		distance = 0f;
-		Vector3 o = ray.origin, d = ray.direction, lo = min, hi = max;
-		float tMin = float.NegativeInfinity, tMax = float.PositiveInfinity;
-		for (int i = 0; i < 3; i++)
+		public void SetMinMax(Vector3 min, Vector3 max)
 		{
-			if (MathF.Abs(d[i]) < 1e-12f)
-			{
-				if (o[i] < lo[i] || o[i] > hi[i]) return false;
-				continue;
-			}
-			float t1 = (lo[i] - o[i]) / d[i], t2 = (hi[i] - o[i]) / d[i];
-			if (t1 > t2) (t1, t2) = (t2, t1);
-			if (t1 > tMin) tMin = t1;
-			if (t2 < tMax) tMax = t2;
-			if (tMin > tMax) return false;
+			m_Extents = (max - min) * 0.5f;
+			m_Center = min + m_Extents;
 		}
-		if (tMax < 0f) return false;
-		distance = tMin > 0f ? tMin : 0f;
-		return true;
+
+		public void Encapsulate(Vector3 point) => SetMinMax(Min(min, point), Max(max, point));
+
+		public void Encapsulate(Bounds bounds)
+		{
+			Encapsulate(bounds.min);
+			Encapsulate(bounds.max);
+		}
+
+		public void Expand(float amount) => m_Extents += new Vector3(amount, amount, amount) * 0.5f;
+		public void Expand(Vector3 amount) => m_Extents += amount * 0.5f;
+
+		public bool Contains(Vector3 point)
+		{
+			Vector3 lo = min, hi = max;
+			return point.x >= lo.x && point.x <= hi.x && point.y >= lo.y && point.y <= hi.y && point.z >= lo.z && point.z <= hi.z;
+		}
+
+		public bool Intersects(Bounds bounds)
+		{
+			Vector3 lo = min, hi = max, blo = bounds.min, bhi = bounds.max;
+			return lo.x <= bhi.x && hi.x >= blo.x && lo.y <= bhi.y && hi.y >= blo.y && lo.z <= bhi.z && hi.z >= blo.z;
+		}
+
+		public bool IntersectRay(Ray ray) => IntersectRay(ray, out _);
+
+		// Slab method; an origin inside the box hits at distance 0.
+		public bool IntersectRay(Ray ray, out float distance)
+		{
+			distance = 0f;
+			Vector3 o = ray.origin, d = ray.direction, lo = min, hi = max;
+			float tMin = float.NegativeInfinity, tMax = float.PositiveInfinity;
+			for (int i = 0; i < 3; i++)
+			{
+				if (MathF.Abs(d[i]) < 1e-12f)
+				{
+					if (o[i] < lo[i] || o[i] > hi[i]) return false;
+					continue;
+				}
+				float t1 = (lo[i] - o[i]) / d[i], t2 = (hi[i] - o[i]) / d[i];
+				if (t1 > t2) (t1, t2) = (t2, t1);
+				if (t1 > tMin) tMin = t1;
+				if (t2 < tMax) tMax = t2;
+				if (tMin > tMax) return false;
+			}
+			if (tMax < 0f) return false;
+			distance = tMin > 0f ? tMin : 0f;
+			return true;
+		}
+
+		static Vector3 Min(Vector3 a, Vector3 b) => new Vector3(MathF.Min(a.x, b.x), MathF.Min(a.y, b.y), MathF.Min(a.z, b.z));
+		static Vector3 Max(Vector3 a, Vector3 b) => new Vector3(MathF.Max(a.x, b.x), MathF.Max(a.y, b.y), MathF.Max(a.z, b.z));
+
+		public static bool operator ==(Bounds a, Bounds b) => a.center == b.center && a.extents == b.extents;
+		public static bool operator !=(Bounds a, Bounds b) => !(a == b);
+
+		public bool Equals(Bounds other) => m_Center.Equals(other.m_Center) && m_Extents.Equals(other.m_Extents);
+		public override bool Equals(object other) => other is Bounds b && Equals(b);
+		public override int GetHashCode() => HashCode.Combine(m_Center, m_Extents);
+
+		public override string ToString() => string.Format(CultureInfo.InvariantCulture, "Center: {0}, Extents: {1}", m_Center, m_Extents);
 	}
-
-	static Vector3 Min(Vector3 a, Vector3 b) => new Vector3(MathF.Min(a.x, b.x), MathF.Min(a.y, b.y), MathF.Min(a.z, b.z));
-	static Vector3 Max(Vector3 a, Vector3 b) => new Vector3(MathF.Max(a.x, b.x), MathF.Max(a.y, b.y), MathF.Max(a.z, b.z));
-
-	public static bool operator ==(Bounds a, Bounds b) => a.center == b.center && a.extents == b.extents;
-	public static bool operator !=(Bounds a, Bounds b) => !(a == b);
-
-	public bool Equals(Bounds other) => m_Center.Equals(other.m_Center) && m_Extents.Equals(other.m_Extents);
-	public override bool Equals(object other) => other is Bounds b && Equals(b);
-	public override int GetHashCode() => HashCode.Combine(m_Center, m_Extents);
-
-	public override string ToString() => string.Format(CultureInfo.InvariantCulture, "Center: {0}, Extents: {1}", m_Center, m_Extents);
 }

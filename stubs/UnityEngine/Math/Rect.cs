@@ -2,37 +2,38 @@
 using System;
 using System.Globalization;
 
-namespace UnityEngine;
-
-public struct Rect : IEquatable<Rect>
+namespace UnityEngine
 {
-	public float x;
-	public float y;
-	public float width;
-	public float height;
+	public struct Rect : IEquatable<Rect>
+	{
+		public float x;
+		public float y;
+		public float width;
+		public float height;
 
-	public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
+		public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
 
-	public float xMin { get => x; set { float max = xMax; x = value; width = max - x; } }
-	public float yMin { get => y; set { float max = yMax; y = value; height = max - y; } }
-	public float xMax { get => x + width; set => width = value - x; }
-	public float yMax { get => y + height; set => height = value - y; }
+		public float xMin { get => x; set { float max = xMax; x = value; width = max - x; } }
+		public float yMin { get => y; set { float max = yMax; y = value; height = max - y; } }
+		public float xMax { get => x + width; set => width = value - x; }
+		public float yMax { get => y + height; set => height = value - y; }
 
-	public Vector2 position { get => new Vector2(x, y); set { x = value.x; y = value.y; } }
-	public Vector2 size { get => new Vector2(width, height); set { width = value.x; height = value.y; } }
-	public Vector2 center { get => new Vector2(x + width / 2f, y + height / 2f); set { x = value.x - width / 2f; y = value.y - height / 2f; } }
+		public Vector2 position { get => new Vector2(x, y); set { x = value.x; y = value.y; } }
+		public Vector2 size { get => new Vector2(width, height); set { width = value.x; height = value.y; } }
+		public Vector2 center { get => new Vector2(x + width / 2f, y + height / 2f); set { x = value.x - width / 2f; y = value.y - height / 2f; } }
 
-	public bool Contains(Vector2 point) => point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
-	public bool Contains(Vector3 point) => point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
+		public bool Contains(Vector2 point) => point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
+		public bool Contains(Vector3 point) => point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
 
-	public bool Overlaps(Rect other) => other.xMax > xMin && other.xMin < xMax && other.yMax > yMin && other.yMin < yMax;
+		public bool Overlaps(Rect other) => other.xMax > xMin && other.xMin < xMax && other.yMax > yMin && other.yMin < yMax;
 
-	public static bool operator ==(Rect a, Rect b) => a.x == b.x && a.y == b.y && a.width == b.width && a.height == b.height;
-	public static bool operator !=(Rect a, Rect b) => !(a == b);
+		public static bool operator ==(Rect a, Rect b) => a.x == b.x && a.y == b.y && a.width == b.width && a.height == b.height;
+		public static bool operator !=(Rect a, Rect b) => !(a == b);
 
-	public bool Equals(Rect other) => x.Equals(other.x) && y.Equals(other.y) && width.Equals(other.width) && height.Equals(other.height);
-	public override bool Equals(object other) => other is Rect r && Equals(r);
-	public override int GetHashCode() => HashCode.Combine(x, y, width, height);
+		public bool Equals(Rect other) => x.Equals(other.x) && y.Equals(other.y) && width.Equals(other.width) && height.Equals(other.height);
+		public override bool Equals(object other) => other is Rect r && Equals(r);
+		public override int GetHashCode() => HashCode.Combine(x, y, width, height);
 
-	public override string ToString() => string.Format(CultureInfo.InvariantCulture, "(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", x, y, width, height);
+		public override string ToString() => string.Format(CultureInfo.InvariantCulture, "(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", x, y, width, height);
+	}
 }

@@ -2,46 +2,47 @@
 using System;
 using System.Globalization;
 
-namespace UnityEngine;
-
-public struct Vector4 : IEquatable<Vector4>
+namespace UnityEngine
 {
-	public float x;
-	public float y;
-	public float z;
-	public float w;
-
-	public Vector4(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
-	public Vector4(float x, float y, float z) { this.x = x; this.y = y; this.z = z; w = 0f; }
-
-	public float this[int index]
+	public struct Vector4 : IEquatable<Vector4>
 	{
-		get { switch (index) { case 0: return x; case 1: return y; case 2: return z; case 3: return w; default: throw new IndexOutOfRangeException("Invalid Vector4 index!"); } }
-		set { switch (index) { case 0: x = value; break; case 1: y = value; break; case 2: z = value; break; case 3: w = value; break; default: throw new IndexOutOfRangeException("Invalid Vector4 index!"); } }
+		public float x;
+		public float y;
+		public float z;
+		public float w;
+
+		public Vector4(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
+		public Vector4(float x, float y, float z) { this.x = x; this.y = y; this.z = z; w = 0f; }
+
+		public float this[int index]
+		{
+			get { switch (index) { case 0: return x; case 1: return y; case 2: return z; case 3: return w; default: throw new IndexOutOfRangeException("Invalid Vector4 index!"); } }
+			set { switch (index) { case 0: x = value; break; case 1: y = value; break; case 2: z = value; break; case 3: w = value; break; default: throw new IndexOutOfRangeException("Invalid Vector4 index!"); } }
+		}
+
+		public static Vector4 zero => new Vector4(0f, 0f, 0f, 0f);
+		public static Vector4 one => new Vector4(1f, 1f, 1f, 1f);
+
+		public float sqrMagnitude => x * x + y * y + z * z + w * w;
+		public float magnitude => MathF.Sqrt(sqrMagnitude);
+
+		public static float Dot(Vector4 a, Vector4 b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
+
+		public static Vector4 Lerp(Vector4 a, Vector4 b, float t)
+		{
+			t = Mathf.Clamp01(t);
+			return new Vector4(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t);
+		}
+
+		public static Vector4 operator -(Vector4 a, Vector4 b) => new Vector4(a.x - b.x, a.y - b.y, a.z - b.z, a.w - b.w);
+		public static bool operator ==(Vector4 a, Vector4 b) => (a - b).sqrMagnitude < 1e-10f;
+		public static bool operator !=(Vector4 a, Vector4 b) => !(a == b);
+
+
+		public bool Equals(Vector4 other) => x.Equals(other.x) && y.Equals(other.y) && z.Equals(other.z) && w.Equals(other.w);
+		public override bool Equals(object other) => other is Vector4 v && Equals(v);
+		public override int GetHashCode() => HashCode.Combine(x, y, z, w);
+
+		public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w);
 	}
-
-	public static Vector4 zero => new Vector4(0f, 0f, 0f, 0f);
-	public static Vector4 one => new Vector4(1f, 1f, 1f, 1f);
-
-	public float sqrMagnitude => x * x + y * y + z * z + w * w;
-	public float magnitude => MathF.Sqrt(sqrMagnitude);
-
-	public static float Dot(Vector4 a, Vector4 b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
-
-	public static Vector4 Lerp(Vector4 a, Vector4 b, float t)
-	{
-		t = Mathf.Clamp01(t);
-		return new Vector4(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t);
-	}
-
-	public static Vector4 operator -(Vector4 a, Vector4 b) => new Vector4(a.x - b.x, a.y - b.y, a.z - b.z, a.w - b.w);
-	public static bool operator ==(Vector4 a, Vector4 b) => (a - b).sqrMagnitude < 1e-10f;
-	public static bool operator !=(Vector4 a, Vector4 b) => !(a == b);
-
-
-	public bool Equals(Vector4 other) => x.Equals(other.x) && y.Equals(other.y) && z.Equals(other.z) && w.Equals(other.w);
-	public override bool Equals(object other) => other is Vector4 v && Equals(v);
-	public override int GetHashCode() => HashCode.Combine(x, y, z, w);
-
-	public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w);
 }
