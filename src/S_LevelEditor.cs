@@ -396,6 +396,7 @@ public class S_LevelEditor : S_Mono {
 	}
 	
 	public void PresentQuitGameWindow () {
+		pendingAction = ActionToPerformAfterSave.QUIT_GAME;
 		ShowQuitAndSaveWindow();
 	}
 	public void OkButtonPressedFromQuitGameWindow () {
@@ -488,6 +489,7 @@ public class S_LevelEditor : S_Mono {
 		levelWasSaved = true;
 
 		lastLevelSavedName = levelName;
+		namesArray = S_CustomLevelsMenu.FindCustomLevelNames();
 
 
 		switch (actionToPerform) {
@@ -1255,6 +1257,8 @@ public class S_LevelEditor : S_Mono {
 		case EditorStatus.BUILD_WATER:
 		case EditorStatus.BUILD_ACID:
 		case EditorStatus.INSERT_STAR:
+		case EditorStatus.INSERT_RAT:
+		case EditorStatus.INSERT_DESTROYS:
 			S_ArrayElement element = editorScript.GetArrayIndex(currentMouseIndex);
 			if (element) {
 				if (element.elementType == S_ArrayElement.Type.STATIC_ELEMENT) {

@@ -121,10 +121,11 @@ namespace MouseCraftTests
 			TestHost.Run(host, Cell(3, 1), "frames 2", "press 0", "release 0");
 			Tool(host, "WaterTool", 15, 0);
 			Tool(host, "AcidTool", 7, 0);
-			Tool(host, "AnimaTool", 1, 5);
-			Tool(host, "RatTool", 2, 5);
+			Tool(host, "AnimaTool", 1, 5, 3, 0);
+			Tool(host, "RatTool", 2, 5, 6, 0);
 			Tool(host, "DestroyTool", 4, 6);
 			TestHost.Run(host, "click DestroyTool");
+			Assert.Null(Manager.GetRatFromIndex(new Vector2(6, 0)));
 			Brick(host, "BrickB", "NormalType", 13, 5);
 			Brick(host, "BrickA", "NormalType", 7, 11);
 			TestHost.Run(host, "click PuzzleItem0", "frames 2", "click Plus", "click Plus", "click Minus", "frames 2");
@@ -195,6 +196,10 @@ namespace MouseCraftTests
 			TypeName(host, "first");
 			TestHost.Run(host, "click SaveWindowSave", "wait 0.5", "click OverwriteWindowOK", "wait 1");
 			Assert.DoesNotContain("<cheese", S_MclFileCreator.GetXmlTextFromLevelName("first"));
+			TestHost.Run(host, "click SaveButton", "wait 0.5");
+			TypeName(host, "second");
+			TestHost.Run(host, "key Return", "wait 0.5");
+			Assert.Contains("text \"A level with this name exists. Overwrite it?\"", host.Screen());
 			Assert.Empty(Engine.Exceptions);
 		}
 
@@ -268,7 +273,7 @@ namespace MouseCraftTests
 		}
 
 		[Fact]
-		public void ClearAllEmptiesTheLevelAndQuitGoesBackToTheMenuSavingFirstIfAsked()
+		public void ClearAllEmptiesTheLevelAndQuitGoesBackToTheMenuOrEndsTheGameSavingFirstIfAsked()
 		{
 			string home = TestHost.NewHome();
 			Host host = NewLevel(home);
@@ -298,6 +303,18 @@ namespace MouseCraftTests
 			TestHost.Run(host, "click SaveWindowSave");
 			TestHost.Until(host, () => Application.loadedLevelName == "menu" && ScreenView.PointOf("level_kept") != null);
 			Assert.Contains("<cheese x=\"2\" y=\"1\"/>", S_MclFileCreator.GetXmlTextFromLevelName("kept"));
+
+			// Quitting the game: OK quits; Save saves the level, then quits
+			host = NewLevel(home);
+			TestHost.Run(host, "click QuitGameButton", "wait 0.5", "click QuitGameWindowOK", "frames 2");
+			Assert.True(host.Quit);
+			host = NewLevel(home);
+			PlayableLevel(host);
+			TestHost.Run(host, "click QuitGameButton", "wait 0.5", "click QuitGameWindowSave", "wait 0.5");
+			TypeName(host, "last");
+			TestHost.Run(host, "click SaveWindowSave", "wait 1");
+			Assert.True(host.Quit);
+			Assert.True(File.Exists(Path.Combine(LevelsDir, "level_last.mcl")));
 			Assert.Empty(Engine.Exceptions);
 		}
 	}
