@@ -471,6 +471,12 @@ public class S_Loader : MonoBehaviour {
     {
         qualitySetting++;
         SetQualityButtons();
+        if (qualitySetting == 3)
+        {
+            QualitySettings.vSyncCount = vSyncCount;
+            QualitySettings.antiAliasing = antiAliasing;
+            QualitySettings.masterTextureLimit = texturesLevel;
+        }
     }
     #endregion
 

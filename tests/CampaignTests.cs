@@ -57,10 +57,13 @@ namespace MouseCraftTests
 			Place(host, "O_NORMAL", 11, 8);
 			Place(host, "T_NORMAL", 7, 8);
 			Place(host, "I_NORMAL", 10, 7, 1);
+			Assert.Contains("text \"More bricks than hooks: drag the rail to see them all.\"", host.Screen());
 			PlayToTheEnd(host);
+			TestHost.Run(host, "wait 1.5");
+			Assert.DoesNotContain("More bricks than hooks", host.Screen());
 
 			// Back on the map the lab-completed sequence moves on to lab 2 and ticks its boxes, then the new lab's video
-			TestHost.Run(host, "wait 1.5", "click WinNext");
+			TestHost.Run(host, "click WinNext");
 			TestHost.Until(host, () => Application.loadedLevelName == "mapa" && S_MapManager.instance() != null && S_MapManager.instance().currentWorldIndex == 1);
 			TestHost.Run(host, "wait 2");
 			string screen = host.Screen();

@@ -74,6 +74,15 @@ namespace MouseCraftTests
 			Assert.Contains("text \"Custom quality\"", screen);
 			Assert.Contains("text \"Effects: off\"", screen);
 			Assert.Contains("text \"Anti-aliasing: " + QualitySettings.antiAliasing + "x\"", screen);
+
+			// Custom reached by the quality arrow keeps the values shown for High
+			home = TestHost.NewHome();
+			host = TestHost.StartIn(home, "wait 1", "click QualityRight", "click QualityRight");
+			Assert.Contains("text \"Anti-aliasing: 4x\"", host.Screen());
+			TestHost.Run(host, "click Launch", "frames 2");
+			Assert.Contains("<antiAliasing>4</antiAliasing>", File.ReadAllText(S_Settings.Instance.filePath));
+			host = TestHost.StartIn(home, "wait 1");
+			Assert.Contains("text \"Anti-aliasing: 4x\"", host.Screen());
 		}
 
 		[Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using MouseCraftPlayer;
 using UnityEngine;
@@ -101,15 +102,21 @@ namespace MouseCraftTests
 		}
 
 		[Fact]
-		public void AFeatureShowsItsBlueprintWhenClickedAndALockedOneSaysSo()
+		public void AFeatureShowsItsBlueprintWhenClickedAndALockedOneSaysSoWhileTheCogsBehindItWait()
 		{
 			Host host = OpenMap(TestHost.NewHome(), save =>
 			{
 				for (int level = 0; level < 5; level++) Won(save, 0, level, 1, 3);
-			}, "click FeatureAnima", "wait 1.5");
+			});
+			Vector3 cog = ScreenView.PointOf("Lab1/Level6/CogNew(Clone)").Value;
+			string clickCog = string.Format(CultureInfo.InvariantCulture, "click {0} {1}", cog.x, cog.y);
+			TestHost.Run(host, "click FeatureAnima", "wait 1.5");
 			string screen = host.Screen();
 			Assert.Contains("text \"Anima stone\"", screen);
 			Assert.Contains("text \"Mice collect the anima stones they walk over. Anima opens new labs.\"", screen);
+			Assert.DoesNotContain("Cog", screen);
+			TestHost.Run(host, clickCog, "wait 1.5");
+			Assert.Equal("mapa", Application.loadedLevelName);
 
 			TestHost.Run(host, "click BluePrintClose", "wait 1.5");
 			screen = host.Screen();
@@ -120,6 +127,9 @@ namespace MouseCraftTests
 			screen = host.Screen();
 			Assert.Equal(2, screen.Split('\n').Count(l => l.StartsWith("text \"Locked\"")));
 			Assert.Contains("button BluePrintClose", screen);
+
+			TestHost.Run(host, "click BluePrintClose", "wait 1.5", "click PreviousWorld", "wait 1", clickCog, "wait 1.5");
+			Assert.Equal("universalLevel1", Application.loadedLevelName);
 		}
 
 		[Fact]

@@ -58,6 +58,17 @@ namespace MouseCraftTests
 			TestHost.Until(host, () => !screen, 300);
 			Assert.True(CursorIs(S_CursorManager.CursorType.NORMAL));
 
+			// Lab 1, level 20 (the RailDrag tutorial): dragging the rail to the sixth brick ends it
+			S_LevelLoader.instance().LoadPremadeLevel(0, 19, S_LevelLoader.LoadType.PLAY);
+			TestHost.Until(host, () => host.Screen().Contains("text \"More bricks than hooks: drag the rail to see them all.\""), 900);
+			WaitForLevel(host);
+			Vector3 rail = (ScreenView.PointOf("BrickButtonL_NORMAL(Clone)").Value + ScreenView.PointOf("BrickButtonJ_NORMAL(Clone)").Value) / 2f;
+			MouseAt(host, rail);
+			TestHost.Run(host, "press 0");
+			MouseAt(host, rail + Vector3.right * 100f);
+			TestHost.Run(host, "release 0");
+			TestHost.Until(host, () => Screen() == null, 300);
+
 			// The screens placed in labs 3 and 4 (WaterShock, Crumbling, ActivePause) show their first frames
 			foreach (var (lab, level, text) in new[] { (3, 3, "A voltage brick lies in the water."),
 				(3, 20, "Use up your destroy charges before you drop a brick."), (4, 14, "Keep an eye on the mice.") })

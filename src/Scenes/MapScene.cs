@@ -129,11 +129,13 @@ namespace Scenes
 			#endregion
 
 			#region PANELS
-			// black over the map at the start (the manager fades it out), behind the blueprint while it shows
+			// black over the map at the start (the manager fades it out), behind the blueprint while it shows: it takes the
+			// clicks meant for what is behind it
 			GameObject fade = Kit.Make("FadePanel", gui.transform, 0f, 0f, -5f);
 			manager.fadePanel = fade.AddComponent<UIPanel>();
 			Durations(manager.fadePanel, 0.5f);
 			Kit.Quad(fade, 1100f, 620f).sharedMaterial = Kit.Material(Color.black);
+			fade.AddComponent<BoxCollider>().size = new Vector3(1100f, 620f, 1f);
 
 			GameObject beta = Kit.Make("BetaNotification", gui.transform, 0f, 0f, -20f);
 			manager.betaNotificationPanel = beta.AddComponent<UIPanel>();
