@@ -66,7 +66,7 @@ namespace MouseCraftPlayer
 					default: m_out.WriteLine("unknown command: " + line); break;
 				}
 			}
-			catch (Exception e) when (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException)
+			catch (Exception e) when (e is FormatException || e is OverflowException || e is ArgumentException || e is IndexOutOfRangeException)
 			{
 				m_out.WriteLine("bad command: " + line + " (" + e.Message + ")");
 			}

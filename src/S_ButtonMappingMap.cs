@@ -30,7 +30,8 @@ public class S_ButtonMappingMap : S_ButtonMapping
 	
 	public override Vector3 GetStartElementPosition()
 	{
-		currentCogIndex = cogUiElements.Count-1;
+		int level = S_LevelLoader.instance().GetLevelNumber();
+		currentCogIndex = cogUiElements.Count-1-(level == -1 ? 0 : level);
 		return cogUiElements[currentCogIndex].GetTransform().position;
 	}
 	

@@ -51,8 +51,6 @@ public class S_GUI_Element : MonoBehaviour
 	
 	public void InitSpriteElement()
 	{		
-		if(scaleType == GUIScaleType.NOT_SCALE) return;
-		
 		if(scaleType == GUIScaleType.SCALE_BY_WIDTH )
 		{
 			SetScale(S_GUIManager.instance().widthRatio);
@@ -61,7 +59,7 @@ public class S_GUI_Element : MonoBehaviour
 		{
 			SetScale(S_GUIManager.instance().heightRatio);
 		}
-		else
+		else if( scaleType == GUIScaleType.SCALE_BY_BOTH )
 		{
 			//force the method to define the scale by its own
 			SetScale();

@@ -553,7 +553,7 @@ public class S_LevelLoader : MonoBehaviour
 			this.loadingParticles.enableEmission = true;
 
 			Color c = loadingPanel.renderer.material.color;
-			c.a = 140f;
+			c.a = 140f / 255f;
 
 			HOTween.To (loadingPanel.renderer.material, bringTransition.animParams[0].duration, new TweenParms ().Prop ("color", c));
 		}

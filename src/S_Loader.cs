@@ -737,6 +737,10 @@ public class S_Loader : MonoBehaviour {
             qualitySetting = 3;
             QualitySettings.SetQualityLevel(qualitySetting, true);
             SetQualityButtons();
+
+            QualitySettings.vSyncCount = vSyncCount;
+            QualitySettings.antiAliasing = antiAliasing;
+            QualitySettings.masterTextureLimit = texturesLevel;
         }
 
         S_Settings.Instance.SetGraphicEffects(false);
@@ -753,6 +757,10 @@ public class S_Loader : MonoBehaviour {
             qualitySetting = 3;
             QualitySettings.SetQualityLevel(qualitySetting, true);
             SetQualityButtons();
+
+            QualitySettings.vSyncCount = vSyncCount;
+            QualitySettings.antiAliasing = antiAliasing;
+            QualitySettings.masterTextureLimit = texturesLevel;
         }
 
         S_Settings.Instance.SetGraphicEffects(true);

@@ -685,7 +685,7 @@ public class S_MapManager : S_Mono
 				{
 					this.mouseDragDelta = currentMouseX - this.lastDraggedMouseX;
 
-					if(this.mainCamera.transform.position.x > this.leftCameraBorderX && this.mainCamera.transform.position.x < this.rightCameraBorderX)
+					if((this.mainCamera.transform.position.x > this.leftCameraBorderX || this.mouseDragDelta < 0) && (this.mainCamera.transform.position.x < this.rightCameraBorderX || this.mouseDragDelta > 0))
 					{
 						this.mainCamera.transform.position = this.mainCamera.transform.position - new Vector3(this.mouseDragDelta, 0, 0);
 					}

@@ -69,7 +69,6 @@ public class S_Mono : MonoBehaviour
 		{
 			UpdateGhost();
 			yield return StartCoroutine(WaitForFrame());
-			MonoLateUpdate();
 		}
 	}
 

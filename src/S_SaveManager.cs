@@ -56,7 +56,7 @@ public class S_SaveManager : S_Mono
             // read completed worlds data
             XmlNodeList xmlCompletedWorldsList = xmlDoc.GetElementsByTagName("world");
             for (int i = 0; i < xmlCompletedWorldsList.Count; i++)
-                isWorldCompleted[i] = true;
+                isWorldCompleted[int.Parse(xmlCompletedWorldsList[i].Attributes["number"].Value)] = true;
         }
         else
         {
@@ -73,7 +73,9 @@ public class S_SaveManager : S_Mono
         XmlNodeList canabalisedNodes = xmlDoc.GetElementsByTagName("arcade");
         if( canabalisedNodes.Count != 0)
         {
-            SaveGameToXml();
+            while( canabalisedNodes.Count != 0)
+                canabalisedNodes[0].ParentNode.RemoveChild(canabalisedNodes[0]);
+            SaveFile();
             return true;
         }
         return false;
@@ -305,14 +307,15 @@ public class S_SaveManager : S_Mono
             XmlElement xmlSave = xmlDoc.DocumentElement;
             XmlElement xmlStatsElement = xmlSave["stats"];
 
-            foreach( XmlNode xmlStat in xmlStatsElement.ChildNodes)
-            {
-                S_StatsManager.StatTypes stat = (S_StatsManager.StatTypes)System.Enum.Parse(typeof(S_StatsManager.StatTypes), xmlStat.Name);
-                if( statsManager.statsDictionary.ContainsKey( stat))
+            if (xmlStatsElement != null)
+                foreach( XmlNode xmlStat in xmlStatsElement.ChildNodes)
                 {
-                    statsManager.statsDictionary[stat] = int.Parse(xmlStat.Attributes[0].Value);
+                    S_StatsManager.StatTypes stat = (S_StatsManager.StatTypes)System.Enum.Parse(typeof(S_StatsManager.StatTypes), xmlStat.Name);
+                    if( statsManager.statsDictionary.ContainsKey( stat))
+                    {
+                        statsManager.statsDictionary[stat] = int.Parse(xmlStat.Attributes[0].Value);
+                    }
                 }
-            }
         }
         statsManager.StatsLoaded();
     }
@@ -327,7 +330,8 @@ public class S_SaveManager : S_Mono
         LoadFile();
         XmlElement xmlSave = xmlDoc.DocumentElement;
         XmlElement xmlStatsElement = xmlSave["stats"];
-        xmlSave.RemoveChild(xmlStatsElement);
+        if (xmlStatsElement != null)
+            xmlSave.RemoveChild(xmlStatsElement);
 
         SaveFile();
     }
@@ -421,6 +425,8 @@ public class S_SaveManager : S_Mono
         LoadFile();
         XmlElement xmlSave = xmlDoc.DocumentElement;
         XmlElement puzzleSave = xmlSave["puzzle"];
+        if (puzzleSave == null)
+            puzzleSave = (XmlElement)xmlSave.AppendChild(xmlDoc.CreateElement("puzzle"));
         foreach ( XmlNode xmlWorldInfo in puzzleSave.ChildNodes)
         {
             if (xmlWorldInfo.Name == "world" && int.Parse(xmlWorldInfo.Attributes[0].Value) == worldNumber)
@@ -443,8 +449,11 @@ public class S_SaveManager : S_Mono
         LoadFile();
         XmlElement xmlSave = xmlDoc.DocumentElement;
         XmlElement puzzleSave = xmlSave["puzzle"];
-        xmlSave.RemoveChild(puzzleSave);
+        if (puzzleSave != null)
+            xmlSave.RemoveChild(puzzleSave);
         SaveFile();
+        levelInfoList.Clear();
+        isWorldCompleted = new bool[4];
 
     }
 

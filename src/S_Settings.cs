@@ -36,6 +36,7 @@ public class S_Settings : MonoBehaviour {
 
 		if ( Instance ) {
 			Destroy( this.gameObject );
+			return;
 		}
 		else {
 			Instance = this;

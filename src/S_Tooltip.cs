@@ -89,6 +89,7 @@ public class S_Tooltip : S_Mono
 		while (knobScript == null)
 		{
 			yield return base.StartCoroutine(this.WaitForFrame());
+			knobScript = base.gameObject.GetComponent<UISlider>().GetKnob();
 		}
 		GameObject scrollKnobObject = knobScript.gameObject;
 		S_Tooltip scrollKnobTooltipScript = scrollKnobObject.AddComponent<S_Tooltip>();

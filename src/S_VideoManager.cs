@@ -89,6 +89,8 @@ public class S_VideoManager : MonoBehaviour
             {
                 DestroyCurrentVideo();
                 S_GUICamera_MouseCraft.instance().orthoCamera.clearFlags = CameraClearFlags.Depth;
+                if (videoToUnload != null)
+                    Resources.UnloadAsset(videoToUnload);
                 return;
             }
             else

@@ -53,6 +53,9 @@ namespace MouseCraftTests
 			screen = host.Screen();
 			Assert.Contains("text \"Effects: off\"", screen);
 			Assert.Contains("text \"Custom quality\"", screen);
+			// Custom reached by the effects arrow keeps the values shown for Medium
+			Assert.Equal(0, QualitySettings.antiAliasing);
+			Assert.Equal(1, QualitySettings.masterTextureLimit);
 		}
 
 		[Fact]

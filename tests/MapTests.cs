@@ -59,10 +59,13 @@ namespace MouseCraftTests
 		{
 			string home = TestHost.NewHome();
 			System.IO.File.WriteAllText(System.IO.Path.Combine(home, "Documents") + "\\MiriZa\\MouseCraft\\save.xml",
-				"<?xml version=\"1.0\"?><save><puzzle><level worldNumber=\"0\" levelNumber=\"0\" animaCollected=\"0\" miceNumber=\"3\" maximumAnima=\"0\" /></puzzle><version versionNumber=\"4\" /></save>");
+				"<?xml version=\"1.0\"?><save><puzzle><level worldNumber=\"0\" levelNumber=\"0\" animaCollected=\"0\" miceNumber=\"3\" maximumAnima=\"0\" /><world number=\"2\" /></puzzle><arcade /><version versionNumber=\"3\" /></save>");
 			TestHost.StartIn(home, TestHost.ToMenu.Concat(new[] { "click Campaign", "wait 3" }).ToArray());
 			Assert.Equal(new[] { "CogGold(Clone)", "CogNew(Clone)" },
 				S_MapManager.instance().worldMaps[0].spawnedCogs.Select(c => c.name).Reverse().ToArray());
+			// the old arcade tag is dropped, the progress kept; the completed world is the one the save names
+			Assert.True(S_SaveManager.instance.GetIfWorldCompletedInfo(2));
+			Assert.False(S_SaveManager.instance.GetIfWorldCompletedInfo(0));
 		}
 
 		[Fact]

@@ -402,6 +402,7 @@ namespace Scenes
 			element.elementTransform = go.transform;
 			element.sprite = sprite;
 			element.scaleType = S_GUI_Element.GUIScaleType.NOT_SCALE;
+			element.dontSetPosition = true;
 			return element;
 		}
 

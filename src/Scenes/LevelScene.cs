@@ -326,6 +326,7 @@ namespace Scenes
 			map.backgroundSpriteElement.elementTransform = mapObject.transform;
 			map.backgroundSpriteElement.sprite = map.sprite;
 			map.backgroundSpriteElement.scaleType = S_GUI_Element.GUIScaleType.NOT_SCALE;
+			map.backgroundSpriteElement.dontSetPosition = true;
 			map.backgroundSpriteElement.ownCollider = mapObject.AddComponent<BoxCollider>();
 
 			GameObject highlight = Kit.Make("Highlight", mapObject.transform, 0f, 0f, -0.1f);
