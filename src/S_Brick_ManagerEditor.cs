@@ -402,6 +402,7 @@ public class S_Brick_ManagerEditor : S_Brick_Manager
 			{				
 				if ( CheckIfBrickOutOfBounds(p_activeBrickArray[i]) )
 				{
+					remainingBricks.Remove(p_activeBrickArray[i]);
 					p_activeBrickArray[i].DestroyBrick(S_BrickTile.TileDestroyType.DESTROY);
 				}
 				else
@@ -879,6 +880,12 @@ public class S_Brick_ManagerEditor : S_Brick_Manager
 				}
 			}
 			
+			//return if a star is here already
+			if (GetStarFromIndex(arrayIndex) != null)
+			{
+				return;
+			}
+			
 			foreach(S_DestroyEditor destroyToCheck in destroyList)
 			{
 				if (destroyToCheck.arrayIndex == arrayIndex)
@@ -914,6 +921,12 @@ public class S_Brick_ManagerEditor : S_Brick_Manager
 				{
 					return;
 				}
+			}
+			
+			//return if a rat is here already
+			if (GetRatFromIndex(arrayIndex) != null)
+			{
+				return;
 			}
 			
 			GameObject newRat = Instantiate(ratPrefab) as GameObject;
@@ -974,6 +987,12 @@ public class S_Brick_ManagerEditor : S_Brick_Manager
 				{
 					return;
 				}
+			}
+			
+			//return if a destroy collectible is here already
+			if (GetDestroyFromIndex(arrayIndex) != null)
+			{
+				return;
 			}
 			
 			foreach(S_StarEditor star in starList)

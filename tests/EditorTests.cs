@@ -121,9 +121,9 @@ namespace MouseCraftTests
 			TestHost.Run(host, Cell(3, 1), "frames 2", "press 0", "release 0");
 			Tool(host, "WaterTool", 15, 0);
 			Tool(host, "AcidTool", 7, 0);
-			Tool(host, "AnimaTool", 1, 5, 3, 0);
-			Tool(host, "RatTool", 2, 5, 6, 0);
-			Tool(host, "DestroyTool", 4, 6);
+			Tool(host, "AnimaTool", 1, 5, 1, 5, 3, 0);
+			Tool(host, "RatTool", 2, 5, 2, 5, 6, 0);
+			Tool(host, "DestroyTool", 4, 6, 4, 6);
 			TestHost.Run(host, "click DestroyTool");
 			Assert.Null(Manager.GetRatFromIndex(new Vector2(6, 0)));
 			Brick(host, "BrickB", "NormalType", 13, 5);
@@ -149,6 +149,14 @@ namespace MouseCraftTests
 			Assert.Contains("button StaticTool [Off]", screen);
 			Assert.Equal(S_LevelEditor.EditorStatus.INTERACT, Editor.currentEditorStatus);
 			Assert.Single(UnityEngine.Object.FindObjectsOfType<S_TileGhost>());
+			// a cell clicked twice holds one token; narrower, the brick beyond the new width goes
+			Assert.Single(UnityEngine.Object.FindObjectsOfType<S_StarEditor>());
+			Assert.Single(UnityEngine.Object.FindObjectsOfType<S_RatEditor>());
+			Assert.Single(UnityEngine.Object.FindObjectsOfType<S_DestroyEditor>());
+			Brick(host, "BrickB", "NormalType", 14, 5);
+			Assert.Equal(2, Manager.GetActiveBrickArray().Count);
+			TestHost.Run(host, "click WidthMinus");
+			Assert.Single(Manager.GetActiveBrickArray());
 			Assert.Empty(Engine.Exceptions);
 		}
 
