@@ -63,4 +63,11 @@ public class S_TutorialActivePause : S_Tutorial
 
         screenScript.GoToLastPathPosition();
     }
+
+	protected override void DismissTutorialScreen()
+	{
+		base.DismissTutorialScreen();
+
+		S_Brick_Manager.instance().GetPlayButtonRootTransform().gameObject.SetActive( true );
+	}
 }

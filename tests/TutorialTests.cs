@@ -77,6 +77,13 @@ namespace MouseCraftTests
 				TestHost.Until(host, () => host.Screen().Contains("text \"" + text + "\""), 900);
 				WaitForLevel(host);
 			}
+			// ActivePause hides Play and pauses once the mice are past the middle; dismissed then, it brings Play back
+			TestHost.Run(host, "click PlayButton");
+			TestHost.Until(host, () => S_Brick_Manager.instance().isActivePause, 1800);
+			TestHost.Run(host, "wait 5");
+			MouseAt(host, ScreenView.PointOf("TutorialActivePause(Clone)").Value);
+			TestHost.Run(host, "press 1", "release 1");
+			Assert.True(S_Brick_Manager.instance().GetPlayButtonRootTransform().gameObject.activeSelf);
 
 			// Tutorials off in the pause menu's options: the level restarted shows none
 			TestHost.Run(host, "click PauseToggle", "click Options", "wait 0.5", "click TutorialsToggle", "click OptionsBack", "wait 0.5", "click Restart");
