@@ -226,6 +226,11 @@ public abstract class S_LiquidElement : S_ArrayElement
 				p_combinedFrameMeshInstance = brickManager.AddLiquidFrameMesh(p_frameMesh.sharedMesh, p_frameTransform);
 				p_frameRenderer.enabled = !hideRenderer;
 			}
+			else if (frameMeshAdded)
+			{
+				RemoveFromCombinedFrameMesh();
+				frameMeshAdded = false;
+			}
 		}
 	}
 

@@ -53,7 +53,6 @@ public class S_WaterElement : S_LiquidElement
 	private void RemoveFromCombinedWaterMesh()
 	{
 		brickManager.RemoveWaterMesh(p_combinedLiquidMeshInstance);
-		liquidMeshAdded = false;
 	}
 
   public override void InstantiateSplashEffect()

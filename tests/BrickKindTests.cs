@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using MouseCraftPlayer;
 using UnityEngine;
 using Xunit;
@@ -202,6 +203,14 @@ namespace MouseCraftTests
 			Assert.InRange(Time.time - dived, 10f, 10.8f);
 			Assert.Equal(1, Stat(S_StatsManager.StatTypes.MICE_KILLED_WATER));
 			Assert.Empty(Engine.Exceptions);
+
+			// At low quality the water is drawn as one mesh: a part for each water cell
+			QualitySettings.SetQualityLevel(0);
+			S_LevelLoader.instance().LoadPremadeLevel(1, 0, S_LevelLoader.LoadType.PLAY);
+			TestHost.Run(host, "wait 3");
+			WaitForLevel(host);
+			Assert.Equal(UnityEngine.Object.FindObjectsOfType<S_WaterElement>().Length,
+				((List<CombineInstance>)typeof(S_Brick_Manager).GetField("p_waterElementMeshes", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Manager)).Count);
 
 			// Lab 4, level 6: a brick dropped into the acid is eaten tile by tile; the first mouse dies as it falls in
 			host = OpenLevel(4, 6);
