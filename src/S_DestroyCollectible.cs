@@ -95,9 +95,9 @@ public class S_DestroyCollectible : S_Mono {
 		if(collectible2 == null)
 		    return 1;
 		
-		// subtract destroy2 as we want to put collectibles with the reel at low distances to the reel, so negative equals lower,
+		// compare with destroy2 as we want to put collectibles with the reel at low distances to the reel, so negative equals lower,
 		// and we want collectibles with the cheese at low distances to cheese, so positive must be higher.
-		int result = (int) (collectible1.p_distanceFromReelAndCheese - collectible2.p_distanceFromReelAndCheese);
+		int result = collectible1.p_distanceFromReelAndCheese.CompareTo(collectible2.p_distanceFromReelAndCheese);
 	    
 		if (result != 0)
 	        return result;

@@ -139,7 +139,7 @@ public class S_Star : MonoBehaviour {
         if( star2 == null ) {
             return 1; // star2 is null, so star1 is greater.
         }
-		int compare = (int)( star1.p_distanceFromReelAndCheese - star2.p_distanceFromReelAndCheese );
+		int compare = star1.p_distanceFromReelAndCheese.CompareTo( star2.p_distanceFromReelAndCheese );
         if( compare != 0 ) {
             return compare;
         }

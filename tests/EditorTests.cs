@@ -222,7 +222,7 @@ namespace MouseCraftTests
 			Assert.Contains("text \"The cheese has to stand on tiles.\\n\"", host.Screen());
 			TestHost.Run(host, "click WarningsWindowOK", "wait 0.5", "click ClearAllButton", "wait 0.5", "click ClearAllWindowOK", "wait 0.5");
 			PlayableLevel(host);
-			Tool(host, "AnimaTool", 6, 3);
+			Tool(host, "AnimaTool", 5, 8, 6, 3);
 			TestHost.Run(host, "click AnimaTool", "click LabTool", "wait 0.5", "click Lab2", "wait 1");
 			string before = Level();
 
@@ -231,6 +231,8 @@ namespace MouseCraftTests
 			Assert.True(File.Exists(Path.Combine(LevelsDir, "level_new level.mcl")));
 			Assert.True(S_LevelLoader.instance().playingFromEditor);
 			Assert.Equal(new Vector2(2, 1), S_Cheese.instance().GetArrayIndex());
+			// the anima stones by distance to the reel less distance to the cheese: (6, 3) 0, then (5, 8) 0.99
+			Assert.Equal(new Vector2(6, 3), S_Brick_Manager.instance().GetStarList()[0].GetArrayIndex());
 			TestHost.Run(host, "click PauseToggle", "wait 0.5");
 			Assert.Contains("text \"Return to editor\"", host.Screen());
 			TestHost.Run(host, "click QuitToMenu");
