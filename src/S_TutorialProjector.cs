@@ -66,11 +66,13 @@ public class S_TutorialProjector : S_Mono {
 
 	private void StartAnimateFrames()
 	{
+		StopCoroutine("AnimateFrames");
+
 		SetFirstFrame();
 
 		if (firstFramesIndexes[pathPositionIndex] != lastFramesIndexes[pathPositionIndex])
 		{
-			StartCoroutine(AnimateFrames());
+			StartCoroutine("AnimateFrames");
 		}
 	}
 
