@@ -285,7 +285,9 @@ public class S_BrickButton : S_Mono
 	
 	public void Deselect()
 	{
-		HOTween.Pause(brickObject.renderer.materials[0]);
+		foreach (Material material in brickObject.renderer.materials) {
+			HOTween.Kill(material);
+		}
 		mainTransform.localScale = new Vector3(1f,1f,1f);
 		brickObject.renderer.materials[0].color = brickNormalColor;
 		Material[] m = new Material[1];

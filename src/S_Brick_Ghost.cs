@@ -77,7 +77,7 @@ public class S_Brick_Ghost : S_Mono {
                     p_floorLerpTime = 0f;
                     p_floorLerpStartTime = 0f;
 
-                    p_floorLerpStartTime = (p_ghostIndex.y - p_floorPosition.y) * S_GlobalVariables.instance().p_ghostFallSpeed;
+                    p_floorLerpStartTime = (p_ghostIndex.y - p_floorIndex.y) * S_GlobalVariables.instance().p_ghostFallSpeed;
                 }
             }
         }

@@ -3828,7 +3828,7 @@ public class S_Brick_Manager : S_Mono
         {
             if (p_highlightedBrickBtn)
             {
-                p_activeBrickBtn.Highlight(false);
+                p_highlightedBrickBtn.Highlight(false);
             }
             p_activeBrickBtn.Highlight(true);
             p_activeBrickBtn.ReturnBrick(revealPanels);

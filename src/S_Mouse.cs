@@ -905,7 +905,7 @@ public class S_Mouse : S_Mono
         }
         else
         {
-            if (QualitySettings.GetQualityLevel() < 2)
+            if (QualitySettings.GetQualityLevel() < 1)
                 p_mouseRenderer.material = p_mouseMaterialLow;
             else
                 p_mouseRenderer.material = p_mouseMaterial;

@@ -383,7 +383,7 @@ public class S_MouseCraftEditor : S_Mono
 
     public string LoadLevelFromPath(string path)
     {
-        string content = "ja jebie";
+        string content = string.Empty;
         if (File.Exists(path))
         {
             using (StreamReader reader = File.OpenText(path))

@@ -91,6 +91,7 @@ public class S_MovingBrick : S_Brick
 	public override void StartRepositionCoroutine()
 	{
 		isMovable = false;
+		CancelInvoke("EnableMovement");
 	}
 
 	private void EnableMovement()
@@ -109,6 +110,7 @@ public class S_MovingBrick : S_Brick
 			isMovable = value;
 			if(!isMovable && p_plateGameObject != null)
 			{
+				CancelInvoke("EnableMovement");
 				Destroy(p_plateGameObject);
 			}
 		}

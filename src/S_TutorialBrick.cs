@@ -34,8 +34,8 @@ public class S_TutorialBrick : S_Tutorial
 				if (mouse.GetIndexPosition().x == 10)
 				{
 					miceCloseToCheese = true;
+					break;
 				}
-				break;
 			}
 			
 			yield return StartCoroutine(WaitForFrameEnd());

@@ -304,7 +304,7 @@ namespace Scenes
 				optionsController.musicVolumeSlider.transform, optionsController.tooltipsToggleBtn.transform, optionsController.tutorialsToggleBtn.transform, back.transform);
 			optionsMapping.isSlider[0] = optionsMapping.isSlider[1] = true;
 			Kit.Set(manager, "optionsButtonMapping", optionsMapping);
-			Kit.Set(manager, "winPanelButtonMapping", Mapping(hud, S_ButtonMapping.MappingType.WIN_PANEL, true, winNext.transform, winRestart.transform, winQuit.transform));
+			Kit.Set(manager, "winPanelButtonMapping", Mapping(hud, S_ButtonMapping.MappingType.WIN_PANEL, true, winRestart.transform, winQuit.transform, winNext.transform));
 			Kit.Set(manager, "gameOverPanelButtonMapping", Mapping(hud, S_ButtonMapping.MappingType.GAMEOVER_PANEL, true, lostRestart.transform, lostQuit.transform));
 			Kit.Set(manager, "gameOverEditorButtonMapping", Mapping(hud, S_ButtonMapping.MappingType.GAMEOVER_EDITOR_PANEL, true, editorRestart.transform, editorEdit.transform, editorQuit.transform));
 			#endregion
