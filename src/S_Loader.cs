@@ -831,9 +831,9 @@ public class S_Loader : MonoBehaviour {
         Init();
     }
 
-    public void SetDefaultSettings(bool init, bool setDefaultLangugage = true, bool setDefaultQuality = true, bool setDefaultResolution = true, bool setDefaultScreenMode = true)
+    public void SetDefaultSettings(bool init, bool setDefaultLanguage = true, bool setDefaultQuality = true, bool setDefaultResolution = true, bool setDefaultScreenMode = true)
     {
-        if (setDefaultLangugage)
+        if (setDefaultLanguage)
         {
             selectedLanguageKey = "eng";
         }
