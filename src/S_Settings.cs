@@ -384,9 +384,9 @@ public class S_Settings : MonoBehaviour {
 			XmlDocument doc = new XmlDocument();
 			doc.Load( filePath );
 
-			XmlNode toolTipsLableNode = doc.GetElementsByTagName( "tooltipsDisabled" )[0];
-			if ( toolTipsLableNode != null ) {
-            	toolTipsLableNode.InnerText = tooltipsDisabled.ToString();
+			XmlNode toolTipsLabelNode = doc.GetElementsByTagName( "tooltipsDisabled" )[0];
+			if ( toolTipsLabelNode != null ) {
+            	toolTipsLabelNode.InnerText = tooltipsDisabled.ToString();
 			}
 			else {
             	XmlElement settingsRootNode = doc.DocumentElement;
@@ -411,9 +411,9 @@ public class S_Settings : MonoBehaviour {
 			XmlDocument doc = new XmlDocument();
 			doc.Load( filePath );
 
-			XmlNode tutorialsLableNode = doc.GetElementsByTagName( "tutorialsDisabled" )[0];
-			if ( tutorialsLableNode != null ) {
-            	tutorialsLableNode.InnerText = tutorialsDisabled.ToString();
+			XmlNode tutorialsLabelNode = doc.GetElementsByTagName( "tutorialsDisabled" )[0];
+			if ( tutorialsLabelNode != null ) {
+            	tutorialsLabelNode.InnerText = tutorialsDisabled.ToString();
 			}
 			else {
             	XmlElement settingsRootNode = doc.DocumentElement;
@@ -439,9 +439,9 @@ public class S_Settings : MonoBehaviour {
 			XmlDocument doc = new XmlDocument();
 			doc.Load( filePath );
 
-			XmlNode sfxVolLableNode = doc.GetElementsByTagName( "sfxVolume" )[0];
-			if ( sfxVolLableNode != null ) {
-            	sfxVolLableNode.InnerText = sfxVolume.ToString();
+			XmlNode sfxVolLabelNode = doc.GetElementsByTagName( "sfxVolume" )[0];
+			if ( sfxVolLabelNode != null ) {
+            	sfxVolLabelNode.InnerText = sfxVolume.ToString();
 			}
 			else {
             	XmlElement settingsRootNode = doc.DocumentElement;
@@ -461,9 +461,9 @@ public class S_Settings : MonoBehaviour {
 			XmlDocument doc = new XmlDocument();
 			doc.Load( filePath );
 
-			XmlNode musicVolLableNode = doc.GetElementsByTagName( "musicVolume" )[0];
-			if ( musicVolLableNode != null ) {
-            	musicVolLableNode.InnerText = musicVolume.ToString();
+			XmlNode musicVolLabelNode = doc.GetElementsByTagName( "musicVolume" )[0];
+			if ( musicVolLabelNode != null ) {
+            	musicVolLabelNode.InnerText = musicVolume.ToString();
 			}
 			else {
             	XmlElement settingsRootNode = doc.DocumentElement;
