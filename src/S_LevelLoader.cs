@@ -249,22 +249,22 @@ public class S_LevelState
 		public int fallCount;
 		public bool loaded;
 		
-		public RatInfo (S_Rat mouseScript)
+		public RatInfo (S_Rat ratScript)
 		{
-			index 				= mouseScript.GetIndexBeforeTween ();
-			direction 			= mouseScript.GetDirectionBeforeTween ();
+			index 				= ratScript.GetIndexBeforeTween ();
+			direction 			= ratScript.GetDirectionBeforeTween ();
 			
-			state 				= mouseScript.GetCurrentState ();
-			absolutePosition 	= mouseScript.p_mouseTransform.position;
-			absoluteEulerAngles = mouseScript.p_mouseTransform.eulerAngles;
+			state 				= ratScript.GetCurrentState ();
+			absolutePosition 	= ratScript.p_mouseTransform.position;
+			absoluteEulerAngles = ratScript.p_mouseTransform.eulerAngles;
 			
-			currentTweenTime 	= mouseScript.GetTweenCompletion ();
-			timeUntilJumpFromReel = mouseScript.GetTimeToJumpOffReel ();
+			currentTweenTime 	= ratScript.GetTweenCompletion ();
+			timeUntilJumpFromReel = ratScript.GetTimeToJumpOffReel ();
 			
-			isUnderWater 		= mouseScript.GetIsUnderWater ();
-			elapsedTimeUnderWater = mouseScript.GetTimeElapsedUnderWater ();
+			isUnderWater 		= ratScript.GetIsUnderWater ();
+			elapsedTimeUnderWater = ratScript.GetTimeElapsedUnderWater ();
 			
-			fallCount			= mouseScript.GetFallCount ();
+			fallCount			= ratScript.GetFallCount ();
 			loaded 				= false;
 		}
 		public RatInfo(Vector2 _index, Vector2 _direction, S_Mouse.MouseState _state, Vector3 _absolutePosition, Vector3 _absoluteEulerAngles, float _currentTweenTime, float _timeUntilJump, bool _isUnderWater, float _elapsedTimeUnderWater, int _fallCount)
@@ -499,7 +499,7 @@ public class S_LevelLoader : MonoBehaviour
 		loadingParticles.transform.localScale = new Vector3 (S_GUIManager.instance ().widthRatio * 0.9f, S_GUIManager.instance ().heightRatio * 0.9f, 0);
 	}
 
-	private void InstantiateMainMenu (EZTransition OnTransitionEndDelegate)
+	private void InstantiateMainMenu (EZTransition transition)
 	{
 		//Instantiate main menu model
 		S_GUICamera_MouseCraft.instance().LoadMainMenu ();
@@ -663,9 +663,9 @@ public class S_LevelLoader : MonoBehaviour
 			// extract lab value from meta level so it can be played
 			var doc = new System.Xml.XmlDocument() { InnerXml = currentLevelToLoadXmlString };
 			
-			var m = doc.DocumentElement; // <Level>
+			var levelElement = doc.DocumentElement; // <Level>
 			
-			if (!int.TryParse (m.Attributes[1].Value, out labNumber))
+			if (!int.TryParse (levelElement.Attributes[1].Value, out labNumber))
 			{
 				labNumber = 1;
 			}
