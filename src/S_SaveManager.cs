@@ -129,8 +129,8 @@ public class S_SaveManager : S_Mono
             XmlDeclaration xmlDeclaration = xmlDoc.CreateXmlDeclaration("1.0", null, null);
             xmlDoc.AppendChild(xmlDeclaration);
 
-            XmlElement xmlGene = xmlDoc.CreateElement("save");
-            xmlDoc.AppendChild(xmlGene);
+            XmlElement xmlSaveRoot = xmlDoc.CreateElement("save");
+            xmlDoc.AppendChild(xmlSaveRoot);
 
             SaveFile();
         }//first file existance check
