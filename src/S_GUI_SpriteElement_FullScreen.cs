@@ -28,20 +28,20 @@ public class S_GUI_SpriteElement_FullScreen : S_GUI_Element
 	
 	public override void SetScale(float ratio)
 	{
-		float widthRatio = S_GUIManager.instance().heightRatio;
-		float heightRatio = S_GUIManager.instance().widthRatio;
+		float heightRatio = S_GUIManager.instance().heightRatio;
+		float widthRatio = S_GUIManager.instance().widthRatio;
 		
 		S_GUIManager.aspectRatio gameRatio = S_GUIManager.instance().gameRatio;
 		
 		switch(gameRatio)
 		{
 			case S_GUIManager.aspectRatio.ratio_16_9:
-				sprite.SetSize(S_GUIManager.instance().basicWidth*heightRatio, 
-									S_GUIManager.instance().basicHeight*widthRatio);
+				sprite.SetSize(S_GUIManager.instance().basicWidth*widthRatio, 
+									S_GUIManager.instance().basicHeight*heightRatio);
 				break;
 			default:
-				sprite.SetSize(S_GUIManager.instance().basicWidth*widthRatio, 
-									S_GUIManager.instance().basicHeight*widthRatio);
+				sprite.SetSize(S_GUIManager.instance().basicWidth*heightRatio, 
+									S_GUIManager.instance().basicHeight*heightRatio);
 				break;
 		}
 		
