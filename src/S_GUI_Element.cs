@@ -135,22 +135,22 @@ public class S_GUI_Element : MonoBehaviour
 	
 	void SetLocalPosition()
 	{
-		Vector3 localPostion;
+		Vector3 localPosition;
 		if(parentSprite)
 		{		
-			localPostion = new Vector3(parentSprite.width/2 * xPosition,
+			localPosition = new Vector3(parentSprite.width/2 * xPosition,
 										parentSprite.height/2 * yPosition,
 										elementTransform.localPosition.z);
 	
-			elementTransform.localPosition = localPostion;
+			elementTransform.localPosition = localPosition;
 		}
 		else
 		{
-			localPostion = new Vector3(Screen.width/2f * xPosition,
+			localPosition = new Vector3(Screen.width/2f * xPosition,
 										Screen.height/2f * yPosition,
 										elementTransform.localPosition.z);
 	
-			elementTransform.localPosition = localPostion;
+			elementTransform.localPosition = localPosition;
 		}
 		
 	}

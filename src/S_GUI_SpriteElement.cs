@@ -215,42 +215,42 @@ public class S_GUI_SpriteElement : S_GUI_Element
 			buttonBase.AddInputDelegate(InputDelegate);
 			
 			//dont totaly agree with this, but is the flaw of the AutoSprite control library
-			AutoSpriteControlBase relaseTypeComponent = buttonBase.gameObject.GetComponent<UIButton>();
+			AutoSpriteControlBase releaseTypeComponent = buttonBase.gameObject.GetComponent<UIButton>();
 			
-			if(relaseTypeComponent == null)
+			if(releaseTypeComponent == null)
 			{
-				relaseTypeComponent = buttonBase.gameObject.GetComponent<UIStateToggleBtn>();
+				releaseTypeComponent = buttonBase.gameObject.GetComponent<UIStateToggleBtn>();
 				
-				if(relaseTypeComponent == null)
+				if(releaseTypeComponent == null)
 				{
-					relaseTypeComponent = buttonBase.gameObject.GetComponent<UIRadioBtn>();
+					releaseTypeComponent = buttonBase.gameObject.GetComponent<UIRadioBtn>();
 					
-					if(relaseTypeComponent == null)
+					if(releaseTypeComponent == null)
 					{
-						relaseTypeComponent = buttonBase.gameObject.GetComponent<UITextField>();
+						releaseTypeComponent = buttonBase.gameObject.GetComponent<UITextField>();
 						//too lazy to care about dropDown, tabControl and multiLineTextField
-						if(relaseTypeComponent == null)
+						if(releaseTypeComponent == null)
 						{
 							return;
 						}
 						
-						(relaseTypeComponent as UITextField).AddCommitDelegate(CommitDelegate);
+						(releaseTypeComponent as UITextField).AddCommitDelegate(CommitDelegate);
 						
 					}
 					else
 					{
-						p_whenToInvoke = (relaseTypeComponent as UIRadioBtn).whenToInvoke;
+						p_whenToInvoke = (releaseTypeComponent as UIRadioBtn).whenToInvoke;
 					}
 					
 				}
 				else
 				{
-					p_whenToInvoke = (relaseTypeComponent as UIStateToggleBtn).whenToInvoke;
+					p_whenToInvoke = (releaseTypeComponent as UIStateToggleBtn).whenToInvoke;
 				}
 			}
 			else
 			{
-				p_whenToInvoke = (relaseTypeComponent as UIButton).whenToInvoke;
+				p_whenToInvoke = (releaseTypeComponent as UIButton).whenToInvoke;
 			}
 		}
 	}
