@@ -33,11 +33,11 @@ public class S_TooltipManager : S_Mono
 		}
 	}
 
-	public void UpdateTooltipSize(float marigin)
+	public void UpdateTooltipSize(float margin)
 	{
 		Vector3 size = this.tooltipLabelRenderer.bounds.size;
-		this.tooltipSprite.sprite.width = size.x + marigin;
-		this.tooltipSprite.sprite.height = size.y + marigin;
+		this.tooltipSprite.sprite.width = size.x + margin;
+		this.tooltipSprite.sprite.height = size.y + margin;
 		this.UpdateCorners();
 		this.UpdateEdges();
 		this.tooltipSprite.sprite.UpdateCamera();
@@ -48,9 +48,8 @@ public class S_TooltipManager : S_Mono
 		foreach (S_GUI_SpriteElement element in this.tooltipEdges)
 		{
 			element.SetPosition();
-			int num = (int)element.transform.localEulerAngles.z;
-			float width = num != 0 ? this.tooltipSprite.sprite.height : this.tooltipSprite.sprite.width;
-			element.sprite.width = width;
+			int angle = (int)element.transform.localEulerAngles.z;
+			element.sprite.width = angle != 0 ? this.tooltipSprite.sprite.height : this.tooltipSprite.sprite.width;
 			element.sprite.UpdateCamera();
 		}
 	}
@@ -72,7 +71,7 @@ public class S_TooltipManager : S_Mono
 	{
 		this.tooltipTextMesh.textMesh.text = tooltip.GetTooltipText();
 		this.UpdateTooltipSize(0f);
-		Vector2 vector = Vector2.zero;
+		Vector2 tooltipPosition = Vector2.zero;
 		Bounds bounds = tooltip.collider.bounds;
 		if (tooltip.renderer)
 		{
@@ -82,74 +81,74 @@ public class S_TooltipManager : S_Mono
 		{
 			bounds = tooltip.collider.bounds;
 		}
-		Vector3 vector2 = Vector3.zero;
+		Vector3 anchorPoint = Vector3.zero;
 		switch (tooltip.alignment)
 		{
 		case S_Tooltip.TooltipAlignment.TOP:
-			vector.x = tooltip.GetScaledMargin().x;
-			vector.y = this.tooltipSprite.sprite.height / 2f + tooltip.GetScaledMargin().y;
-			vector2 = new Vector3(bounds.center.x, bounds.max.y, bounds.center.z);
+			tooltipPosition.x = tooltip.GetScaledMargin().x;
+			tooltipPosition.y = this.tooltipSprite.sprite.height / 2f + tooltip.GetScaledMargin().y;
+			anchorPoint = new Vector3(bounds.center.x, bounds.max.y, bounds.center.z);
 			break;
 		case S_Tooltip.TooltipAlignment.BOTTOM:
-			vector.x = tooltip.GetScaledMargin().x;
-			vector.y = -this.tooltipSprite.sprite.height / 2f + tooltip.GetScaledMargin().y;
-			vector2 = new Vector3(bounds.center.x, bounds.min.y, bounds.center.z);
+			tooltipPosition.x = tooltip.GetScaledMargin().x;
+			tooltipPosition.y = -this.tooltipSprite.sprite.height / 2f + tooltip.GetScaledMargin().y;
+			anchorPoint = new Vector3(bounds.center.x, bounds.min.y, bounds.center.z);
 			break;
 		case S_Tooltip.TooltipAlignment.LEFT:
-			vector.x = -this.tooltipSprite.sprite.width / 2f + tooltip.GetScaledMargin().x;
-			vector.y = tooltip.GetScaledMargin().y;
-			vector2 = new Vector3(bounds.min.x, bounds.center.y, bounds.center.z);
+			tooltipPosition.x = -this.tooltipSprite.sprite.width / 2f + tooltip.GetScaledMargin().x;
+			tooltipPosition.y = tooltip.GetScaledMargin().y;
+			anchorPoint = new Vector3(bounds.min.x, bounds.center.y, bounds.center.z);
 			break;
 		case S_Tooltip.TooltipAlignment.RIGHT:
-			vector.x = this.tooltipSprite.sprite.width / 2f + tooltip.GetScaledMargin().x;
-			vector.y = tooltip.GetScaledMargin().y;
-			vector2 = new Vector3(bounds.max.x, bounds.center.y, bounds.center.z);
+			tooltipPosition.x = this.tooltipSprite.sprite.width / 2f + tooltip.GetScaledMargin().x;
+			tooltipPosition.y = tooltip.GetScaledMargin().y;
+			anchorPoint = new Vector3(bounds.max.x, bounds.center.y, bounds.center.z);
 			break;
 		case S_Tooltip.TooltipAlignment.TOP_LEFT:
-			vector.x = -this.tooltipSprite.sprite.width / 2f + tooltip.GetScaledMargin().x;
-			vector.y = this.tooltipSprite.sprite.height / 2f + tooltip.GetScaledMargin().y;
-			vector2 = new Vector3(bounds.min.x, bounds.center.y, bounds.center.z);
+			tooltipPosition.x = -this.tooltipSprite.sprite.width / 2f + tooltip.GetScaledMargin().x;
+			tooltipPosition.y = this.tooltipSprite.sprite.height / 2f + tooltip.GetScaledMargin().y;
+			anchorPoint = new Vector3(bounds.min.x, bounds.center.y, bounds.center.z);
 			break;
 		case S_Tooltip.TooltipAlignment.TOP_RIGHT:
-			vector.x = this.tooltipSprite.sprite.width / 2f + tooltip.GetScaledMargin().x;
-			vector.y = this.tooltipSprite.sprite.height / 2f + tooltip.GetScaledMargin().y;
-			vector2 = new Vector3(bounds.max.x, bounds.center.y, bounds.center.z);
+			tooltipPosition.x = this.tooltipSprite.sprite.width / 2f + tooltip.GetScaledMargin().x;
+			tooltipPosition.y = this.tooltipSprite.sprite.height / 2f + tooltip.GetScaledMargin().y;
+			anchorPoint = new Vector3(bounds.max.x, bounds.center.y, bounds.center.z);
 			break;
 		case S_Tooltip.TooltipAlignment.BOTTOM_LEFT:
-			vector.x = -this.tooltipSprite.sprite.width / 2f + tooltip.GetScaledMargin().x;
-			vector.y = -this.tooltipSprite.sprite.height / 2f + tooltip.GetScaledMargin().y;
-			vector2 = new Vector3(bounds.min.x, bounds.center.y, bounds.center.z);
+			tooltipPosition.x = -this.tooltipSprite.sprite.width / 2f + tooltip.GetScaledMargin().x;
+			tooltipPosition.y = -this.tooltipSprite.sprite.height / 2f + tooltip.GetScaledMargin().y;
+			anchorPoint = new Vector3(bounds.min.x, bounds.center.y, bounds.center.z);
 			break;
 		case S_Tooltip.TooltipAlignment.BOTTOM_RIGHT:
-			vector.x = this.tooltipSprite.sprite.width / 2f + tooltip.GetScaledMargin().x;
-			vector.y = -this.tooltipSprite.sprite.height / 2f + tooltip.GetScaledMargin().y;
-			vector2 = new Vector3(bounds.max.x, bounds.center.y, bounds.center.z);
+			tooltipPosition.x = this.tooltipSprite.sprite.width / 2f + tooltip.GetScaledMargin().x;
+			tooltipPosition.y = -this.tooltipSprite.sprite.height / 2f + tooltip.GetScaledMargin().y;
+			anchorPoint = new Vector3(bounds.max.x, bounds.center.y, bounds.center.z);
 			break;
 		case S_Tooltip.TooltipAlignment.MIDDLE:
-			vector.x = tooltip.GetScaledMargin().x;
-			vector.y = tooltip.GetScaledMargin().y;
-			vector2 = new Vector3(bounds.center.x, bounds.min.y, bounds.center.z);
+			tooltipPosition.x = tooltip.GetScaledMargin().x;
+			tooltipPosition.y = tooltip.GetScaledMargin().y;
+			anchorPoint = new Vector3(bounds.center.x, bounds.min.y, bounds.center.z);
 			break;
 		}
-		Vector3 b = Vector3.zero;
+		Vector3 viewportPoint = Vector3.zero;
 		Vector3 position = Vector3.zero;
 		if (tooltip.renderingCamera && !tooltip.renderingCamera.Equals(S_GUIManager.instance().guiCamera))
 		{
-			b = tooltip.renderingCamera.WorldToViewportPoint(vector2);
-			position = S_GUIManager.instance().guiCamera.ViewportToScreenPoint(b);
+			viewportPoint = tooltip.renderingCamera.WorldToViewportPoint(anchorPoint);
+			position = S_GUIManager.instance().guiCamera.ViewportToScreenPoint(viewportPoint);
 		}
 		else if (tooltip.parentSprite)
 		{
-			position = S_GUIManager.instance().guiCamera.WorldToScreenPoint(vector2);
+			position = S_GUIManager.instance().guiCamera.WorldToScreenPoint(anchorPoint);
 		}
 		else
 		{
-			b = Camera.main.WorldToViewportPoint(vector2);
-			position = S_GUIManager.instance().guiCamera.ViewportToScreenPoint(b);
+			viewportPoint = Camera.main.WorldToViewportPoint(anchorPoint);
+			position = S_GUIManager.instance().guiCamera.ViewportToScreenPoint(viewportPoint);
 		}
-		vector += new Vector2(position.x, position.y);
-		float x = vector.x / (float)Screen.width * 2f - 1f;
-		float y = vector.y / (float)Screen.height * 2f - 1f;
+		tooltipPosition += new Vector2(position.x, position.y);
+		float x = tooltipPosition.x / (float)Screen.width * 2f - 1f;
+		float y = tooltipPosition.y / (float)Screen.height * 2f - 1f;
 		this.tooltipSprite.ResetPosition(x, y);
 		this.ShowTooltip(true);
 	}
@@ -158,76 +157,76 @@ public class S_TooltipManager : S_Mono
 	{
 		this.tooltipTextMesh.textMesh.text = tooltip.GetTooltipText();
 		this.UpdateTooltipSize(40f);
-		Vector2 vector = Vector2.zero;
+		Vector2 tooltipPosition = Vector2.zero;
 		Bounds bounds = guiElement.collider.bounds;
-		Vector3 vector2 = Vector3.zero;
+		Vector3 anchorPoint = Vector3.zero;
 		switch (tooltip.alignment)
 		{
 		case S_Tooltip.TooltipAlignment.TOP:
-			vector.x = tooltip.GetScaledMargin().x;
-			vector.y = this.tooltipSprite.sprite.height / 2f + tooltip.GetScaledMargin().y;
-			vector2 = new Vector3(bounds.center.x, bounds.max.y, bounds.center.z);
+			tooltipPosition.x = tooltip.GetScaledMargin().x;
+			tooltipPosition.y = this.tooltipSprite.sprite.height / 2f + tooltip.GetScaledMargin().y;
+			anchorPoint = new Vector3(bounds.center.x, bounds.max.y, bounds.center.z);
 			break;
 		case S_Tooltip.TooltipAlignment.BOTTOM:
-			vector.x = tooltip.GetScaledMargin().x;
-			vector.y = -this.tooltipSprite.sprite.height / 2f + tooltip.GetScaledMargin().y;
-			vector2 = new Vector3(bounds.center.x, bounds.min.y, bounds.center.z);
+			tooltipPosition.x = tooltip.GetScaledMargin().x;
+			tooltipPosition.y = -this.tooltipSprite.sprite.height / 2f + tooltip.GetScaledMargin().y;
+			anchorPoint = new Vector3(bounds.center.x, bounds.min.y, bounds.center.z);
 			break;
 		case S_Tooltip.TooltipAlignment.LEFT:
-			vector.x = -this.tooltipSprite.sprite.width / 2f + tooltip.GetScaledMargin().x;
-			vector.y = tooltip.GetScaledMargin().y;
-			vector2 = new Vector3(bounds.min.x, bounds.center.y, bounds.center.z);
+			tooltipPosition.x = -this.tooltipSprite.sprite.width / 2f + tooltip.GetScaledMargin().x;
+			tooltipPosition.y = tooltip.GetScaledMargin().y;
+			anchorPoint = new Vector3(bounds.min.x, bounds.center.y, bounds.center.z);
 			break;
 		case S_Tooltip.TooltipAlignment.RIGHT:
-			vector.x = this.tooltipSprite.sprite.width / 2f + tooltip.GetScaledMargin().x;
-			vector.y = tooltip.GetScaledMargin().y;
-			vector2 = new Vector3(bounds.max.x, bounds.center.y, bounds.center.z);
+			tooltipPosition.x = this.tooltipSprite.sprite.width / 2f + tooltip.GetScaledMargin().x;
+			tooltipPosition.y = tooltip.GetScaledMargin().y;
+			anchorPoint = new Vector3(bounds.max.x, bounds.center.y, bounds.center.z);
 			break;
 		case S_Tooltip.TooltipAlignment.TOP_LEFT:
-			vector.x = -this.tooltipSprite.sprite.width / 2f + tooltip.GetScaledMargin().x;
-			vector.y = this.tooltipSprite.sprite.height / 2f + tooltip.GetScaledMargin().y;
-			vector2 = new Vector3(bounds.min.x, bounds.center.y, bounds.center.z);
+			tooltipPosition.x = -this.tooltipSprite.sprite.width / 2f + tooltip.GetScaledMargin().x;
+			tooltipPosition.y = this.tooltipSprite.sprite.height / 2f + tooltip.GetScaledMargin().y;
+			anchorPoint = new Vector3(bounds.min.x, bounds.center.y, bounds.center.z);
 			break;
 		case S_Tooltip.TooltipAlignment.TOP_RIGHT:
-			vector.x = this.tooltipSprite.sprite.width / 2f + tooltip.GetScaledMargin().x;
-			vector.y = this.tooltipSprite.sprite.height / 2f + tooltip.GetScaledMargin().y;
-			vector2 = new Vector3(bounds.max.x, bounds.center.y, bounds.center.z);
+			tooltipPosition.x = this.tooltipSprite.sprite.width / 2f + tooltip.GetScaledMargin().x;
+			tooltipPosition.y = this.tooltipSprite.sprite.height / 2f + tooltip.GetScaledMargin().y;
+			anchorPoint = new Vector3(bounds.max.x, bounds.center.y, bounds.center.z);
 			break;
 		case S_Tooltip.TooltipAlignment.BOTTOM_LEFT:
-			vector.x = -this.tooltipSprite.sprite.width / 2f + tooltip.GetScaledMargin().x;
-			vector.y = -this.tooltipSprite.sprite.height / 2f + tooltip.GetScaledMargin().y;
-			vector2 = new Vector3(bounds.min.x, bounds.center.y, bounds.center.z);
+			tooltipPosition.x = -this.tooltipSprite.sprite.width / 2f + tooltip.GetScaledMargin().x;
+			tooltipPosition.y = -this.tooltipSprite.sprite.height / 2f + tooltip.GetScaledMargin().y;
+			anchorPoint = new Vector3(bounds.min.x, bounds.center.y, bounds.center.z);
 			break;
 		case S_Tooltip.TooltipAlignment.BOTTOM_RIGHT:
-			vector.x = this.tooltipSprite.sprite.width / 2f + tooltip.GetScaledMargin().x;
-			vector.y = -this.tooltipSprite.sprite.height / 2f + tooltip.GetScaledMargin().y;
-			vector2 = new Vector3(bounds.max.x, bounds.center.y, bounds.center.z);
+			tooltipPosition.x = this.tooltipSprite.sprite.width / 2f + tooltip.GetScaledMargin().x;
+			tooltipPosition.y = -this.tooltipSprite.sprite.height / 2f + tooltip.GetScaledMargin().y;
+			anchorPoint = new Vector3(bounds.max.x, bounds.center.y, bounds.center.z);
 			break;
 		case S_Tooltip.TooltipAlignment.MIDDLE:
-			vector.x = tooltip.GetScaledMargin().x;
-			vector.y = tooltip.GetScaledMargin().y;
-			vector2 = new Vector3(bounds.center.x, bounds.min.y, bounds.center.z);
+			tooltipPosition.x = tooltip.GetScaledMargin().x;
+			tooltipPosition.y = tooltip.GetScaledMargin().y;
+			anchorPoint = new Vector3(bounds.center.x, bounds.min.y, bounds.center.z);
 			break;
 		}
-		Vector3 b = Vector3.zero;
+		Vector3 viewportPoint = Vector3.zero;
 		Vector3 position = Vector3.zero;
 		if (tooltip.renderingCamera && !tooltip.renderingCamera.Equals(S_GUIManager.instance().guiCamera))
 		{
-			b = tooltip.renderingCamera.WorldToViewportPoint(vector2);
-			position = S_GUIManager.instance().guiCamera.ViewportToScreenPoint(b);
+			viewportPoint = tooltip.renderingCamera.WorldToViewportPoint(anchorPoint);
+			position = S_GUIManager.instance().guiCamera.ViewportToScreenPoint(viewportPoint);
 		}
 		else if (tooltip.parentSprite)
 		{
-			position = S_GUIManager.instance().guiCamera.WorldToScreenPoint(vector2);
+			position = S_GUIManager.instance().guiCamera.WorldToScreenPoint(anchorPoint);
 		}
 		else
 		{
-			b = Camera.main.WorldToViewportPoint(vector2);
-			position = S_GUIManager.instance().guiCamera.ViewportToScreenPoint(b);
+			viewportPoint = Camera.main.WorldToViewportPoint(anchorPoint);
+			position = S_GUIManager.instance().guiCamera.ViewportToScreenPoint(viewportPoint);
 		}
-		vector += new Vector2(position.x, position.y);
-		float x = vector.x / (float)Screen.width * 2f - 1f;
-		float y = vector.y / (float)Screen.height * 2f - 1f;
+		tooltipPosition += new Vector2(position.x, position.y);
+		float x = tooltipPosition.x / (float)Screen.width * 2f - 1f;
+		float y = tooltipPosition.y / (float)Screen.height * 2f - 1f;
 		this.tooltipSprite.ResetPosition(x, y);
 		this.ShowTooltip(false);
 	}
