@@ -67,7 +67,7 @@ public class S_Tooltip : S_Mono
 	{
 		if (this.thisControlScript != null)
 		{
-			this.thisControlScript.AddInputDelegate(new EZInputDelegate(this.InputDelegate));
+			this.thisControlScript.AddInputDelegate(this.InputDelegate);
 		}
 	}
 
