@@ -119,7 +119,7 @@ public class S_MusicController : MonoBehaviour
 	#endregion
 
 	#region Level end
-	public IEnumerator LevelEndedCoroutine(bool succes)
+	public IEnumerator LevelEndedCoroutine(bool success)
 	{
 		p_musicIndex++;
 		int musicIndex = p_musicIndex;
@@ -143,7 +143,7 @@ public class S_MusicController : MonoBehaviour
 		}
 		else
 		{
-			AudioObject levelEnd = PlayMusic(succes ? LEVEL_WON_MUSIC : LEVEL_LOST_MUSIC, levelEndFadeTime, 0f);
+			AudioObject levelEnd = PlayMusic(success ? LEVEL_WON_MUSIC : LEVEL_LOST_MUSIC, levelEndFadeTime, 0f);
 			while (musicIndex == p_musicIndex && levelEnd != null && levelEnd.IsPlaying())
 			{
 				yield return null;

@@ -36,8 +36,8 @@ public class S_OptionsController : S_Mono
 			tooltipsToggleBtn.SetToggleState(0);
 		}
 		
-		bool tutotiralsDisabled = settings.GetTutorialsDisabled();
-		if (tutotiralsDisabled)
+		bool tutorialsDisabled = settings.GetTutorialsDisabled();
+		if (tutorialsDisabled)
 		{
 			tutorialsToggleBtn.defaultState = 1;
 			tutorialsToggleBtn.SetToggleState(1);
@@ -85,10 +85,10 @@ public class S_OptionsController : S_Mono
 		
 	}
 
-	private void SoundSliderChanged(IUIObject obj)
+	private void SoundSliderChanged(IUIObject slider)
 	{
 		//  Adjust the sfx volume index by the slider index.
-		S_Settings.Instance.SetSfxVolume((obj as UISlider).Value);
+		S_Settings.Instance.SetSfxVolume((slider as UISlider).Value);
 		AudioController.SetCategoryVolume("SFX", sfxVolumeSlider.Value);
 		
 		var sfxObjects = AudioController.GetPlayingAudioObjectsInCategory("SFX", true);
@@ -98,10 +98,10 @@ public class S_OptionsController : S_Mono
 		}
 	}
 
-	private void MusicSliderChanged(IUIObject obj)
+	private void MusicSliderChanged(IUIObject slider)
 	{
 		//  Adjust the music volume index by the slider index.
-		S_Settings.Instance.SetMusicVolume((obj as UISlider).Value);
+		S_Settings.Instance.SetMusicVolume((slider as UISlider).Value);
 		AudioController.SetCategoryVolume("Music", musicVolumeSlider.Value);
 	}
 
