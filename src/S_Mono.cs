@@ -149,9 +149,9 @@ public class S_Mono : MonoBehaviour
 	#region PAUSE
 	public static void PauseAll(bool pause)
 	{
-		for(int a = st_instances.Count - 1 ; a >= 0 ; a--)
+		for(int i = st_instances.Count - 1 ; i >= 0 ; i--)
 		{
-			st_instances[a].p_pause = pause;
+			st_instances[i].p_pause = pause;
 		}
 	}
 	#endregion

@@ -16,9 +16,9 @@ public class S_Subtitles : MonoBehaviour
     void Awake()
     {
         localizationStrings = new string[localizationKeys.Length];
-        for (int a = 0; a < localizationStrings.Length; a++)
+        for (int i = 0; i < localizationStrings.Length; i++)
         {
-            localizationStrings[a] = S_Locals.instance.GetCurrentLanguageString(localizationKeys[a]);
+            localizationStrings[i] = S_Locals.instance.GetCurrentLanguageString(localizationKeys[i]);
         }
     }
 

@@ -12,13 +12,13 @@ public class S_VideoView : MonoBehaviour
 
 	void OnEnable(){
 		if(!initialized){
-			for(int a = 0; a < videoButtons.Length; a++){
-				if(unlockVideosAfterLevelCompleted[a] != -1){
-					if(S_SaveManager.instance.IsLevelFinished(unlockVideosAfterWorldCompleted[a], unlockVideosAfterLevelCompleted[a], S_Brick_Manager.GameMode.Puzzle)){
-						UnlockVideo(a);
+			for(int i = 0; i < videoButtons.Length; i++){
+				if(unlockVideosAfterLevelCompleted[i] != -1){
+					if(S_SaveManager.instance.IsLevelFinished(unlockVideosAfterWorldCompleted[i], unlockVideosAfterLevelCompleted[i], S_Brick_Manager.GameMode.Puzzle)){
+						UnlockVideo(i);
 					}
 				}else{
-					UnlockVideo(a);
+					UnlockVideo(i);
 				}
 			}
 			initialized = true;
