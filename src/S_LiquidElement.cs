@@ -56,17 +56,17 @@ public abstract class S_LiquidElement : S_ArrayElement
 		neighborsIndexes[2] = arrayIndex - Vector2.up;
 		neighborsIndexes[3] = arrayIndex - Vector2.right;
 
-		List<int> neighborsswithStaticElementsIndex = new List<int>();
+		List<int> neighborsWithStaticElementsIndex = new List<int>();
 		for (int i = 0; i < 4; i++)
 		{
 			if (brickManager.CheckIfIndexIsStaticElement(neighborsIndexes[i]))
 			{
-				neighborsswithStaticElementsIndex.Add(i);
+				neighborsWithStaticElementsIndex.Add(i);
 				numberOfNeighbors++;
 			}
 			else if (brickManager.CheckIfIndexOutOfBounds(neighborsIndexes[i]))
 			{
-				neighborsswithStaticElementsIndex.Add(i);
+				neighborsWithStaticElementsIndex.Add(i);
 				numberOfNeighbors++;
 			}
 		}
@@ -88,20 +88,20 @@ public abstract class S_LiquidElement : S_ArrayElement
 			case 1:
 				if (brickManager.CheckIfLiquidElementOnIndexOfType(neighborsIndexes[0], elementType))
 				{
-					p_frameMesh.sharedMesh = brickManager.GetLiquidFrameMesh(2 + neighborsswithStaticElementsIndex[0]);
-					p_liquidMesh.sharedMesh = brickManager.GetLiquidElementMesh(2 + neighborsswithStaticElementsIndex[0]);
+					p_frameMesh.sharedMesh = brickManager.GetLiquidFrameMesh(2 + neighborsWithStaticElementsIndex[0]);
+					p_liquidMesh.sharedMesh = brickManager.GetLiquidElementMesh(2 + neighborsWithStaticElementsIndex[0]);
 				}
-				else if (neighborsswithStaticElementsIndex.Contains(2))
+				else if (neighborsWithStaticElementsIndex.Contains(2))
 				{
 					p_frameMesh.sharedMesh = brickManager.GetLiquidFrameMesh(14);
 					p_liquidMesh.sharedMesh = brickManager.GetLiquidElementMesh(14);
 				}
-				else if (neighborsswithStaticElementsIndex.Contains(1))
+				else if (neighborsWithStaticElementsIndex.Contains(1))
 				{
 					p_frameMesh.sharedMesh = brickManager.GetLiquidFrameMesh(7);
 					p_liquidMesh.sharedMesh = brickManager.GetLiquidElementMesh(7);
 				}
-				else if (neighborsswithStaticElementsIndex.Contains(3))
+				else if (neighborsWithStaticElementsIndex.Contains(3))
 				{
 					p_frameMesh.sharedMesh = brickManager.GetLiquidFrameMesh(11);
 					p_liquidMesh.sharedMesh = brickManager.GetLiquidElementMesh(11);
@@ -113,11 +113,11 @@ public abstract class S_LiquidElement : S_ArrayElement
 				}
 				break;
 			case 2:
-				if (!neighborsswithStaticElementsIndex.Contains(0))
+				if (!neighborsWithStaticElementsIndex.Contains(0))
 				{
-					if (neighborsswithStaticElementsIndex.Contains(2))
+					if (neighborsWithStaticElementsIndex.Contains(2))
 					{
-						if (neighborsswithStaticElementsIndex.Contains(1))
+						if (neighborsWithStaticElementsIndex.Contains(1))
 						{
 							if (brickManager.CheckIfLiquidElementOnIndexOfType(neighborsIndexes[0], elementType))
 							{
@@ -154,12 +154,12 @@ public abstract class S_LiquidElement : S_ArrayElement
 				}
 				else
 				{
-					if (neighborsswithStaticElementsIndex.Contains(2))
+					if (neighborsWithStaticElementsIndex.Contains(2))
 					{
 						p_frameMesh.sharedMesh = brickManager.GetLiquidFrameMesh(13);
 						p_liquidMesh.sharedMesh = brickManager.GetLiquidElementMesh(13);
 					}
-					else if (neighborsswithStaticElementsIndex.Contains(1))
+					else if (neighborsWithStaticElementsIndex.Contains(1))
 					{
 						p_frameMesh.sharedMesh = brickManager.GetLiquidFrameMesh(6);
 						p_liquidMesh.sharedMesh = brickManager.GetLiquidElementMesh(6);
@@ -172,11 +172,11 @@ public abstract class S_LiquidElement : S_ArrayElement
 					break;
 				}	break;
 			case 3:
-				if (neighborsswithStaticElementsIndex.Contains(0))
+				if (neighborsWithStaticElementsIndex.Contains(0))
 				{
-					if (neighborsswithStaticElementsIndex.Contains(1))
+					if (neighborsWithStaticElementsIndex.Contains(1))
 					{
-						if (neighborsswithStaticElementsIndex.Contains(3))
+						if (neighborsWithStaticElementsIndex.Contains(3))
 						{
 							p_frameMesh.sharedMesh = brickManager.GetLiquidFrameMesh(15);
 							p_liquidMesh.sharedMesh = brickManager.GetLiquidElementMesh(15);

@@ -21,7 +21,7 @@ public class S_StaticElement : S_ArrayElement
   {
     arrayIndex = _arrayIndex;
     p_brickManager = S_Brick_Manager.instance();
-    p_brickManager.InsertIntoArray((int)arrayIndex.x, (int)arrayIndex.y, (S_ArrayElement)this);
+    p_brickManager.InsertIntoArray((int)arrayIndex.x, (int)arrayIndex.y, this);
     p_brickManager.SetPositionWithIndex(arrayIndex, p_thisTransform);
   }
 

@@ -64,7 +64,7 @@ public class S_WaterElement : S_LiquidElement
   public override void ResetIsElectric()
   {
     p_isElectric = false;
-    VisualizeElectricty();
+    VisualizeElectricity();
   }
 
   public override void SetIsElectric(bool valueToSet)
@@ -95,7 +95,7 @@ public class S_WaterElement : S_LiquidElement
     }
     else
     {
-      VisualizeElectricty();
+      VisualizeElectricity();
     }
 
     if(brickManager.CheckIfLiquidElementOnIndex(down))
@@ -109,7 +109,7 @@ public class S_WaterElement : S_LiquidElement
     return p_isElectric;
   }
 
-  private void VisualizeElectricty()
+  private void VisualizeElectricity()
   {
     if(p_isElectric)
     {
