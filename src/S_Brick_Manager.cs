@@ -1521,10 +1521,10 @@ public class S_Brick_Manager : S_Mono
         {   
             if (brickInfoStruct.explosiveBrickCountDown.x > -4)
             {
-                S_ExplodingBrick explosivBrickScript = brickScript as S_ExplodingBrick;
-                explosivBrickScript.p_explodeStep = (int)brickInfoStruct.explosiveBrickCountDown.x;
-                explosivBrickScript.elapsedTime = brickInfoStruct.explosiveBrickCountDown.y;
-                explosivBrickScript.StartCoroutine(explosivBrickScript.ArmBomb());
+                S_ExplodingBrick explosiveBrickScript = brickScript as S_ExplodingBrick;
+                explosiveBrickScript.p_explodeStep = (int)brickInfoStruct.explosiveBrickCountDown.x;
+                explosiveBrickScript.elapsedTime = brickInfoStruct.explosiveBrickCountDown.y;
+                explosiveBrickScript.StartCoroutine(explosiveBrickScript.ArmBomb());
             }
         }        
         else if (brickScript.p_type == S_Brick.BrickType.CRUMBLING)
@@ -1543,12 +1543,12 @@ public class S_Brick_Manager : S_Mono
         }
 
         // break tiles to reposition brick and reinsert tiles that exist - adjust their durability
-        int tileDestoyedCounter = 0;
+        int tileDestroyedCounter = 0;
         for (int i = brickScript.p_brickTileList.Count - 1; i >= 0; i--)
         {
             if (brickInfoStruct.tiles[i] == -1)
             {
-                tileDestoyedCounter++;
+                tileDestroyedCounter++;
                 brickScript.p_brickTileArray[i].DestroyTileNoEffects();
             }
             else
@@ -1565,7 +1565,7 @@ public class S_Brick_Manager : S_Mono
         brickScript.InsertIntoActiveField(S_Brick.BrickStatus.JUST_CREATED);
         brickScript.CheckIfTilesInLiquid();
 
-        if (tileDestoyedCounter > 0)
+        if (tileDestroyedCounter > 0)
         {
             brickScript.StartRepositionCoroutine();
         }
@@ -1878,7 +1878,7 @@ public class S_Brick_Manager : S_Mono
         }
     }
 
-    public IEnumerator GameOver(bool succes)
+    public IEnumerator GameOver(bool success)
     {
         if (!gameOverCoroutineStarted)
         {
@@ -1918,7 +1918,7 @@ public class S_Brick_Manager : S_Mono
 
                 S_StatsInLevel.instance().SaveStats();
                 
-                if (succes)
+                if (success)
                 {
                     if (p_arrayWidth > p_minArrayWidth)
                     {
@@ -1940,7 +1940,7 @@ public class S_Brick_Manager : S_Mono
                         }
                         gameButtonMapping.SetThisButtonMapping();
 
-                        StartCoroutine(musicControllerScript.LevelEndedCoroutine(succes));
+                        StartCoroutine(musicControllerScript.LevelEndedCoroutine(success));
                         while (musicControllerScript.IsPlayingArcadeMusic())
                         {
                             yield return StartCoroutine(WaitForFrame());
@@ -1948,7 +1948,7 @@ public class S_Brick_Manager : S_Mono
                     }
                     else
                     {
-                        StartCoroutine(musicControllerScript.LevelEndedCoroutine(succes));
+                        StartCoroutine(musicControllerScript.LevelEndedCoroutine(success));
                         while (musicControllerScript.IsPlayingArcadeMusic() || S_Camera_Drag.instance().IsMovingSmooth())
                         {
                             yield return StartCoroutine(WaitForFrame());
@@ -1957,7 +1957,7 @@ public class S_Brick_Manager : S_Mono
                 }
                 else
                 {
-                    StartCoroutine(musicControllerScript.LevelEndedCoroutine(succes));
+                    StartCoroutine(musicControllerScript.LevelEndedCoroutine(success));
                     while (musicControllerScript.IsPlayingArcadeMusic())
                     {
                         yield return StartCoroutine(WaitForFrame());
@@ -1968,7 +1968,7 @@ public class S_Brick_Manager : S_Mono
                 StartCoroutine(ShowNextLevelButton(false));
                 levelEnded = true;
 
-                if (succes)
+                if (success)
                 {
                     p_summaryScreenScript.BringIn();
                     if (!p_levelLoaderScript.playingPremadeLevel)
@@ -2485,12 +2485,12 @@ public class S_Brick_Manager : S_Mono
             return IndexStatus.OUT_OF_BOUNDS;
         }
 
-        S_ArrayElement curIndex = p_arrayElements[(int)index.x, (int)index.y];
-        if (curIndex != null)
+        S_ArrayElement curArrayElement = p_arrayElements[(int)index.x, (int)index.y];
+        if (curArrayElement != null)
         {
-            if (curIndex.elementType == S_ArrayElement.Type.BRICK_TILE)
+            if (curArrayElement.elementType == S_ArrayElement.Type.BRICK_TILE)
             {
-                if (((S_BrickTile)curIndex).GetBrick().GetStatus() == S_Brick.BrickStatus.FALLING)
+                if (((S_BrickTile)curArrayElement).GetBrick().GetStatus() == S_Brick.BrickStatus.FALLING)
                 {
                     return IndexStatus.FALLING_BRICK;
                 }
@@ -2498,7 +2498,7 @@ public class S_Brick_Manager : S_Mono
             }
             else
             {
-                if (curIndex.elementType == S_ArrayElement.Type.WATER_ELEMENT || curIndex.elementType == S_ArrayElement.Type.ACID_ELEMENT)
+                if (curArrayElement.elementType == S_ArrayElement.Type.WATER_ELEMENT || curArrayElement.elementType == S_ArrayElement.Type.ACID_ELEMENT)
                 {
                     return IndexStatus.LIQUID_OBSTACLE;
                 }
@@ -2570,7 +2570,7 @@ public class S_Brick_Manager : S_Mono
         bool isFree = true;
         int yShift = 0;
         Vector2 tempIndex;
-        Vector2 tempIndex2 = p_ghostIndex;
+        Vector2 floorIndex = p_ghostIndex;
 
         while (isFree)
         {
@@ -2586,17 +2586,17 @@ public class S_Brick_Manager : S_Mono
                     if (!CheckIfIndexFreeForGhost(tempIndex, brick))
                     {
                         yShift -= 1;
-                        tempIndex2 -= Vector2.up * (float)yShift;
-                        return tempIndex2;
+                        floorIndex -= Vector2.up * (float)yShift;
+                        return floorIndex;
                     }
                 }
                 else
                 {
-                    return tempIndex2;
+                    return floorIndex;
                 }
             }
         }
-        return tempIndex2;
+        return floorIndex;
     }
     
     private void ChangeTimeScale()
@@ -3934,19 +3934,19 @@ public class S_Brick_Manager : S_Mono
         p_arrayElements[(int)index.x, (int)index.y] = newArrayElement;
     }
 
-    public Mesh GetStaticElementMesh(int num)
+    public Mesh GetStaticElementMesh(int meshIndex)
     {
-        return p_staticMeshes[num];
+        return p_staticMeshes[meshIndex];
     }
 
-    public Mesh GetLiquidElementMesh(int num)
+    public Mesh GetLiquidElementMesh(int meshIndex)
     {
-        return p_liquidMeshes[num];
+        return p_liquidMeshes[meshIndex];
     }
 
-    public Mesh GetLiquidFrameMesh(int num)
+    public Mesh GetLiquidFrameMesh(int meshIndex)
     {
-        return p_frameMeshes[num];
+        return p_frameMeshes[meshIndex];
     }
 
     public S_LiquidElement GetLiquidElement(Vector2 liquidIndex)
@@ -3956,42 +3956,42 @@ public class S_Brick_Manager : S_Mono
 
     public CombineInstance AddStaticElementMesh(Mesh meshToAdd, Transform objectTransform)
     {
-        CombineInstance combineE;
-        combineE = new CombineInstance();
-        combineE.mesh = meshToAdd;
-        combineE.transform = objectTransform.localToWorldMatrix;
-        p_staticElementMeshes.Add(combineE);
-        return combineE;
+        CombineInstance combineInstance;
+        combineInstance = new CombineInstance();
+        combineInstance.mesh = meshToAdd;
+        combineInstance.transform = objectTransform.localToWorldMatrix;
+        p_staticElementMeshes.Add(combineInstance);
+        return combineInstance;
     }
 
     public CombineInstance AddLiquidFrameMesh(Mesh meshToAdd, Transform objectTransform)
     {
-        CombineInstance combineE;
-        combineE = new CombineInstance();
-        combineE.mesh = meshToAdd;
-        combineE.transform = objectTransform.localToWorldMatrix;
-        p_liquidFrameElementMeshes.Add(combineE);
-        return combineE;
+        CombineInstance combineInstance;
+        combineInstance = new CombineInstance();
+        combineInstance.mesh = meshToAdd;
+        combineInstance.transform = objectTransform.localToWorldMatrix;
+        p_liquidFrameElementMeshes.Add(combineInstance);
+        return combineInstance;
     }
 
     public CombineInstance AddWaterMesh(Mesh meshToAdd, Transform objectTransform)
     {
-        CombineInstance combineE;
-        combineE = new CombineInstance();
-        combineE.mesh = meshToAdd;
-        combineE.transform = objectTransform.localToWorldMatrix;
-        p_waterElementMeshes.Add(combineE);
-        return combineE;
+        CombineInstance combineInstance;
+        combineInstance = new CombineInstance();
+        combineInstance.mesh = meshToAdd;
+        combineInstance.transform = objectTransform.localToWorldMatrix;
+        p_waterElementMeshes.Add(combineInstance);
+        return combineInstance;
     }
 
     public CombineInstance AddAcidMesh(Mesh meshToAdd, Transform objectTransform)
     {
-        CombineInstance combineE;
-        combineE = new CombineInstance();
-        combineE.mesh = meshToAdd;
-        combineE.transform = objectTransform.localToWorldMatrix;
-        p_acidElementMeshes.Add(combineE);
-        return combineE;
+        CombineInstance combineInstance;
+        combineInstance = new CombineInstance();
+        combineInstance.mesh = meshToAdd;
+        combineInstance.transform = objectTransform.localToWorldMatrix;
+        p_acidElementMeshes.Add(combineInstance);
+        return combineInstance;
     }
 
     public void RemoveStaticElementMesh(CombineInstance combinedMeshInstance)
