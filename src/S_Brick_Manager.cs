@@ -1026,7 +1026,7 @@ public class S_Brick_Manager : S_Mono
             gridScript.Init(this);
 
             arrayHalfWidth = p_arrayWidth / 2f;
-            arrayHalfHeight = 10 / 2;
+            arrayHalfHeight = p_arrayHeight / 2;
 
             gridHalfXpos = gridScript.GetTransform().position.x - arrayHalfWidth;
             gridHalfYpos = gridScript.GetTransform().position.y - arrayHalfHeight;
@@ -1922,7 +1922,7 @@ public class S_Brick_Manager : S_Mono
                 {
                     if (p_arrayWidth > p_minArrayWidth)
                     {
-                        StartCoroutine(S_Camera_Drag.instance().MoveCameraSmoothTo((float)cheeseScript.GetArrayIndex().x / (float)p_arrayWidth, EaseType.EaseInOutSine));
+                        StartCoroutine(S_Camera_Drag.instance().MoveCameraSmoothTo(cheeseScript.GetArrayIndex().x / (float)p_arrayWidth, EaseType.EaseInOutSine));
                     }
 
                     if (p_newFeaturePresenterPrefab != null)
