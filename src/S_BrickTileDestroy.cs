@@ -13,9 +13,9 @@ public class S_BrickTileDestroy : S_Mono {
     }
 
     public void BreakToParts(Vector3 explodeParams) {
-        float b = explodeParams[0];
-        float p = explodeParams[1];
-        float r = explodeParams[2];
+        float minForce = explodeParams[0];
+        float maxForce = explodeParams[1];
+        float upwardsModifier = explodeParams[2];
 
         foreach(Rigidbody item in rigidbodies) {
             item.isKinematic = false;
@@ -23,7 +23,7 @@ public class S_BrickTileDestroy : S_Mono {
         }
 
         foreach(Rigidbody item in rigidbodies) {
-            item.AddExplosionForce(Random.Range(b, p), this.transform.position + Vector3.forward, 1.5f, r);
+            item.AddExplosionForce(Random.Range(minForce, maxForce), this.transform.position + Vector3.forward, 1.5f, upwardsModifier);
         }
 
         StartCoroutine(Disappear());
@@ -43,11 +43,11 @@ public class S_BrickTileDestroy : S_Mono {
     }
 
     private System.Collections.IEnumerator Disappear() {
-        float startTime = 0f;
+        float elapsedTime = 0f;
         float scale = 1f;
 
-        while(startTime < 3f) {
-            scale = Mathf.Lerp(1f, 0f, startTime / 3f);
+        while(elapsedTime < 3f) {
+            scale = Mathf.Lerp(1f, 0f, elapsedTime / 3f);
             Vector3 scaleVector = new Vector3(scale, scale, scale);
 
             foreach(Transform trans in transforms) {
@@ -55,7 +55,7 @@ public class S_BrickTileDestroy : S_Mono {
             }
 
             yield return StartCoroutine(WaitForFrameEnd());
-            startTime += Time.deltaTime;
+            elapsedTime += Time.deltaTime;
         }
 
         Destroy(this.gameObject);
