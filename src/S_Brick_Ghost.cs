@@ -18,7 +18,7 @@ public class S_Brick_Ghost : S_Mono {
     private Vector3 p_floorPosition;
 
     private float p_floorLerpTime;
-    private float p_floorLerpStartTime;
+    private float p_floorLerpDuration;
 
     private Vector3 p_ghostLerpStartPosition;
 
@@ -53,17 +53,17 @@ public class S_Brick_Ghost : S_Mono {
             p_oldGhostIndex = p_ghostIndex;
 
             p_floorLerpTime = 0;
-            p_floorLerpStartTime = 0;
+            p_floorLerpDuration = 0;
 
             p_floorIndex = brickManagerScript.CheckFloorPositionForGhost(p_Brick, p_ghostIndex);
         } else {
             if(p_timeFromIndexChange >= S_GlobalVariables.instance().p_ghostTimeToFall) {
-                if(p_floorLerpTime < p_floorLerpStartTime) {
-                    p_thisTransform.position = Vector3.Lerp(p_ghostLerpStartPosition, p_floorPosition, p_floorLerpTime / p_floorLerpStartTime);
+                if(p_floorLerpTime < p_floorLerpDuration) {
+                    p_thisTransform.position = Vector3.Lerp(p_ghostLerpStartPosition, p_floorPosition, p_floorLerpTime / p_floorLerpDuration);
                     p_floorLerpTime += Time.deltaTime;
                 } else {
                     p_floorLerpTime = 0f;
-                    p_floorLerpStartTime = 0f;
+                    p_floorLerpDuration = 0f;
                     p_thisTransform.position = p_floorPosition;
 
                     p_timeFromIndexChange = 0;
@@ -75,9 +75,9 @@ public class S_Brick_Ghost : S_Mono {
                     p_floorPosition = brickManagerScript.CalculateBrickPosition(p_floorIndex, p_thisTransform) + Vector3.forward * 0.1f;
 
                     p_floorLerpTime = 0f;
-                    p_floorLerpStartTime = 0f;
+                    p_floorLerpDuration = 0f;
 
-                    p_floorLerpStartTime = (p_ghostIndex.y - p_floorIndex.y) * S_GlobalVariables.instance().p_ghostFallSpeed;
+                    p_floorLerpDuration = (p_ghostIndex.y - p_floorIndex.y) * S_GlobalVariables.instance().p_ghostFallSpeed;
                 }
             }
         }
