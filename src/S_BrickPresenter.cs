@@ -52,10 +52,10 @@ public class S_BrickPresenter : S_Mono {
     private void Start() {
         glareCurrentColor = glareRenderer.material.GetColor("_TintColor");
 
-        float cheeseZ = S_Cheese.instance().GetWorldPosition().x;
+        float cheeseX = S_Cheese.instance().GetWorldPosition().x;
 
-        float leftDir = cheeseZ - 2f;
-        float rightDir = cheeseZ + 2f;
+        float leftDir = cheeseX - 2f;
+        float rightDir = cheeseX + 2f;
 
         if(Mathf.Abs(leftDir) < Mathf.Abs(rightDir)) {
             thisTransform.position = new Vector3(leftDir, 8f, 15f);
@@ -80,9 +80,9 @@ public class S_BrickPresenter : S_Mono {
         presenterMapping.SetThisButtonMapping();
     }
 
-    public void InstantiateBrickImpactParticleOnTilePosition(Vector3 newBrickPostion) {
-        Instantiate(impactParticle, newBrickPostion - Vector3.up * 1.5f, Quaternion.identity);
-        Instantiate(impactParticle, newBrickPostion - Vector3.up * 1.5f - Vector3.right, Quaternion.identity);
+    public void InstantiateBrickImpactParticleOnTilePosition(Vector3 newBrickPosition) {
+        Instantiate(impactParticle, newBrickPosition - Vector3.up * 1.5f, Quaternion.identity);
+        Instantiate(impactParticle, newBrickPosition - Vector3.up * 1.5f - Vector3.right, Quaternion.identity);
     }
 
     public System.Collections.IEnumerator DropNewBrick() {
