@@ -104,8 +104,8 @@ public class S_BrickTile : S_ArrayElement {
             p_thisTransform.position = mainBrickTransform.position;
         }
 
-        Vector2 arrayIndex = GetTileOffset();
-        p_thisTransform.position += new Vector3(arrayIndex.x, arrayIndex.y, 0);
+        Vector2 tileOffset = GetTileOffset();
+        p_thisTransform.position += new Vector3(tileOffset.x, tileOffset.y, 0);
 
         p_thisTransform.localRotation = p_Brick.GetRotation();
     }

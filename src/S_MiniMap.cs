@@ -212,15 +212,15 @@ public class S_MiniMap : MonoBehaviour {
 
 	}
 
-	private void SetIconPosition(float xIndex, S_GUI_SpriteElement sprite, bool addHalf){
+	private void SetIconPosition(float xIndex, S_GUI_SpriteElement icon, bool addHalf){
 
 		float position = 0;
 		if(addHalf){
 			position = 0.5f;
 		}
 		float percent = (xIndex + position)/S_Brick_Manager.instance().GetArrayWidth();
-		sprite.xPosition = -1f + (2* percent);
-		sprite.SetPosition();
+		icon.xPosition = -1f + (2* percent);
+		icon.SetPosition();
 
 	}
 
