@@ -847,11 +847,11 @@ using System.Collections.Generic;
 			{
 				index = brickTile.GetArrayIndex();
 		
-				S_LiquidElement liquidFounded = brickManagerScript.liquidElements[ (int) index.x, (int) index.y ];
+				S_LiquidElement liquidFound = brickManagerScript.liquidElements[ (int) index.x, (int) index.y ];
 
-				if(liquidFounded != null)
+				if(liquidFound != null)
 				{
-					if( liquidFounded.elementType == S_ArrayElement.Type.ACID_ELEMENT )
+					if( liquidFound.elementType == S_ArrayElement.Type.ACID_ELEMENT )
 					{
 						if(!brickManagerScript.isEditor)
 								StartCoroutine( brickTile.AcidUpdate() );
