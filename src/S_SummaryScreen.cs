@@ -47,26 +47,26 @@ public class S_SummaryScreen : S_TutorialProjector
 	public void BringIn()
 	{
 		Vector3 worldPosition = S_Cheese.instance().GetWorldPosition();
-		Vector3 a = S_Brick_Manager.instance().GetBrickCamera().WorldToViewportPoint(worldPosition);
-		Vector3 a2 = a;
-		float num = 1f;
-		if (a.x > 0.5f)
+		Vector3 cheeseViewportPoint = S_Brick_Manager.instance().GetBrickCamera().WorldToViewportPoint(worldPosition);
+		Vector3 targetViewportPoint = cheeseViewportPoint;
+		float bringInSide = 1f;
+		if (cheeseViewportPoint.x > 0.5f)
 		{
-			a2.x = 0.3f;
-			num = -1f;
+			targetViewportPoint.x = 0.3f;
+			bringInSide = -1f;
 		}
 		else
 		{
-			a2.x = 0.7f;
-			num = 1f;
+			targetViewportPoint.x = 0.7f;
+			bringInSide = 1f;
 		}
-		Vector3 position = S_Brick_Manager.instance().GetBrickCamera().ViewportToWorldPoint(a2);
+		Vector3 position = S_Brick_Manager.instance().GetBrickCamera().ViewportToWorldPoint(targetViewportPoint);
 		position.y = 0f;
 		position.z = 10f;
 		this.startPosition = position;
-		this.startPosition.x += num * 10f;
+		this.startPosition.x += bringInSide * 10f;
 		this.thisTransform.position = this.startPosition;
-		this.GoToPosition(position, num * 20f, 2f, EaseType.EaseInOutBack, new Holoville.HOTween.Core.TweenDelegate.TweenCallback(this.StartStatsCoroutine), false);
+		this.GoToPosition(position, bringInSide * 20f, 2f, EaseType.EaseInOutBack, this.StartStatsCoroutine, false);
 	}
 
 	public void SetLevelSummary(int _animaShardsCollected, int _miceMade)
