@@ -655,7 +655,7 @@ public class S_Mouse : S_Mono
     protected IEnumerator CurveTween(AnimationCurve xCurve, AnimationCurve yCurve, AnimationCurve zCurve, float xModifier = 1, float yModifier = 1, float zModifier = 1)
     {
         float elapsedTweenTime = 0;
-        float beforeUndoTweenCompletition = 0.0f;
+        float beforeUndoTweenCompletion = 0.0f;
         Vector3 startPosition = p_mouseTransform.position;
         Vector3 newPosition = Vector3.zero;
         Vector3 endPosition = brickManager.CalculateBrickPosition(p_IndexPosition, p_mouseTransform);
@@ -663,7 +663,7 @@ public class S_Mouse : S_Mono
         newPosition = startPosition;
         if(!lastState.loaded)
         {
-            beforeUndoTweenCompletition = lastState.currentTweenTime;
+            beforeUndoTweenCompletion = lastState.currentTweenTime;
             lastState.loaded = true;
         }
         tweenCompletition = 0;
@@ -671,7 +671,7 @@ public class S_Mouse : S_Mono
         {
 
             elapsedTweenTime += Time.deltaTime;
-            tweenCompletition = elapsedTweenTime / currentTweenTime + beforeUndoTweenCompletition;
+            tweenCompletition = elapsedTweenTime / currentTweenTime + beforeUndoTweenCompletion;
             if (xCurve != null)
                 newPosition.x = startPosition.x + xCurve.Evaluate(tweenCompletition) * movement.x;
             if (yCurve != null)
@@ -767,11 +767,11 @@ public class S_Mouse : S_Mono
     {
         //Method to handle timing when new animation is played
         float elapsedTweenTime = 0;
-        float beforeUndoTweenCompletition = 0.0f;
+        float beforeUndoTweenCompletion = 0.0f;
 
         if (!lastState.loaded)
         {
-            beforeUndoTweenCompletition = lastState.currentTweenTime;
+            beforeUndoTweenCompletion = lastState.currentTweenTime;
             lastState.loaded = true;
         }
 
@@ -779,7 +779,7 @@ public class S_Mouse : S_Mono
 
         while (tweenCompletition < 1.0f)
         {
-            tweenCompletition = elapsedTweenTime / currentTweenTime + beforeUndoTweenCompletition;
+            tweenCompletition = elapsedTweenTime / currentTweenTime + beforeUndoTweenCompletion;
             if (p_pause)
             {
                 while (p_pause)
@@ -884,7 +884,7 @@ public class S_Mouse : S_Mono
             if (elapsedTimeUnderWater > globalVariables.mouseUnderWaterMaxTime)
             {
                 isUnderWater = false;
-                underWaterTimer.PlayAnim((int)10);
+                underWaterTimer.PlayAnim(10);
                 underWaterSpriteLabel.Text = "0";
                 yield return StartCoroutine(WaitForTime(0.3f));
                 DieAndIncreaseStats(MouseDeath.BY_WATER, true, true);
