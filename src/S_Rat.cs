@@ -355,13 +355,13 @@ public class S_Rat : S_Mouse
 	{
 		if(other.tag.Equals("mouse"))
 		{
-			S_Mouse script = other.gameObject.GetComponent<S_Mouse>();
-			Vector3 middleMousesLocation = (script.p_mouseTransform.position - p_mouseTransform.position);
+			S_Mouse mouse = other.gameObject.GetComponent<S_Mouse>();
+			Vector3 middleMousesLocation = (mouse.p_mouseTransform.position - p_mouseTransform.position);
 			middleMousesLocation = middleMousesLocation / 2;
 			Vector3 particleLocation = p_mouseTransform.position + middleMousesLocation;
 			particleLocation.z = p_mouseTransform.position.z-1;
 			Instantiate(fightParticle, particleLocation, Quaternion.identity);
-			script.DieAndIncreaseStats(MouseDeath.BY_RAT);
+			mouse.DieAndIncreaseStats(MouseDeath.BY_RAT);
 			AudioController.Play("RatFight");
 		}
 	}
