@@ -15,7 +15,7 @@ public class S_Star : MonoBehaviour {
 
 	public float p_distanceFromReelAndCheese;
 	float minTimeToShowParticle = 4.0f;
-	float maxTimeToSHowParticle = 8.0f;
+	float maxTimeToShowParticle = 8.0f;
 	private float currentTimeBetweenParticleInstantiation;
 
 	private void Awake() {
@@ -77,7 +77,7 @@ public class S_Star : MonoBehaviour {
 
 	IEnumerator InstantiateCollectParticleOverTime () {
 		while ( true ) {
-			currentTimeBetweenParticleInstantiation = UnityEngine.Random.Range(minTimeToShowParticle, maxTimeToSHowParticle);
+			currentTimeBetweenParticleInstantiation = UnityEngine.Random.Range(minTimeToShowParticle, maxTimeToShowParticle);
 			yield return new WaitForSeconds(currentTimeBetweenParticleInstantiation);
 			InstantiateParticle();
 			
