@@ -76,15 +76,15 @@ public class S_TutorialStart : S_Tutorial
 						yield return StartCoroutine(WaitForFrameEnd());
 				}
 				yield return StartCoroutine(WaitForTime(0.5f));
-				bool index1 = false;
-				bool index2 = false;
+				bool coversCell8 = false;
+				bool coversCell9 = false;
 				foreach (S_BrickTile tile in actualBrick.p_brickTileArray) {
 						if (tile.GetArrayIndex().x == 8)
-								index1 = true;
+								coversCell8 = true;
 						else if (tile.GetArrayIndex().x == 9)
-								index2 = true;
+								coversCell9 = true;
 				}
-				if (index1 && index2) {
+				if (coversCell8 && coversCell9) {
 						screenScript.GoToLastPathPosition();
 				} else {
 						screenScript.GoToPosition(GetUndoButtonPosition(), -22.5f, 1f, Holoville.HOTween.EaseType.EaseInOutBack, screenScript.SlowDownPropeller, true);
