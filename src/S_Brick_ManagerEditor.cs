@@ -46,7 +46,7 @@ public class S_Brick_ManagerEditor : S_Brick_Manager
 	private float maxCameraSize;
 	private float cameraSizeDenominator;
 	private float sizeRatio;
-	private float lastOrtoSize;
+	private float lastOrthoSize;
 	private float diffDelta = 8f;
 	private Vector3 lastMainCameraPos = Vector3.zero;
 	
@@ -132,15 +132,15 @@ public class S_Brick_ManagerEditor : S_Brick_Manager
 		
 		//find the width of the level
 		XmlNode levelSize = (doc.GetElementsByTagName("width"))[0];
-		p_arrayWidth = int.Parse( (string)levelSize.Attributes[0].Value);
+		p_arrayWidth = int.Parse( levelSize.Attributes[0].Value);
 		
 		//find the destroy times
 		XmlNode destroyTimes = (doc.GetElementsByTagName("destroyTimes"))[0];
-		currentDestroyTimes = int.Parse( (string)destroyTimes.Attributes[0].Value);
+		currentDestroyTimes = int.Parse( destroyTimes.Attributes[0].Value);
 		
 		//find the mice number
 		XmlNode miceNumber = (doc.GetElementsByTagName("mice"))[0];
-		currentMiceNumber = int.Parse( (string)miceNumber.Attributes[0].Value);
+		currentMiceNumber = int.Parse( miceNumber.Attributes[0].Value);
 		
 		//find the gameMode -- NOT USED CURRENTLY
 		gameMode = doc.GetElementsByTagName("level")[0].Attributes[0].Value;
@@ -267,11 +267,11 @@ public class S_Brick_ManagerEditor : S_Brick_Manager
 		
 		foreach (XmlNode node in puzzleBricksList)
 		{
-			int pieces = int.Parse(node.Attributes[0].Value);
+			int shape = int.Parse(node.Attributes[0].Value);
 			int type = int.Parse(node.Attributes[1].Value);
 			int quantity = int.Parse(node.Attributes[2].Value);
 			
-			levelEditorScript.bricksPuzzle.Add ( new PUZZLEBRICK_INFO(pieces, (S_Brick.BrickType)type, quantity) );
+			levelEditorScript.bricksPuzzle.Add ( new PUZZLEBRICK_INFO(shape, (S_Brick.BrickType)type, quantity) );
 		}
 		
 		initiated = true;
@@ -324,7 +324,7 @@ public class S_Brick_ManagerEditor : S_Brick_Manager
 		gridScript.Init(this);
 		
 		arrayHalfWidth = (float)(p_arrayWidth)/2;
-		arrayHalfHeight = (float)(5f);
+		arrayHalfHeight = 5f;
 		
 		gridHalfXpos = gridScript.GetTransform().position.x - arrayHalfWidth;
 		gridHalfYpos = gridScript.GetTransform().position.y - arrayHalfHeight;
@@ -334,11 +334,11 @@ public class S_Brick_ManagerEditor : S_Brick_Manager
 		
 		//resize the array
 		S_ArrayElement[,] oldArrayElements = p_arrayElements;
-		p_arrayElements = new S_ArrayElement[p_arrayWidth,10]; 
+		p_arrayElements = new S_ArrayElement[p_arrayWidth,p_arrayHeight]; 
 		
 		for(int i = 0; i < p_arrayWidth; i++)
 		{
-			for(int j = 0; j < 10; j++)
+			for(int j = 0; j < p_arrayHeight; j++)
 			{
 				p_arrayElements[i,j] = null;
 			}
@@ -352,7 +352,7 @@ public class S_Brick_ManagerEditor : S_Brick_Manager
 		{
 			for(int i = 0; i < oldArrayWidth; i++)
 			{
-				for(int j = 0; j < 10; j++)
+				for(int j = 0; j < p_arrayHeight; j++)
 				{
 					if (liquidElements[i,j] != null)
 					{
@@ -364,10 +364,10 @@ public class S_Brick_ManagerEditor : S_Brick_Manager
 				}
 			}
 		}
-		liquidElements = new S_LiquidElement[p_arrayWidth,10];
+		liquidElements = new S_LiquidElement[p_arrayWidth,p_arrayHeight];
 		for(int i = 0; i < p_arrayWidth; i++)
 		{
-			for(int j = 0; j < 10; j++)
+			for(int j = 0; j < p_arrayHeight; j++)
 			{
 				if (liquidElements[i,j])
 				{	
@@ -416,7 +416,7 @@ public class S_Brick_ManagerEditor : S_Brick_Manager
 			
 			for (int i = (starList.Count - 1); i > -1; i--) 
 			{
-				S_StarEditor star = (S_StarEditor)starList[i];
+				S_StarEditor star = starList[i];
 				if ( CheckIfIndexOutOfBounds(star.arrayIndex) )
 				{
 					//delete because it is too far
@@ -433,7 +433,7 @@ public class S_Brick_ManagerEditor : S_Brick_Manager
 			
 			for (int i = (ratList.Count - 1); i > -1; i--) 
 			{
-				S_RatEditor rat = (S_RatEditor)ratList[i];
+				S_RatEditor rat = ratList[i];
 				if ( CheckIfIndexOutOfBounds(rat.arrayIndex) )
 				{
 					//delete because it is too far
@@ -450,7 +450,7 @@ public class S_Brick_ManagerEditor : S_Brick_Manager
 			
 			for (int i = (destroyList.Count - 1); i > -1; i--) 
 			{
-				S_DestroyEditor destroy = (S_DestroyEditor)destroyList[i];
+				S_DestroyEditor destroy = destroyList[i];
 				if ( CheckIfIndexOutOfBounds(destroy.arrayIndex) )
 				{
 					//delete because it is too far
@@ -477,7 +477,7 @@ public class S_Brick_ManagerEditor : S_Brick_Manager
 			//FILL THE ARRAYS THAT CAN BE REFILLED
 			for(int i = 0; i < minWidth; i++)
 			{
-				for(int j = 0; j < 10; j++)
+				for(int j = 0; j < p_arrayHeight; j++)
 				{
 					if (oldArrayElements[i,j] != null)
 					{
@@ -632,7 +632,7 @@ public class S_Brick_ManagerEditor : S_Brick_Manager
 	public void MoveReel(Vector2 moveVector)
 	{
 		Vector2 tempArrayIndex = currentReelPosition + moveVector;
-		if (tempArrayIndex.x < (p_arrayWidth-1) && tempArrayIndex.x >= 0 && tempArrayIndex.y < 10 && tempArrayIndex.y >= 0)
+		if (tempArrayIndex.x < (p_arrayWidth-1) && tempArrayIndex.x >= 0 && tempArrayIndex.y < p_arrayHeight && tempArrayIndex.y >= 0)
 		{
 			currentReelPosition += moveVector;
 			reelEditorScript.Move(moveVector);	
@@ -642,7 +642,7 @@ public class S_Brick_ManagerEditor : S_Brick_Manager
 	public void MoveCheese(Vector2 moveVector)
 	{
 		Vector2 tempArrayIndex = currentCheesePosition + moveVector;
-		if (tempArrayIndex.x < (p_arrayWidth-1) && tempArrayIndex.x >= 0 && tempArrayIndex.y < 10 && tempArrayIndex.y >= 0)
+		if (tempArrayIndex.x < (p_arrayWidth-1) && tempArrayIndex.x >= 0 && tempArrayIndex.y < p_arrayHeight && tempArrayIndex.y >= 0)
 		{
 			currentCheesePosition += moveVector;
 			cheeseEditorScript.Move(moveVector);	
@@ -1058,7 +1058,7 @@ public class S_Brick_ManagerEditor : S_Brick_Manager
 	{
 		for (int i = 0; i < p_arrayWidth; i++) 
 		{
-			for (int j = 0; j < 10; j++) 
+			for (int j = 0; j < p_arrayHeight; j++) 
 			{
 				if (liquidElements[i,j] != null)
 				{
@@ -1217,7 +1217,7 @@ public class S_Brick_ManagerEditor : S_Brick_Manager
 	{
 		for (int i = 0; i < p_arrayWidth; i++) 
 		{
-			for (int j = 0; j < 10; j++) 
+			for (int j = 0; j < p_arrayHeight; j++) 
 			{
 				if (liquidElements[i,j] != null)
 				{
@@ -1376,7 +1376,7 @@ public class S_Brick_ManagerEditor : S_Brick_Manager
 		
 		for (int i = 0; i < p_arrayWidth; i++) 
 		{
-			for (int j = 0; j < 10; j++) 
+			for (int j = 0; j < p_arrayHeight; j++) 
 			{
 				if (p_arrayElements[i, j] != null)
 				{
@@ -1670,7 +1670,7 @@ public class S_Brick_ManagerEditor : S_Brick_Manager
 	
 	
 	private List<S_LiquidElement> checkedLiquids = new List<S_LiquidElement>();
-	private List<S_LiquidElement> lquidPoolToRemove = new List<S_LiquidElement>();
+	private List<S_LiquidElement> liquidPoolToRemove = new List<S_LiquidElement>();
 	private int currentMaxY = 0;
 	
 	public void AssignStartYRecursive()
@@ -1737,7 +1737,7 @@ public class S_Brick_ManagerEditor : S_Brick_Manager
 		possibleNeighbors[3] = liquidElement.arrayIndex - Vector2.right;
 		
 		
-		if (!lquidPoolToRemove.Contains(liquidElement))
+		if (!liquidPoolToRemove.Contains(liquidElement))
 		{
 			RemoveFromLiquidArray(liquidElement.arrayIndex);
 			Destroy ( liquidElement.gameObject );
@@ -1822,7 +1822,7 @@ public class S_Brick_ManagerEditor : S_Brick_Manager
 		{
 			if (cam.isOrthoGraphic)
 			{
-				lastOrtoSize = cam.orthographicSize;
+				lastOrthoSize = cam.orthographicSize;
 				cam.orthographicSize = p_arrayWidth / cameraSizeDenominator;
 			}
 		}
@@ -1888,7 +1888,7 @@ public class S_Brick_ManagerEditor : S_Brick_Manager
 		{
 			if (cam.isOrthoGraphic)
 			{
-				cam.orthographicSize = lastOrtoSize;
+				cam.orthographicSize = lastOrthoSize;
 			}
 		}
 		p_mainCameraTransform.position = lastMainCameraPos;
