@@ -809,11 +809,11 @@ public class S_LevelEditor : S_Mono {
 			ResetPuzzleBricksList();
 		} else { //if this brick type&shape are already in puzzle
 			int index = GetPuzzleBrickIndex(brickShapeIndex,(S_Brick.BrickType)brickTypeIndex);
-			PUZZLEBRICK_INFO prefObj = bricksPuzzle[index];
-			prefObj.quantity++;
-			bricksPuzzle[index] = prefObj;
+			PUZZLEBRICK_INFO brickInfo = bricksPuzzle[index];
+			brickInfo.quantity++;
+			bricksPuzzle[index] = brickInfo;
 
-			S_MouseCraftEditor.instance.SetPuzzleBrick(prefObj.shape,(int)prefObj.type,prefObj.quantity);
+			S_MouseCraftEditor.instance.SetPuzzleBrick(brickInfo.shape,(int)brickInfo.type,brickInfo.quantity);
 			
 			ResetPuzzleBricksList();
 		}
@@ -870,31 +870,31 @@ public class S_LevelEditor : S_Mono {
 	}
 	public void CurrentPuzzleListItemPlus (){
 		int index = GetIndexOfPuzzleBrickFromCurrentPuzzleListItem();
-		PUZZLEBRICK_INFO prefObj = bricksPuzzle[index];
+		PUZZLEBRICK_INFO brickInfo = bricksPuzzle[index];
 		
-		if (prefObj.quantity < 99) {
-			prefObj.quantity++;
-			bricksPuzzle[index] = prefObj;
-			S_MouseCraftEditor.instance.SetPuzzleBrick(prefObj.shape,(int)prefObj.type,prefObj.quantity);
+		if (brickInfo.quantity < 99) {
+			brickInfo.quantity++;
+			bricksPuzzle[index] = brickInfo;
+			S_MouseCraftEditor.instance.SetPuzzleBrick(brickInfo.shape,(int)brickInfo.type,brickInfo.quantity);
 			
-			currentListItemToChangeQuantity.RefreshLabel(prefObj);
+			currentListItemToChangeQuantity.RefreshLabel(brickInfo);
 		}
 	}
 	public void CurrentPuzzleListItemMinus (){
 		int index = GetIndexOfPuzzleBrickFromCurrentPuzzleListItem();
-		PUZZLEBRICK_INFO prefObj = bricksPuzzle[index];
+		PUZZLEBRICK_INFO brickInfo = bricksPuzzle[index];
 		
-		prefObj.quantity--;
-		if (prefObj.quantity == 0) {
+		brickInfo.quantity--;
+		if (brickInfo.quantity == 0) {
 			bricksPuzzle.RemoveAt(index);
-			S_MouseCraftEditor.instance.RemovePuzzleBrick(prefObj.shape,(int)prefObj.type);
+			S_MouseCraftEditor.instance.RemovePuzzleBrick(brickInfo.shape,(int)brickInfo.type);
 			
 			ResetPuzzleBricksList(true);
 		} else {
-			bricksPuzzle[index] = prefObj;
-			S_MouseCraftEditor.instance.SetPuzzleBrick(prefObj.shape,(int)prefObj.type,prefObj.quantity);
+			bricksPuzzle[index] = brickInfo;
+			S_MouseCraftEditor.instance.SetPuzzleBrick(brickInfo.shape,(int)brickInfo.type,brickInfo.quantity);
 
-			currentListItemToChangeQuantity.RefreshLabel(prefObj);
+			currentListItemToChangeQuantity.RefreshLabel(brickInfo);
 		}
 	}
 	public void PuzzleLeftButtonPressed () {
@@ -975,14 +975,14 @@ public class S_LevelEditor : S_Mono {
 	}
 	public void PlusPressedDestroyTimes () {
 		
-		int num = S_Brick_ManagerEditor.instance().currentDestroyTimes;
-		if (num < 99) {
-			num++;
+		int destroyTimes = S_Brick_ManagerEditor.instance().currentDestroyTimes;
+		if (destroyTimes < 99) {
+			destroyTimes++;
 			
-			S_Brick_ManagerEditor.instance().currentDestroyTimes = num;
-			destroyNumberLabel.text = num + string.Empty;
+			S_Brick_ManagerEditor.instance().currentDestroyTimes = destroyTimes;
+			destroyNumberLabel.text = destroyTimes + string.Empty;
 
-			if (num == 99) {
+			if (destroyTimes == 99) {
 				increaseDestroyQuantityButton.SetActive(false);
 			}
 
@@ -992,14 +992,14 @@ public class S_LevelEditor : S_Mono {
 	}
 	
 	public void MinusPressedDestroyTimes () {
-		int num = S_Brick_ManagerEditor.instance().currentDestroyTimes;
-		if (num > 0) {
-			num--;
+		int destroyTimes = S_Brick_ManagerEditor.instance().currentDestroyTimes;
+		if (destroyTimes > 0) {
+			destroyTimes--;
 			
-			S_Brick_ManagerEditor.instance().currentDestroyTimes = num;
-			destroyNumberLabel.text = num+string.Empty;
+			S_Brick_ManagerEditor.instance().currentDestroyTimes = destroyTimes;
+			destroyNumberLabel.text = destroyTimes+string.Empty;
 			
-			if (num == 0) {
+			if (destroyTimes == 0) {
 				decreaseDestroyQuantityButton.SetActive(false);
 			}
 
