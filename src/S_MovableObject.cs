@@ -53,11 +53,11 @@ public class S_MovableObject : S_Mono
 
     public void Move(Vector2 moveVector)
     {
-        Vector2 newIndex_1 = p_arrayIndex + moveVector;
+        Vector2 newIndex = p_arrayIndex + moveVector;
       
-        if(newIndex_1.x > -1f && newIndex_1.y > -1f && newIndex_1.y < S_Brick_ManagerEditor.instance().GetArrayHeight() && newIndex_1.x + p_moveOffset < S_Brick_ManagerEditor.instance().GetArrayWidth())
+        if(newIndex.x > -1f && newIndex.y > -1f && newIndex.y < S_Brick_ManagerEditor.instance().GetArrayHeight() && newIndex.x + p_moveOffset < S_Brick_ManagerEditor.instance().GetArrayWidth())
         {
-            Init(newIndex_1);
+            Init(newIndex);
         }
     }
 

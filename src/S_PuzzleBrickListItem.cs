@@ -114,36 +114,36 @@ public class S_PuzzleBrickListItem : S_Mono {
         {
         if (Input.GetMouseButtonDown(0))
         {
-            Collider c = S_LevelEditor.instance().GetGuiElementColliderFromClick();
+            Collider clickedCollider = S_LevelEditor.instance().GetGuiElementColliderFromClick();
             bool selfCollider = false;
-                if (c == puzzleItemCollider)
+                if (clickedCollider == puzzleItemCollider)
                     selfCollider = true;
 
             //Did not click on any UI-Element or Max-/Min-Calues
-            if (c == null)
+            if (clickedCollider == null)
             {
                     if (!selfCollider)
                         SetIdle();
                     
                 TogglePlusMinusMenu();
             }
-                else if(c.transform.parent.parent.gameObject.GetComponent<S_PuzzleBrickListItem>() == null)
+                else if(clickedCollider.transform.parent.parent.gameObject.GetComponent<S_PuzzleBrickListItem>() == null)
                 {
                     if (!selfCollider)
                         SetIdle();
 
                     TogglePlusMinusMenu();
                 }
-            else if(!selfCollider && c.transform.parent != plusMinusMenu.transform)
+            else if(!selfCollider && clickedCollider.transform.parent != plusMinusMenu.transform)
                 {
                     SetIdle();
                 }
         }
         else if(Input.GetMouseButtonDown(1))
         {
-            Collider c = S_LevelEditor.instance().GetGuiElementColliderFromClick();
+            Collider clickedCollider = S_LevelEditor.instance().GetGuiElementColliderFromClick();
             bool selfCollider = false;
-                if (c == puzzleItemCollider)
+                if (clickedCollider == puzzleItemCollider)
                     selfCollider = true;
 
             if(selfCollider == false)
