@@ -549,10 +549,8 @@ public class S_MouseCraftEditor : S_Mono
         public override string GetXml()
         {
             string xml = "<reel";
-            string prefix = xml;
-            xml = prefix + " x=\"" + this.x + "\"";
-            prefix = xml;
-            return (prefix + " y=\"" + this.y + "\"/>");
+            xml = xml + " x=\"" + this.x + "\"";
+            return (xml + " y=\"" + this.y + "\"/>");
         }
     }
 
@@ -567,10 +565,8 @@ public class S_MouseCraftEditor : S_Mono
         public override string GetXml()
         {
             string xml = "<cheese";
-            string prefix = xml;
-            xml = prefix + " x=\"" + this.x + "\"";
-            prefix = xml;
-            return (prefix + " y=\"" + this.y + "\"/>");
+            xml = xml + " x=\"" + this.x + "\"";
+            return (xml + " y=\"" + this.y + "\"/>");
         }
     }
 
@@ -585,10 +581,8 @@ public class S_MouseCraftEditor : S_Mono
         public override string GetXml()
         {
             string xml = "<star";
-            string prefix = xml;
-            xml = prefix + " x=\"" + this.x + "\"";
-            prefix = xml;
-            return (prefix + " y=\"" + this.y + "\"/>");
+            xml = xml + " x=\"" + this.x + "\"";
+            return (xml + " y=\"" + this.y + "\"/>");
         }
     }
 
@@ -603,10 +597,8 @@ public class S_MouseCraftEditor : S_Mono
         public override string GetXml()
         {
             string xml = "<destroy";
-            string prefix = xml;
-            xml = prefix + " x=\"" + this.x + "\"";
-            prefix = xml;
-            return (prefix + " y=\"" + this.y + "\"/>");
+            xml = xml + " x=\"" + this.x + "\"";
+            return (xml + " y=\"" + this.y + "\"/>");
         }
     }
 
@@ -621,10 +613,8 @@ public class S_MouseCraftEditor : S_Mono
         public override string GetXml()
         {
             string xml = "<rat";
-            string prefix = xml;
-            xml = prefix + " x=\"" + this.x + "\"";
-            prefix = xml;
-            return (prefix + " y=\"" + this.y + "\"/>");
+            xml = xml + " x=\"" + this.x + "\"";
+            return (xml + " y=\"" + this.y + "\"/>");
         }
     }
 
@@ -646,14 +636,11 @@ public class S_MouseCraftEditor : S_Mono
         public override string GetXml()
         {
             string xml = "<brick";
-            string prefix = xml;
-            xml = prefix + " x=\"" + this.x + "\"";
-            prefix = xml + " y=\"" + this.y + "\"";
-            xml = prefix + " shape=\"" + this.shape + "\"";
-            prefix = xml;
-            xml = prefix + " type=\"" + this.type + "\"";
-            prefix = xml;
-            xml = prefix + " rotation=\"" + this.rotation + "\"/>";
+            xml = xml + " x=\"" + this.x + "\"";
+            xml = xml + " y=\"" + this.y + "\"";
+            xml = xml + " shape=\"" + this.shape + "\"";
+            xml = xml + " type=\"" + this.type + "\"";
+            xml = xml + " rotation=\"" + this.rotation + "\"/>";
             return xml;
         }
     }
@@ -669,10 +656,8 @@ public class S_MouseCraftEditor : S_Mono
         public override string GetXml()
         {
             string xml = "<solidElement";
-            string prefix = xml;
-            xml = prefix + " x=\"" + this.x + "\"";
-            prefix = xml;
-            return (prefix + " y=\"" + this.y + "\"/>");
+            xml = xml + " x=\"" + this.x + "\"";
+            return (xml + " y=\"" + this.y + "\"/>");
         }
     }
 
@@ -687,10 +672,8 @@ public class S_MouseCraftEditor : S_Mono
         public override string GetXml()
         {
             string xml = "<acidElement";
-            string prefix = xml;
-            xml = prefix + " x=\"" + this.x + "\"";
-            prefix = xml;
-            return (prefix + " y=\"" + this.y + "\"/>");
+            xml = xml + " x=\"" + this.x + "\"";
+            return (xml + " y=\"" + this.y + "\"/>");
         }
     }
 
@@ -705,10 +688,8 @@ public class S_MouseCraftEditor : S_Mono
         public override string GetXml()
         {
             string xml = "<waterElement";
-            string prefix = xml;
-            xml = prefix + " x=\"" + this.x + "\"";
-            prefix = xml;
-            return (prefix + " y=\"" + this.y + "\"/>");
+            xml = xml + " x=\"" + this.x + "\"";
+            return (xml + " y=\"" + this.y + "\"/>");
         }
     }
 
