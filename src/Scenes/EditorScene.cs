@@ -286,10 +286,10 @@ namespace Scenes
 			item.typeSprite.animations = new string[] { "normal", "jelly", "crumbling", "exploding", "voltage", "moving", "indestructible" };
 			item.shapeSprite = Kit.Make("Shape", main.transform, 0f, 0f, -0.4f).AddComponent<PackedSprite>();
 			item.shapeSprite.animations = new string[14];
-			for (int i = 0; i < 7; i++)
+			for (int i = 0; i < BrickPrefabs.ShapeCount; i++)
 			{
 				item.shapeSprite.animations[i] = BrickPrefabs.ShapeNames[i];
-				item.shapeSprite.animations[i + 7] = BrickPrefabs.ShapeNames[i] + "Over";
+				item.shapeSprite.animations[i + BrickPrefabs.ShapeCount] = BrickPrefabs.ShapeNames[i] + "Over";
 			}
 			item.quantityText = Kit.Text("Quantity", main.transform, 0f, -55f * s_unit, "", 26f * s_unit);
 			item.plusMinusMenu = Kit.Make("PlusMinus", main.transform, 0f, -120f * s_unit, -1f);
