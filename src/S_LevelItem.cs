@@ -106,20 +106,20 @@ public class S_LevelItem : MonoBehaviour
 	
 	public void ItemUnsnapped()
 	{
-		int basicSnappedWidth = 300;
-		int basicSnappedHeight = 220;
+		int basicUnsnappedWidth = 300;
+		int basicUnsnappedHeight = 220;
 		
-		this.overlayElement.basicWidth = basicSnappedWidth;
-		this.overlayElement.basicHeight = basicSnappedHeight;
-		this.bgElement.basicWidth = basicSnappedWidth * 1.02f;
-		this.bgElement.basicHeight = basicSnappedHeight * 1.035f;
+		this.overlayElement.basicWidth = basicUnsnappedWidth;
+		this.overlayElement.basicHeight = basicUnsnappedHeight;
+		this.bgElement.basicWidth = basicUnsnappedWidth * 1.02f;
+		this.bgElement.basicHeight = basicUnsnappedHeight * 1.035f;
 		
 		
 		if ( this.previewSprite_packed )
 		{
 			
-			this.previewSprite_packed.basicWidth = basicSnappedWidth;
-			this.previewSprite_packed.basicHeight = basicSnappedHeight;
+			this.previewSprite_packed.basicWidth = basicUnsnappedWidth;
+			this.previewSprite_packed.basicHeight = basicUnsnappedHeight;
 			this.previewSprite_packed.xPosition = 0.0f;
 			
 			this.previewSprite_packed.SetPosition();
@@ -131,8 +131,8 @@ public class S_LevelItem : MonoBehaviour
 		{
 			
 			
-			this.previewSprite_simple.basicWidth = basicSnappedWidth;
-			this.previewSprite_simple.basicHeight = basicSnappedHeight;
+			this.previewSprite_simple.basicWidth = basicUnsnappedWidth;
+			this.previewSprite_simple.basicHeight = basicUnsnappedHeight;
 			this.previewSprite_simple.xPosition = 0.0f;
 			
 			this.previewSprite_simple.SetPosition();
